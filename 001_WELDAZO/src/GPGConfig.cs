@@ -1,0 +1,59 @@
+/// <summary>
+/// Google Play Games identifiers for achievements and the one leaderboard. Each achievement appears
+/// in bronze, silver and gold forms, named achievement_&lt;name&gt;_&lt;tier&gt;. The member names
+/// match GPGConfigInternal one for one, so keep both classes in step when adding or renaming an
+/// entry. These are const, so their values are copied into calling code at compile time, and a
+/// changed value needs the callers rebuilt.
+/// </summary>
+public static class GPGConfig
+{
+    public const string achievement_referee_silver = "GPG_ACHIEVEMENT_REFEREE_SILVER_ID";
+    public const string achievement_invulnerable_runner_gold = "GPG_ACHIEVEMENT_INVULNERABLE_RUNNER_GOLD_ID";
+    public const string achievement_enter_the_match_bronze = "GPG_ACHIEVEMENT_ENTER_THE_MATCH_BRONZE_ID";
+    public const string achievement_football_player_gold = "GPG_ACHIEVEMENT_FOOTBALL_PLAYER_GOLD_ID";
+    public const string achievement_team_builder_bronze = "GPG_ACHIEVEMENT_TEAM_BUILDER_BRONZE_ID";
+    public const string achievement_eternal_runner_silver = "GPG_ACHIEVEMENT_ETERNAL_RUNNER_SILVER_ID";
+    public const string achievement_enter_the_match_gold = "GPG_ACHIEVEMENT_ENTER_THE_MATCH_GOLD_ID";
+    public const string achievement_team_builder_gold = "GPG_ACHIEVEMENT_TEAM_BUILDER_GOLD_ID";
+    public const string achievement_football_player_silver = "GPG_ACHIEVEMENT_FOOTBALL_PLAYER_SILVER_ID";
+    public const string achievement_medic_silver = "GPG_ACHIEVEMENT_MEDIC_SILVER_ID";
+    public const string achievement_coin_counter_gold = "GPG_ACHIEVEMENT_COIN_COUNTER_GOLD_ID";
+    public const string achievement_trainer_bronze = "GPG_ACHIEVEMENT_TRAINER_BRONZE_ID";
+    public const string achievement_eternal_runner_gold = "GPG_ACHIEVEMENT_ETERNAL_RUNNER_GOLD_ID";
+    public const string achievement_eternal_runner_bronze = "GPG_ACHIEVEMENT_ETERNAL_RUNNER_BRONZE_ID";
+    public const string achievement_mission_master_silver = "GPG_ACHIEVEMENT_MISSION_MASTER_SILVER_ID";
+    public const string achievement_coin_counter_bronze = "GPG_ACHIEVEMENT_COIN_COUNTER_BRONZE_ID";
+    public const string achievement_invulnerable_runner_bronze = "GPG_ACHIEVEMENT_INVULNERABLE_RUNNER_BRONZE_ID";
+    public const string achievement_referee_bronze = "GPG_ACHIEVEMENT_REFEREE_BRONZE_ID";
+    public const string achievement_medic_bronze = "GPG_ACHIEVEMENT_MEDIC_BRONZE_ID";
+    public const string achievement_trainer_gold = "GPG_ACHIEVEMENT_TRAINER_GOLD_ID";
+    /// <summary>
+    /// This is the only leaderboard; every other entry is an achievement.
+    /// </summary>
+    public const string leaderboard_maximum_score = "GPG_LEADERBOARD_MAXIMUM_SCORE_ID";
+    public const string achievement_bounty_hunter_silver = "GPG_ACHIEVEMENT_BOUNTY_HUNTER_SILVER_ID";
+    public const string achievement_almighty_runner_silver = "GPG_ACHIEVEMENT_ALMIGHTY_RUNNER_SILVER_ID";
+    public const string achievement_training_gold = "GPG_ACHIEVEMENT_TRAINING_GOLD_ID";
+    public const string achievement_football_player_bronze = "GPG_ACHIEVEMENT_FOOTBALL_PLAYER_BRONZE_ID";
+    public const string achievement_referee_gold = "GPG_ACHIEVEMENT_REFEREE_GOLD_ID";
+    public const string achievement_training_bronze = "GPG_ACHIEVEMENT_TRAINING_BRONZE_ID";
+    public const string achievement_high_jumper_silver = "GPG_ACHIEVEMENT_HIGH_JUMPER_SILVER_ID";
+    public const string achievement_mission_master_bronze = "GPG_ACHIEVEMENT_MISSION_MASTER_BRONZE_ID";
+    public const string achievement_fan_silver = "GPG_ACHIEVEMENT_FAN_SILVER_ID";
+    public const string achievement_enter_the_match_silver = "GPG_ACHIEVEMENT_ENTER_THE_MATCH_SILVER_ID";
+    public const string achievement_medic_gold = "GPG_ACHIEVEMENT_MEDIC_GOLD_ID";
+    public const string achievement_team_builder_silver = "GPG_ACHIEVEMENT_TEAM_BUILDER_SILVER_ID";
+    public const string achievement_trainer_silver = "GPG_ACHIEVEMENT_TRAINER_SILVER_ID";
+    public const string achievement_bounty_hunter_gold = "GPG_ACHIEVEMENT_BOUNTY_HUNTER_GOLD_ID";
+    public const string achievement_bounty_hunter_bronze = "GPG_ACHIEVEMENT_BOUNTY_HUNTER_BRONZE_ID";
+    public const string achievement_almighty_runner_bronze = "GPG_ACHIEVEMENT_ALMIGHTY_RUNNER_BRONZE_ID";
+    public const string achievement_almighty_runner_gold = "GPG_ACHIEVEMENT_ALMIGHTY_RUNNER_GOLD_ID";
+    public const string achievement_mission_master_gold = "GPG_ACHIEVEMENT_MISSION_MASTER_GOLD_ID";
+    public const string achievement_fan_gold = "GPG_ACHIEVEMENT_FAN_GOLD_ID";
+    public const string achievement_high_jumper_gold = "GPG_ACHIEVEMENT_HIGH_JUMPER_GOLD_ID";
+    public const string achievement_training_silver = "GPG_ACHIEVEMENT_TRAINING_SILVER_ID";
+    public const string achievement_high_jumper_bronze = "GPG_ACHIEVEMENT_HIGH_JUMPER_BRONZE_ID";
+    public const string achievement_coin_counter_silver = "GPG_ACHIEVEMENT_COIN_COUNTER_SILVER_ID";
+    public const string achievement_invulnerable_runner_silver = "GPG_ACHIEVEMENT_INVULNERABLE_RUNNER_SILVER_ID";
+    public const string achievement_fan_bronze = "GPG_ACHIEVEMENT_FAN_BRONZE_ID";
+}

@@ -1,0 +1,20 @@
+using strange.extensions.command.impl;
+using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Signals;
+using WELDAZO.Runner.Views;
+
+namespace WELDAZO.Runner.Commands
+{
+	/// <summary>
+	/// Execute has an empty body, so the view manager is never used.
+	/// </summary>
+	public class ShopLotPurchaseCancelledCommand : Command
+	{
+		[Inject]
+		public IRootUIViewManager ViewManager { private get; set; }
+
+		public override void Execute()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace WELDAZO.UI
+{
+	public interface ILanguageSelector
+	{
+		void SetDeviceLanguage();
+		void SwitchLanguage(string language);
+	}
+}

@@ -1,0 +1,7 @@
+namespace fastJSON
+{
+    /// <summary>
+    /// Turns one object into its JSON text.
+    /// </summary>
+    public delegate string Serialize(object data);
+}

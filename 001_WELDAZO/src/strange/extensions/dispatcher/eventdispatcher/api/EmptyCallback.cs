@@ -1,0 +1,5 @@
+namespace strange.extensions.dispatcher.eventdispatcher.api
+{
+    /// Callback with no return type
+    public delegate void EmptyCallback ();
+}

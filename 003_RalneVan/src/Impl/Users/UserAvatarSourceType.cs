@@ -1,0 +1,11 @@
+namespace RalneVan.Impl.Users {
+	/// <summary>
+	/// Unknown is listed last, after the concrete sources.
+	/// </summary>
+	enum UserAvatarSourceType {
+		Cache,
+		Web,
+		Gamecenter,
+		Unknown,
+	}
+}

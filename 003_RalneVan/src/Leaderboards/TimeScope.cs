@@ -1,0 +1,13 @@
+namespace RalneVan.Leaderboards {
+    /// <summary>
+    /// Declared from the shortest period to Overall, which never resets.
+    /// </summary>
+    public enum TimeScope {
+        TenMinute,
+        Hourly,
+        Daily,
+        Weekly,
+        Monthly,
+        Overall
+    }
+}
