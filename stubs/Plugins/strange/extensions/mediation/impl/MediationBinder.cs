@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using strange.extensions.injector.impl;
-using UnityEngine;
 
 namespace strange.extensions.mediation.impl
 {
