@@ -1,0 +1,136 @@
+// Part of the Unity engine stand-in: serialized references that a prefab or scene would hold. When a component
+// is added, each null serialized field of type GameObject or of a concrete Component type gets a blank child
+// object named after the field; arrays and lists of them get empty collections, except collections of an
+// abstract component type, which get one blank prefab (kept out of the scene) per concrete subclass.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class AutoFill
+    {
+        private static readonly List<Type> s_Building = new List<Type>();
+        private static readonly Dictionary<Type, GameObject> s_Prefabs = new Dictionary<Type, GameObject>();
+        private static readonly Dictionary<Type, Type[]> s_Subclasses = new Dictionary<Type, Type[]>();
+
+        internal static void Reset()
+        {
+            s_Prefabs.Clear();
+            s_Building.Clear();
+            s_Subclasses.Clear();
+        }
+
+        internal static void Fill(Component c)
+        {
+            Type ct = c.GetType();
+            if (ct.Assembly == typeof(Object).Assembly) return;
+            s_Building.Add(ct);
+            try
+            {
+                foreach (FieldInfo f in SerializedFields.Fields(ct))
+                {
+                    if (f.GetValue(c) != null) continue;
+                    object value = Make(c, f);
+                    if (value != null) f.SetValue(c, value);
+                }
+            }
+            finally
+            {
+                s_Building.RemoveAt(s_Building.Count - 1);
+            }
+        }
+
+        private static bool IsReferenceType(Type t)
+        {
+            return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
+        }
+
+        private static object Make(Component owner, FieldInfo f)
+        {
+            Type ft = f.FieldType;
+            Type element = SerializedFields.ElementType(ft);
+            if (element != null)
+            {
+                if (!IsReferenceType(element)) return null;
+                var items = new List<Object>();
+                if (element.IsAbstract && element != typeof(Component))
+                    foreach (Type sub in ConcreteSubclasses(element))
+                    {
+                        GameObject prefab = BlankPrefab(sub);
+                        Component comp = prefab == null ? null : prefab.GetComponent(sub);
+                        if (comp != null) items.Add(comp);
+                    }
+                if (ft.IsArray)
+                {
+                    Array array = Array.CreateInstance(element, items.Count);
+                    for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+                    return array;
+                }
+                var list = (IList)Activator.CreateInstance(ft);
+                foreach (Object o in items) list.Add(o);
+                return list;
+            }
+            if (ft == typeof(GameObject)) return NewChild(owner.m_GameObject, f.Name);
+            if (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract || ft.ContainsGenericParameters) return null;
+            if (ft == typeof(Transform) || ft == typeof(RectTransform))
+            {
+                GameObject child = NewChild(owner.m_GameObject, f.Name);
+                return ft == typeof(RectTransform) ? Engine.AddComponent(child, ft, false) : child.m_Transform;
+            }
+            if (s_Building.Contains(ft) || StandsAbove(owner.m_GameObject, ft)) return null;
+            GameObject holder = NewChild(owner.m_GameObject, f.Name);
+            return Engine.AddComponent(holder, ft, true);
+        }
+
+        private static bool StandsAbove(GameObject go, Type type)
+        {
+            for (Transform t = go.m_Transform; t != null; t = t.m_Parent)
+                foreach (Component c in t.m_GameObject.m_Components)
+                    if (c.GetType() == type) return true;
+            return false;
+        }
+
+        private static GameObject NewChild(GameObject parent, string name)
+        {
+            var child = new GameObject(name, true);
+            child.m_Transform.m_Parent = parent.m_Transform;
+            parent.m_Transform.m_Children.Add(child.m_Transform);
+            if (!parent.m_IsAsset) Engine.SetAsset(child, false);
+            return child;
+        }
+
+        // A blank prefab carrying one component of the type, out of the scene; one per type.
+        internal static GameObject BlankPrefab(Type componentType)
+        {
+            GameObject prefab;
+            if (s_Prefabs.TryGetValue(componentType, out prefab) && prefab != null) return prefab;
+            if (s_Building.Contains(componentType)) return null;
+            prefab = new GameObject(componentType.Name, true);
+            s_Prefabs[componentType] = prefab;
+            Engine.AddComponent(prefab, componentType, true);
+            return prefab;
+        }
+
+        private static Type[] ConcreteSubclasses(Type baseType)
+        {
+            Type[] found;
+            if (s_Subclasses.TryGetValue(baseType, out found)) return found;
+            var list = new List<Type>();
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = a.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (Type t in types)
+                    if (t != null && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.ContainsGenericParameters && baseType.IsAssignableFrom(t))
+                        list.Add(t);
+            }
+            list.Sort((x, y) => string.CompareOrdinal(x.FullName, y.FullName));
+            found = list.ToArray();
+            s_Subclasses[baseType] = found;
+            return found;
+        }
+    }
+}

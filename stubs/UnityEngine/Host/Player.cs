@@ -1,0 +1,127 @@
+// Part of the Unity engine stand-in: the host API, used by the player (stubs/UnityPlayer) and by the tests.
+// Game files never import UnityEngine.Host.
+using System;
+using System.IO;
+
+namespace UnityEngine.Host
+{
+    public static class Player
+    {
+        private static string s_PrefsPath;
+        private static string s_ResourcesPath;
+        private static string s_DataPath;
+        private static string s_CachePath;
+
+        // Seconds of one frame (unscaled). Time.deltaTime is TimeStep * Time.timeScale.
+        public static float TimeStep { get; set; } = 1f / 30f;
+
+        // PlayerPrefs file. Default: $UNITY_PREFS_PATH, else PlayerPrefs.json in DataPath.
+        public static string PrefsPath
+        {
+            get { return s_PrefsPath ?? (s_PrefsPath = Env("UNITY_PREFS_PATH") ?? Path.Combine(DataPath, "PlayerPrefs.json")); }
+            set { s_PrefsPath = value; PlayerPrefs.Reset(); }
+        }
+
+        // The game's Resources folder. Default: $UNITY_RESOURCES_PATH, else Resources beside the program.
+        public static string ResourcesPath
+        {
+            get { return s_ResourcesPath ?? (s_ResourcesPath = Env("UNITY_RESOURCES_PATH") ?? Path.Combine(AppContext.BaseDirectory, "Resources")); }
+            set { s_ResourcesPath = value; Resources.ClearCache(); }
+        }
+
+        // Application.persistentDataPath (created when read). Default: $UNITY_DATA_PATH, else <temp>/WELDAZO/data.
+        public static string DataPath
+        {
+            get
+            {
+                if (s_DataPath == null) s_DataPath = Env("UNITY_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "WELDAZO", "data");
+                Directory.CreateDirectory(s_DataPath);
+                return s_DataPath;
+            }
+            set { s_DataPath = value; }
+        }
+
+        // Application.temporaryCachePath (created when read). Default: <temp>/WELDAZO/cache.
+        public static string CachePath
+        {
+            get
+            {
+                if (s_CachePath == null) s_CachePath = Path.Combine(Path.GetTempPath(), "WELDAZO", "cache");
+                Directory.CreateDirectory(s_CachePath);
+                return s_CachePath;
+            }
+            set { s_CachePath = value; }
+        }
+
+        // Set by Application.Quit().
+        public static bool QuitRequested { get; set; }
+
+        public static int ScreenWidth { get; set; } = 720;
+        public static int ScreenHeight { get; set; } = 1280;
+        public static float ScreenDpi { get; set; } = 320f;
+        public static string Version { get; set; } = "1.0";
+        public static string BundleIdentifier { get; set; } = "com.weldazo.runner";
+        public static string ProductName { get; set; } = "WELDAZO";
+        public static string CompanyName { get; set; } = "WELDAZO";
+        public static string DeviceId { get; set; } = "linux-player";
+        public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        private static string Env(string name)
+        {
+            string v = Environment.GetEnvironmentVariable(name);
+            return string.IsNullOrEmpty(v) ? null : v;
+        }
+
+        // Destroys every object, clears caches and input, sets time to zero and host settings back to their defaults.
+        public static void Reset()
+        {
+            Engine.Reset();
+            Resources.ClearCache();
+            Input.Reset();
+            Time.Reset();
+            s_PrefsPath = s_ResourcesPath = s_DataPath = s_CachePath = null;
+            PlayerPrefs.Reset();
+            TimeStep = 1f / 30f;
+            QuitRequested = false;
+        }
+
+        // One frame: input latch, pending Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate,
+        // end-of-frame coroutines, destroys, then level loads asked for in an earlier frame.
+        public static void Step() { Engine.Frame(); }
+
+        public static void Step(int frames)
+        {
+            for (int i = 0; i < frames; i++) Engine.Frame();
+        }
+
+        // Runs frames until the given (unscaled) seconds have passed.
+        public static void RunFor(float seconds)
+        {
+            float end = Time.unscaledTime + seconds - TimeStep * 0.001f;
+            while (Time.unscaledTime < end) Engine.Frame();
+        }
+
+        // Runs frames until done() is true (checked before each frame) or maxSeconds (unscaled) have passed.
+        public static bool RunUntil(Func<bool> done, float maxSeconds)
+        {
+            float end = Time.unscaledTime + maxSeconds;
+            while (true)
+            {
+                if (done()) return true;
+                if (Time.unscaledTime >= end) return false;
+                Engine.Frame();
+            }
+        }
+
+        public static void SetMouse(Vector3 position, bool down) { Input.SetMouse(0, position, down); }
+
+        public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
+
+        public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
+
+        public static void SetAxis(string axisName, float value) { Input.SetAxis(axisName, value); }
+
+        // The scene's root objects, in creation order (prefabs and loaded assets are not in the scene).
+        public static GameObject[] RootObjects() { return Engine.Roots(); }
+    }
+}

@@ -1,0 +1,224 @@
+// Part of the Unity engine stand-in: physics (colliders, rigidbodies, raycasts). Plain: nothing collides and
+// raycasts hit nothing; CharacterController.Move moves its transform by the motion given.
+using System;
+
+namespace UnityEngine
+{
+    [Flags]
+    public enum CollisionFlags
+    {
+        None = 0,
+        Sides = 1,
+        Above = 2,
+        Below = 4
+    }
+
+    public enum ForceMode
+    {
+        Force = 0,
+        Impulse = 1,
+        VelocityChange = 2,
+        Acceleration = 5
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public PhysicMaterial sharedMaterial { get; set; }
+        public PhysicMaterial material { get; set; }
+    }
+
+    public sealed class PhysicMaterial : Object
+    {
+    }
+
+    public sealed class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+    }
+
+    public sealed class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+    }
+
+    public sealed class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1;
+    }
+
+    public sealed class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+        public bool convex { get; set; }
+    }
+
+    public sealed class CharacterController : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public float stepOffset { get; set; } = 0.3f;
+        public float slopeLimit { get; set; } = 45f;
+        public float skinWidth { get; set; } = 0.08f;
+        public bool detectCollisions { get; set; } = true;
+        public bool isGrounded { get; private set; }
+        public Vector3 velocity { get; private set; }
+        public CollisionFlags collisionFlags { get; private set; }
+
+        public CollisionFlags Move(Vector3 motion)
+        {
+            transform.position += motion;
+            float dt = Time.deltaTime;
+            velocity = dt > 0f ? motion / dt : Vector3.zero;
+            return collisionFlags = CollisionFlags.None;
+        }
+
+        public bool SimpleMove(Vector3 speed)
+        {
+            Move(speed * Time.deltaTime);
+            return isGrounded;
+        }
+    }
+
+    public sealed class Rigidbody : Component
+    {
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public bool detectCollisions { get; set; } = true;
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+
+        public void AddForce(Vector3 force) { }
+        public void AddForce(Vector3 force, ForceMode mode) { }
+        public void MovePosition(Vector3 position) { transform.position = position; }
+        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
+        public void Sleep() { }
+        public void WakeUp() { }
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger { get; set; }
+    }
+
+    public sealed class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+        public Vector2 offset { get; set; }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
+    }
+
+    public struct Ray
+    {
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction.normalized;
+        }
+
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get; set; }
+        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
+    }
+
+    public sealed class Physics
+    {
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = new RaycastHit();
+            return false;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = new RaycastHit();
+            return false;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layermask) { return new RaycastHit[0]; }
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
+    }
+
+    public struct LayerMask
+    {
+        // Unity's built-in layers; other names get user layers from 8 up, in the order first asked for,
+        // as the project's tag settings would define them.
+        private static readonly string[] s_Names = new string[32];
+        private static int s_NextUser = 8;
+
+        static LayerMask()
+        {
+            s_Names[0] = "Default";
+            s_Names[1] = "TransparentFX";
+            s_Names[2] = "Ignore Raycast";
+            s_Names[4] = "Water";
+            s_Names[5] = "UI";
+        }
+
+        private int m_Mask;
+
+        public int value { get { return m_Mask; } set { m_Mask = value; } }
+
+        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+        public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
+
+        public static int NameToLayer(string layerName)
+        {
+            if (string.IsNullOrEmpty(layerName)) return -1;
+            lock (s_Names)
+            {
+                int i = Array.IndexOf(s_Names, layerName);
+                if (i >= 0) return i;
+                if (s_NextUser >= 32) return -1;
+                s_Names[s_NextUser] = layerName;
+                return s_NextUser++;
+            }
+        }
+
+        public static string LayerToName(int layer)
+        {
+            return layer >= 0 && layer < 32 ? s_Names[layer] ?? string.Empty : string.Empty;
+        }
+
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string n in layerNames)
+            {
+                int l = NameToLayer(n);
+                if (l >= 0) mask |= 1 << l;
+            }
+            return mask;
+        }
+    }
+}

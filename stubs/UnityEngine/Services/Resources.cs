@@ -1,0 +1,251 @@
+// Part of the Unity engine stand-in (UnityEngine.Resources): assets read from the game's Resources folder
+// (Host.Player.ResourcesPath). As in Unity the path has no last extension: "Config/X.csv" is the file
+// "Config/X.csv.<ext>" (a file with no extension at all also matches).
+//  - a text file (.txt .bytes .json .csv .xml ...) is a TextAsset;
+//  - asked for as a ScriptableObject type, a .json/.asset text file fills a new instance's serialized fields
+//    (a UnityEngine.Object field, or list/array of them, holds Resources paths, loaded in turn);
+//  - an empty file is a placeholder for missing art: a blank object of the asked type (a GameObject is a
+//    blank prefab); asked for as Object, the extension picks the type (.prefab GameObject, .mat Material,
+//    .png Texture2D, .wav AudioClip, .controller RuntimeAnimatorController, .anim AnimationClip, .ttf Font ...).
+// Loaded assets are kept out of the scene and cached per path.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+    public sealed class Resources
+    {
+        private static readonly Dictionary<string, List<Object>> s_Cache = new Dictionary<string, List<Object>>(StringComparer.OrdinalIgnoreCase);
+
+        private static readonly string[] s_TextExtensions = { "txt", "bytes", "json", "csv", "xml", "html", "htm", "yaml", "yml", "fnt", "tsv" };
+
+        private static readonly Dictionary<string, Type> s_ExtensionTypes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "", typeof(GameObject) }, { "prefab", typeof(GameObject) }, { "fbx", typeof(GameObject) }, { "obj", typeof(GameObject) },
+            { "mat", typeof(Material) },
+            { "png", typeof(Texture2D) }, { "jpg", typeof(Texture2D) }, { "jpeg", typeof(Texture2D) }, { "psd", typeof(Texture2D) },
+            { "tga", typeof(Texture2D) }, { "tif", typeof(Texture2D) }, { "bmp", typeof(Texture2D) }, { "gif", typeof(Texture2D) },
+            { "wav", typeof(AudioClip) }, { "mp3", typeof(AudioClip) }, { "ogg", typeof(AudioClip) }, { "aif", typeof(AudioClip) },
+            { "controller", typeof(RuntimeAnimatorController) }, { "overrideController", typeof(RuntimeAnimatorController) },
+            { "anim", typeof(AnimationClip) },
+            { "ttf", typeof(Font) }, { "otf", typeof(Font) }, { "fontsettings", typeof(Font) },
+            { "shader", typeof(Shader) },
+            { "asset", typeof(ScriptableObject) }
+        };
+
+        internal static void ClearCache() { s_Cache.Clear(); }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            Type type = systemTypeInstance ?? typeof(Object);
+            string key = path.Replace('\\', '/').Trim('/');
+            List<Object> loaded;
+            if (s_Cache.TryGetValue(key, out loaded))
+                foreach (Object o in loaded)
+                    if (o != null && type.IsInstanceOfType(o)) return o;
+            string file = FindFile(key, type);
+            if (file == null) return null;
+            Object asset = LoadFile(file, type);
+            if (asset == null) return null;
+            if (!s_Cache.TryGetValue(key, out loaded)) s_Cache[key] = loaded = new List<Object>();
+            loaded.Add(asset);
+            return asset;
+        }
+
+        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+
+        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
+
+        // Every asset of the type in the folder and its subfolders.
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            var result = new List<Object>();
+            string root = Host.Player.ResourcesPath;
+            string key = (path ?? string.Empty).Replace('\\', '/').Trim('/');
+            string dir = Path.Combine(root, key);
+            if (Directory.Exists(dir))
+            {
+                var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.Ordinal))
+                {
+                    if (f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
+                    string rel = Path.GetRelativePath(root, f).Replace('\\', '/');
+                    string assetPath = Path.HasExtension(rel) ? rel.Substring(0, rel.Length - Path.GetExtension(rel).Length) : rel;
+                    if (!seen.Add(assetPath)) continue;
+                    Object o = Load(assetPath, systemTypeInstance);
+                    if (o != null) result.Add(o);
+                }
+            }
+            else
+            {
+                Object o = Load(key, systemTypeInstance);
+                if (o != null) result.Add(o);
+            }
+            return result.ToArray();
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            op.m_IsDone = true;
+            return op;
+        }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+
+        private static string Extension(string file)
+        {
+            string ext = Path.GetExtension(file);
+            return string.IsNullOrEmpty(ext) ? string.Empty : ext.Substring(1);
+        }
+
+        private static bool IsText(string file) { return s_TextExtensions.Contains(Extension(file), StringComparer.OrdinalIgnoreCase); }
+
+        // The file for an asset path: "<path>.<ext>" or "<path>"; names compared exactly, then ignoring case.
+        private static string FindFile(string key, Type type)
+        {
+            string full = Path.Combine(Host.Player.ResourcesPath, key);
+            string dir = Path.GetDirectoryName(full);
+            string name = Path.GetFileName(full);
+            if (string.IsNullOrEmpty(name) || !Directory.Exists(dir)) return null;
+            var matches = new List<string>();
+            foreach (StringComparison cmp in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
+            {
+                foreach (string f in Directory.GetFiles(dir))
+                {
+                    string fn = Path.GetFileName(f);
+                    if (fn.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
+                    bool exact = string.Equals(fn, name, cmp);
+                    bool withExt = fn.Length > name.Length + 1 && fn.StartsWith(name + ".", cmp) && fn.IndexOf('.', name.Length + 1) < 0;
+                    if (exact || withExt) matches.Add(f);
+                }
+                if (matches.Count > 0) break;
+            }
+            if (matches.Count == 0) return null;
+            matches.Sort(StringComparer.Ordinal);
+            bool wantText = type == typeof(TextAsset) || typeof(ScriptableObject).IsAssignableFrom(type);
+            foreach (string f in matches)
+                if (IsText(f) == wantText) return f;
+            return matches[0];
+        }
+
+        private static Object LoadFile(string file, Type type)
+        {
+            string assetName = Path.GetFileNameWithoutExtension(file);
+            var info = new FileInfo(file);
+            Object asset;
+            if (info.Length == 0)
+                asset = Placeholder(assetName, type == typeof(Object) ? ExtensionType(file) : type);
+            else if (IsText(file) || Extension(file).Equals("asset", StringComparison.OrdinalIgnoreCase))
+            {
+                byte[] bytes = File.ReadAllBytes(file);
+                if (typeof(ScriptableObject).IsAssignableFrom(type) && type != typeof(ScriptableObject) && !type.IsAbstract)
+                    asset = JsonAssets.Read(type, bytes, assetName);
+                else
+                    asset = new TextAsset(bytes);
+            }
+            else
+                asset = Placeholder(assetName, type == typeof(Object) ? ExtensionType(file) : type);
+            if (asset == null) return null;
+            if (!(asset is GameObject)) asset.name = assetName;
+            return type.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        private static Type ExtensionType(string file)
+        {
+            Type t;
+            string ext = Extension(file);
+            if (s_ExtensionTypes.TryGetValue(ext, out t)) return t;
+            return IsText(file) ? typeof(TextAsset) : typeof(GameObject);
+        }
+
+        // A blank object of the type: a GameObject (or a component) is a blank prefab kept out of the scene.
+        private static Object Placeholder(string assetName, Type type)
+        {
+            if (type == typeof(GameObject)) return new GameObject(assetName, true);
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (type.IsAbstract) return null;
+                var go = new GameObject(assetName, true);
+                return Engine.AddComponent(go, type, true);
+            }
+            if (type == typeof(TextAsset)) return new TextAsset(new byte[0]);
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) return type.IsAbstract ? null : ScriptableObject.CreateInstance(type);
+            if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
+            return (Object)SerializedFields.NewInstance(type);
+        }
+    }
+
+    // ScriptableObject data files: JSON whose keys are the serialized field names.
+    internal static class JsonAssets
+    {
+        internal static Object Read(Type type, byte[] bytes, string assetName)
+        {
+            JObject json;
+            try
+            {
+                string text = new TextAsset(bytes).text;
+                json = JObject.Parse(text);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Resources: " + assetName + " is not a JSON object: " + e.Message);
+                return null;
+            }
+            var so = (ScriptableObject)SerializedFields.NewInstance(type);
+            so.name = assetName;
+            Populate(so, json, 0);
+            ScriptableObject.SendCreated(so);
+            return so;
+        }
+
+        private static void Populate(object target, JObject json, int depth)
+        {
+            foreach (System.Reflection.FieldInfo f in SerializedFields.Fields(target.GetType()))
+            {
+                JToken token = json.GetValue(f.Name, StringComparison.Ordinal) ?? json.GetValue(f.Name, StringComparison.OrdinalIgnoreCase);
+                if (token == null) continue;
+                f.SetValue(target, Convert(token, f.FieldType, depth));
+            }
+            var receiver = target as ISerializationCallbackReceiver;
+            if (receiver != null) receiver.OnAfterDeserialize();
+        }
+
+        private static object Convert(JToken token, Type t, int depth)
+        {
+            if (token.Type == JTokenType.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
+            if (typeof(Object).IsAssignableFrom(t))
+                return token.Type == JTokenType.String ? Resources.Load((string)token, t) : null;
+            Type element = SerializedFields.ElementType(t);
+            if (element != null)
+            {
+                var items = token as JArray ?? new JArray();
+                if (t.IsArray)
+                {
+                    Array array = Array.CreateInstance(element, items.Count);
+                    for (int i = 0; i < items.Count; i++) array.SetValue(Convert(items[i], element, depth + 1), i);
+                    return array;
+                }
+                var list = (IList)Activator.CreateInstance(t);
+                foreach (JToken item in items) list.Add(Convert(item, element, depth + 1));
+                return list;
+            }
+            if (token is JObject && !SerializedFields.IsPlainValue(t) && depth < 8)
+            {
+                object inst = SerializedFields.NewInstance(t);
+                Populate(inst, (JObject)token, depth + 1);
+                return inst;
+            }
+            return token.ToObject(t);
+        }
+    }
+}

@@ -1,0 +1,50 @@
+// Part of the Unity engine stand-in (UnityEngine.Time): follows the host's frame loop with a fixed step.
+namespace UnityEngine
+{
+    public sealed class Time
+    {
+        private static float s_TimeScale = 1f;
+
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup { get; private set; }
+        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
+        public static float smoothDeltaTime { get { return deltaTime; } }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime { get { return time; } }
+        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+        public static int frameCount { get; private set; }
+        public static int renderedFrameCount { get { return frameCount; } }
+
+        public static float timeScale
+        {
+            get { return s_TimeScale; }
+            set { s_TimeScale = value < 0f ? 0f : value; }
+        }
+
+        private static float s_LevelLoadTime;
+
+        internal static void Advance()
+        {
+            float step = Host.Player.TimeStep;
+            frameCount++;
+            unscaledDeltaTime = step;
+            unscaledTime += step;
+            realtimeSinceStartup += step;
+            deltaTime = step * s_TimeScale;
+            time += deltaTime;
+        }
+
+        internal static void LevelLoaded() { s_LevelLoadTime = time; }
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+            s_LevelLoadTime = 0f;
+            frameCount = 0;
+            s_TimeScale = 1f;
+        }
+    }
+}
