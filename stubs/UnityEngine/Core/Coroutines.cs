@@ -53,7 +53,7 @@ namespace UnityEngine
         internal bool m_Done;
         internal Wait m_Wait;
         internal int m_WaitFrame;
-        internal float m_WaitUntil;
+        internal double m_WaitUntil;
         internal Func<bool> m_WaitDone;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -120,7 +120,7 @@ namespace UnityEngine
                 if (y is WaitForSeconds)
                 {
                     co.m_Wait = Coroutine.Wait.Seconds;
-                    co.m_WaitUntil = Time.time + ((WaitForSeconds)y).m_Seconds;
+                    co.m_WaitUntil = Time.Exact - 1e-6 + ((WaitForSeconds)y).m_Seconds;
                 }
                 else if (y is WaitForEndOfFrame) co.m_Wait = Coroutine.Wait.EndOfFrame;
                 else if (y is AsyncOperation)
@@ -166,7 +166,7 @@ namespace UnityEngine
                 switch (co.m_Wait)
                 {
                     case Coroutine.Wait.NextFrame: ready = true; break;
-                    case Coroutine.Wait.Seconds: ready = Time.time >= co.m_WaitUntil; break;
+                    case Coroutine.Wait.Seconds: ready = Time.Exact >= co.m_WaitUntil; break;
                     case Coroutine.Wait.Async: ready = co.m_WaitDone(); break;
                     default: ready = false; break;
                 }
@@ -211,7 +211,7 @@ namespace UnityEngine
         {
             public MonoBehaviour Owner;
             public string Method;
-            public float Due;
+            public double Due;
             public float Repeat;
             public int Frame;
             public bool Cancelled;
@@ -223,7 +223,7 @@ namespace UnityEngine
 
         internal static void Add(MonoBehaviour owner, string methodName, float time, float repeatRate)
         {
-            s_Entries.Add(new Entry { Owner = owner, Method = methodName, Due = Time.time + time, Repeat = repeatRate, Frame = Time.frameCount });
+            s_Entries.Add(new Entry { Owner = owner, Method = methodName, Due = Time.Exact - 1e-6 + time, Repeat = repeatRate, Frame = Time.frameCount });
         }
 
         internal static void Cancel(MonoBehaviour owner, string methodName)
@@ -247,7 +247,7 @@ namespace UnityEngine
         {
             foreach (Entry e in s_Entries.ToArray())
             {
-                if (e.Cancelled || e.Frame >= Time.frameCount || Time.time < e.Due) continue;
+                if (e.Cancelled || e.Frame >= Time.frameCount || Time.Exact < e.Due) continue;
                 if (!e.Owner.IsAlive) { s_Entries.Remove(e); continue; }
                 if (e.Repeat > 0f) { e.Due += e.Repeat; e.Frame = Time.frameCount; }
                 else s_Entries.Remove(e);

@@ -16,7 +16,7 @@ namespace UnityEngine
         private struct PendingDestroy
         {
             public Object Target;
-            public float Due;
+            public double Due;
         }
 
         private sealed class PendingLoad
@@ -187,7 +187,7 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object obj, float t)
         {
-            s_Destroys.Add(new PendingDestroy { Target = obj, Due = Time.time + t });
+            s_Destroys.Add(new PendingDestroy { Target = obj, Due = Time.Exact - 1e-6 + t });
         }
 
         internal static void DestroyNow(Object obj)
@@ -274,7 +274,7 @@ namespace UnityEngine
             var due = new List<Object>();
             for (int i = 0; i < s_Destroys.Count; i++)
             {
-                if (s_Destroys[i].Due > Time.time) continue;
+                if (s_Destroys[i].Due > Time.Exact) continue;
                 due.Add(s_Destroys[i].Target);
                 s_Destroys.RemoveAt(i--);
             }

@@ -65,10 +65,11 @@ namespace UnityEngine
 
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 
-        // Every asset of the type in the folder and its subfolders.
+        // Every asset of the type in the folder and its subfolders (each file loaded as what its extension makes it).
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             var result = new List<Object>();
+            Type type = systemTypeInstance ?? typeof(Object);
             string root = Host.Player.ResourcesPath;
             string key = (path ?? string.Empty).Replace('\\', '/').Trim('/');
             string dir = Path.Combine(root, key);
@@ -81,8 +82,8 @@ namespace UnityEngine
                     string rel = Path.GetRelativePath(root, f).Replace('\\', '/');
                     string assetPath = Path.HasExtension(rel) ? rel.Substring(0, rel.Length - Path.GetExtension(rel).Length) : rel;
                     if (!seen.Add(assetPath)) continue;
-                    Object o = Load(assetPath, systemTypeInstance);
-                    if (o != null) result.Add(o);
+                    Object o = Load(assetPath, typeof(ScriptableObject).IsAssignableFrom(type) ? type : typeof(Object));
+                    if (o != null && type.IsInstanceOfType(o)) result.Add(o);
                 }
             }
             else

@@ -5,11 +5,18 @@ namespace UnityEngine
     {
         private static float s_TimeScale = 1f;
 
-        public static float time { get; private set; }
+        // Sums are kept in double so that whole steps add up without drift.
+        private static double s_Time;
+        private static double s_UnscaledTime;
+
+        public static float time { get { return (float)s_Time; } }
+
+        // Scaled time for waits: a wait of whole steps ends on its step despite float rounding.
+        internal static double Exact { get { return s_Time + 1e-6; } }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
+        public static float unscaledTime { get { return (float)s_UnscaledTime; } }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
+        public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
         public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -31,17 +38,17 @@ namespace UnityEngine
             float step = Host.Player.TimeStep;
             frameCount++;
             unscaledDeltaTime = step;
-            unscaledTime += step;
-            realtimeSinceStartup += step;
+            s_UnscaledTime += step;
             deltaTime = step * s_TimeScale;
-            time += deltaTime;
+            s_Time += (double)step * s_TimeScale;
         }
 
         internal static void LevelLoaded() { s_LevelLoadTime = time; }
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+            s_Time = s_UnscaledTime = 0.0;
+            deltaTime = unscaledDeltaTime = 0f;
             s_LevelLoadTime = 0f;
             frameCount = 0;
             s_TimeScale = 1f;
