@@ -53,7 +53,7 @@ namespace UnityEngine.Host
             set { s_CachePath = value; }
         }
 
-        // Set by Application.Quit().
+        // Set by Application.Quit() (which also saves PlayerPrefs, as Unity does on exit).
         public static bool QuitRequested { get; set; }
 
         public static int ScreenWidth { get; set; } = 720;
@@ -79,10 +79,15 @@ namespace UnityEngine.Host
             Resources.ClearCache();
             Input.Reset();
             Time.Reset();
+            Social.Active = null;
             s_PrefsPath = s_ResourcesPath = s_DataPath = s_CachePath = null;
             PlayerPrefs.Reset();
             TimeStep = 1f / 30f;
             QuitRequested = false;
+            ScreenWidth = 720;
+            ScreenHeight = 1280;
+            ScreenDpi = 320f;
+            Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
 
         // One frame: input latch, pending Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate,

@@ -60,7 +60,11 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { Console.Out.WriteLine("OpenURL: " + url); }
 
-        public static void Quit() { Host.Player.QuitRequested = true; }
+        public static void Quit()
+        {
+            PlayerPrefs.Save();
+            Host.Player.QuitRequested = true;
+        }
 
         public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 
