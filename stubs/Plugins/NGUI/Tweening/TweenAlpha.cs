@@ -1,0 +1,15 @@
+// Part of the NGUI stand-in (a small working replacement of the NGUI UI library).
+// TweenAlpha: fades the alpha of the widget or panel on its object from `from` to `to`.
+using UnityEngine;
+
+public class TweenAlpha : UITweener
+{
+	public float from = 1f;
+	public float to = 1f;
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		var rect = GetComponent<UIRect>();
+		if (rect != null) rect.alpha = Mathf.Lerp(from, to, factor);
+	}
+}

@@ -1,0 +1,14 @@
+// Part of the NGUI stand-in (a small working replacement of the NGUI UI library).
+// TweenScale: scales the local scale from `from` to `to`.
+using UnityEngine;
+
+public class TweenScale : UITweener
+{
+	public Vector3 from = Vector3.one;
+	public Vector3 to = Vector3.one;
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		transform.localScale = Vector3.Lerp(from, to, factor);
+	}
+}
