@@ -7,7 +7,7 @@ namespace WELDAZO.FX
 {
 	public class EventToEffectsBinder : MonoBehaviour
 	{
-		private ObjectPool.PoolObject _poolObject;
+		private Unity.ObjectPool.PoolObject _poolObject;
 		private PrefabFX _prefabFX;
 
 		[SerializeField]

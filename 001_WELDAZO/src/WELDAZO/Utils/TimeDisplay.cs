@@ -9,7 +9,7 @@ namespace WELDAZO.Utils
 		/// Days show only when at least one; hours are zero padded and stay below 24 because whole
 		/// days are split off.
 		/// </summary>
-		public static void AsTimer(UILabel label, TimeSpan time, string dayShortcut)
+		public static void AsTimer(this UILabel label, TimeSpan time, string dayShortcut)
 		{
 			if(time.Days > 0)
 			{
