@@ -1,4 +1,7 @@
-namespace WELDAZO.Generic
+// The game was written for a .NET without System.Tuple, and its files import both System and
+// WELDAZO.Generic, where the name would now be ambiguous. Declared in WELDAZO, the namespace around
+// the game's code, it is found before the types that usings at the top of a file bring in.
+namespace WELDAZO
 {
     /// <summary>
     /// Creates tuples with their types inferred.

@@ -112,33 +112,4 @@ namespace WELDAZO.Unity.Extensions
             return StringDisplay.GetStringWithSeparator(number, separator);
         }
     }
-
-    public static class NguiExtensions
-    {
-        public static void SetSprite(this UISprite sprite, string spriteName)
-        {
-            sprite.spriteName = spriteName;
-        }
-
-        /// <summary>
-        /// True while a tween this play tween starts is running: a tweener of its group on its
-        /// target (and the target's children when includeChildren is set) that is still enabled;
-        /// NGUI tweeners disable themselves when they finish.
-        /// </summary>
-        public static bool IsPlaying(this UIPlayTween playTween)
-        {
-            var target = playTween.tweenTarget != null ? playTween.tweenTarget : playTween.gameObject;
-            var tweeners = playTween.includeChildren
-                ? target.GetComponentsInChildren<UITweener>(true)
-                : target.GetComponents<UITweener>();
-            for (var i = 0; i < tweeners.Length; i++)
-            {
-                if (tweeners[i].tweenGroup == playTween.tweenGroup && tweeners[i].enabled)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-    }
 }
