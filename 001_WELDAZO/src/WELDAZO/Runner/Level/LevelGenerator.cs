@@ -4,7 +4,6 @@ using System.Linq;
 using WELDAZO.Generic.Extensions;
 using WELDAZO.Runner.Model;
 using UnityEngine;
-using StrangeIoC.scripts.strange.extensions.injector.api;
 
 namespace WELDAZO.Runner.Level
 {

@@ -49,7 +49,7 @@ namespace WELDAZO.Runner.Level
         /// With both flags false the result is always false; the transition check alone can make it
         /// true.
         /// </summary>
-        public bool CheckForScooterCapability(bool checkSegment, bool checkTransition)
+        public bool CheckForScooterCapability(bool checkSegment = false, bool checkTransition = true)
         {
             var isCapable = false;
             if (checkSegment)

@@ -1,0 +1,9 @@
+namespace WELDAZO.Runner.Level
+{
+    public enum Lane
+    {
+        Left,
+        Center,
+        Right
+    }
+}

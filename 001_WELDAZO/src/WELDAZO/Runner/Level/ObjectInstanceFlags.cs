@@ -1,0 +1,11 @@
+using System;
+
+namespace WELDAZO.Runner.Level
+{
+    [Flags]
+    public enum ObjectInstanceFlags
+    {
+        None = 0,
+        Mirror = 1 << 0
+    }
+}
