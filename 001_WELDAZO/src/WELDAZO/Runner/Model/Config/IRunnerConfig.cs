@@ -13,5 +13,9 @@ namespace WELDAZO.Runner.Model.Config
         /// </summary>
         void LoadPrefabMappingConfig(string regionName);
         void ProcessAll();
+        /// <summary>
+        /// The ad settings table, or null when its file was not found.
+        /// </summary>
+        AdTable AdTable { get; }
     }
 }

@@ -80,6 +80,8 @@ namespace WELDAZO.Runner.Model.Config
 
 		public bool IsInited { get { return _loaded; } }
 
+		public AdTable AdTable { get { return GetTable<AdTable>(); } }
+
 		public void LoadAll () {
 			// Tables are added in this order. ValidateAll and ProcessAll visit them in the same
 			// order, so a table whose processing reads another should come after it.

@@ -1,0 +1,21 @@
+using WELDAZO.Generic.Config;
+using WELDAZO.Runner.Views;
+
+namespace WELDAZO.Runner.Model.Config {
+    /// <summary>
+    /// Mock props of one decor (PrefabMapping.Setting): decor name, mock name, prefab and obstacle
+    /// type (empty for the default).
+    /// </summary>
+    public class PrefabMappingSettingTable : ConfigTable {
+        public override bool Validate() {
+            var res = true;
+            for (int row = 0; row < _table.Length; row++) {
+                res &= Validation(row, 0, ValidateString);
+                res &= Validation(row, 1, ValidateString);
+                res &= Validation(row, 2, ValidateString);
+                res &= Validation(row, 3, v => v == string.Empty || ValidateEnum<ObstacleType>(v));
+            }
+            return res;
+        }
+    }
+}
