@@ -125,4 +125,53 @@ namespace RalneVan.Android
             throw new NotImplementedException(GetType() + ": converter is not implemented.");
         }
     }
+
+    /// <summary>
+    /// The same bridge for Java tasks that finish without a result.
+    /// </summary>
+    internal class AsyncTaskListenerProxy : RalneVanJavaProxy
+    {
+        private const string DefaultClassName = "net.ralnevan.androidsdk.common.AsyncTaskListener";
+
+        private readonly Action         _onSuccess;
+        private readonly Action<string> _onFail;
+
+        public AsyncTaskListenerProxy([NotNull] IAsyncTaskListener listener, bool disposeArgs = true)
+            : this(listener.OnTaskSucceeded, listener.OnTaskFailed, disposeArgs)
+        {
+        }
+
+        public AsyncTaskListenerProxy(Action onSuccess, Action<string> onFail, bool disposeArgs = true)
+            : base(DefaultClassName, disposeArgs)
+        {
+            _onSuccess = onSuccess;
+            _onFail    = onFail;
+        }
+
+        protected override Action GetCallback(string methodName, AndroidJavaObject[] javaArgs)
+        {
+            switch (methodName)
+            {
+                case "onTaskSucceeded":
+                    return _onSuccess ?? (() => { });
+
+                case "onTaskFailed":
+                {
+                    if (_onFail != null)
+                    {
+                        var message = javaArgs != null && javaArgs.Length > 0
+                            ? javaArgs[0].Call<string>("toString")
+                            : "";
+
+                        return () => _onFail(message);
+                    }
+
+                    return () => { };
+                }
+
+                default:
+                    return null;
+            }
+        }
+    }
 }

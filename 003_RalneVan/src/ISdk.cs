@@ -52,6 +52,11 @@ namespace RalneVan
         [NotNull] Accounts.IAccountManager GetAccountManager();
 
         /// <summary>
+        ///     Менеджер входа (Facebook, Google Play Games)
+        /// </summary>
+        [NotNull] Login.ILoginManager GetLoginManager();
+
+        /// <summary>
         ///     Менеджер пользователей
         /// </summary>
         [NotNull] Users.IUsersManager GetUsersManager();

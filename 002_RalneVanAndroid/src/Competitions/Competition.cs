@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using JetBrains.Annotations;
 using RalneVan.Accounts;
 using RalneVan.Android.Leaderboards;
 using RalneVan.Competitions;
@@ -13,6 +14,22 @@ namespace RalneVan.Android.Competitions
     internal class Competition : CompetitionBase, ICompetition
     {
         private readonly LeaderboardManager _leaderboardManager;
+
+        /// <summary>
+        /// Reads the competition and its stages from the Java object once. Without a leaderboard
+        /// manager the stages cannot request scores, nor the competition report one.
+        /// </summary>
+        public Competition([NotNull] AndroidJavaObject obj, LeaderboardManager leaderboardManager = null)
+            : base(obj.Call<string>("getId"),
+                   obj.Call<string>("getDisplayName"),
+                   FetchLeaderboardId(obj),
+                   FetchStages(obj, FetchLeaderboardId(obj), leaderboardManager),
+                   obj.Call<int>("getPeriod"),
+                   AndroidHelper.ConvertDateTime(obj.Call<AndroidJavaObject>("getPeriodEndingDate")),
+                   obj.Call<int>("getPeriodRemainingTime"))
+        {
+            _leaderboardManager = leaderboardManager;
+        }
 
         private static string FetchLeaderboardId(AndroidJavaObject obj)
         {

@@ -4,6 +4,7 @@ using RalneVan.Competitions;
 using RalneVan.Competitions.Impl;
 using RalneVan.Leaderboards;
 using RalneVan.Leaderboards.Impl;
+using UnityEngine;
 
 namespace RalneVan.Android.Competitions
 {
@@ -14,6 +15,27 @@ namespace RalneVan.Android.Competitions
     internal class CompetitionStage : CompetitionStageBase, ICompetitionStage
     {
         readonly Leaderboards.LeaderboardManager _leaderboardManager;
+
+        /// <summary>
+        /// Reads the stage from the Java object once; whether it is available comes from the
+        /// stages before it.
+        /// </summary>
+        public CompetitionStage(AndroidJavaObject obj, string leaderboardId, bool available,
+                                Leaderboards.LeaderboardManager leaderboardManager)
+            : base(leaderboardId,
+                   obj.Call<int>("getNumber"),
+                   obj.Call<AndroidJavaObject>("getState").FromAndroidEnum<CompetitionStageState>(),
+                   obj.Call<bool>("isCurrent"),
+                   available,
+                   obj.Call<bool>("isPassedToNextStage"),
+                   obj.Call<int>("getPlayerRank"),
+                   obj.Call<int>("getPlayerScore"),
+                   obj.Call<int>("getRequiredRank"),
+                   obj.Call<bool>("hasEndingDate") ? (DateTime?) AndroidHelper.ConvertDateTime(obj.Call<AndroidJavaObject>("getEndingDate")) : null,
+                   obj.Call<int>("getRemainingTime"))
+        {
+            _leaderboardManager = leaderboardManager;
+        }
 
         /// <summary>
         /// Returns the player's best score in this stage; the helper resolves the leaderboard

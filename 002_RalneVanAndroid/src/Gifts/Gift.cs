@@ -1,6 +1,7 @@
 using System;
 using RalneVan.Users;
 using RalneVan.Gifts.Impl;
+using UnityEngine;
 
 namespace RalneVan.Android.Gifts
 {
@@ -10,6 +11,19 @@ namespace RalneVan.Android.Gifts
     /// </summary>
     sealed class Gift : GiftBase, RalneVan.Gifts.IGift, RalneVan.Impl.IJsonable
     {
+        /// <summary>
+        /// Reads the gift once; its sender goes through the user provider, so a gift without one
+        /// has a null sender.
+        /// </summary>
+        public Gift(AndroidJavaObject obj, Users.UserProvider userProvider)
+            : base(obj.Call<string>("getId"),
+                   obj.Call<string>("getBundleId"),
+                   userProvider(obj.Call<AndroidJavaObject>("getSender")),
+                   AndroidHelper.ConvertDateTime(obj.Call<AndroidJavaObject>("getSendingTime")),
+                   obj.Call<string>("getPayload"))
+        {
+        }
+
         #region IGift implementation
 
         string RalneVan.Gifts.IGift.Id

@@ -1,3 +1,4 @@
+using RalneVan.Impl.Users;
 using UnityEngine;
 
 
@@ -7,7 +8,7 @@ namespace RalneVan.Android.Login {
     /// Completes the task exactly as the avatar listener reports: with the texture, or
     /// unsuccessfully with the message.
     /// </summary>
-    internal class DownloadAvatarTask : BasicTask<Texture2D>, IDownloadAvatarListener {
+    internal class DownloadAvatarTask : BasicTask<Texture2D>, IDownloadAvatarListener, IDownloadAvatarTask {
 
         public void OnDownloadSucceeded(Texture2D tex) {
             FinishSuccessfully(tex);

@@ -14,7 +14,13 @@ namespace RalneVan.Competitions
 		Finalizing = 3,
 		
 		Won = 4,
-		Lost = 5
+		Lost = 5,
+
+		// The names the game and the Android part use for the states above.
+		Generating = Preparing,
+		Completed = Won,
+		Finished = Won,
+		Closed = Won
 	}
 	
 	public interface ICompetition

@@ -16,6 +16,9 @@ namespace RalneVan.IAP {
         /// <summary>
         /// Described client-server flow with remote (on server) consumption.
         /// </summary>
-        RemoteConsumption
+        RemoteConsumption,
+
+        // The name the Android part uses for the first scheme.
+        SCHEME_1 = LocalConsumption
     }
 }

@@ -40,17 +40,27 @@ namespace RalneVan.Impl
 
 		public static void LoadFile(string filePath, BasicTask<AssetBundle> task)
 		{
+			LoadFile(filePath, task, www => www.assetBundle);
+		}
+
+		public static void LoadFile(string filePath, BasicTask<Texture2D> task)
+		{
+			LoadFile(filePath, task, www => www.texture);
+		}
+
+		private static void LoadFile<T>(string filePath, BasicTask<T> task, Func<WWW, T> result)
+		{
 			if (!File.Exists(filePath))
 			{
 				task.Finish(false, "File not found");
 			}
 			else
 			{
-				Load("file://" + filePath, task);
+				Load("file://" + filePath, task, result);
 			}
 		}
 
-		private static void Load(string url, BasicTask<AssetBundle> task)
+		private static void Load<T>(string url, BasicTask<T> task, Func<WWW, T> result)
 		{
 			Load(url, delegate(WWW www)
 			{
@@ -65,10 +75,10 @@ namespace RalneVan.Impl
 				}
 				else
 				{
-					// The bundle is read before the WWW is disposed; reversing the order would
-					// lose it.
+					// The bundle or texture is read before the WWW is disposed; reversing the order
+					// would lose it.
 					MessageQueue.Instance.PostAction(() => {
-						task.FinishSuccessfully(www.assetBundle);
+						task.FinishSuccessfully(result(www));
 						www.Dispose();
 					});
 				}

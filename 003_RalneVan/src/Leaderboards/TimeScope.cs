@@ -8,6 +8,11 @@ namespace RalneVan.Leaderboards {
         Daily,
         Weekly,
         Monthly,
-        Overall
+        Overall,
+
+        // The names TimeScopeHelper and the game use for the scopes above.
+        TenMinutely = TenMinute,
+        TenMinutes = TenMinute,
+        AllTime = Overall
     }
 }

@@ -21,6 +21,10 @@ namespace RalneVan.Login
         /// as a result some user data or progress may be lost.
         /// </summary>
         Relink,
+
+        // The names the game and the Android part use for the two strategies above.
+        Manual = None,
+        UseLocal = Relink,
     }
 
     /// <summary>

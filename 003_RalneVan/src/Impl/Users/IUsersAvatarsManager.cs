@@ -15,6 +15,13 @@ namespace RalneVan.Impl.Users {
 		[NotNull]
 		Texture2D GetUserAvatar([NotNull]string uid, Texture2D placeholder);
 
+		/// <summary>
+		/// The local user's avatar; it follows the local user registered later, so the uid may be
+		/// null before sign-in.
+		/// </summary>
+		[NotNull]
+		Texture2D GetLocalUserAvatar([CanBeNull]string uid, Texture2D placeholder);
+
 		void RegisterUserAvatarUrl([NotNull]string uid, string url, DateTime timestamp);
 
 		/// <summary>

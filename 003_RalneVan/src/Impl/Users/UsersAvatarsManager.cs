@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using UnityEngine;
-using Assert = RalneVan.Impl.Assert;
+using Assert = RalneVan.Assert;
 
 namespace RalneVan.Impl.Users
 {
@@ -110,6 +110,37 @@ namespace RalneVan.Impl.Users
 			if (source.IsOutdated)
 			{
 				source.StartLoading();
+			}
+
+			return holder.Texture;
+		}
+
+		[NotNull]
+		public Texture2D GetLocalUserAvatar([CanBeNull] string uid, Texture2D placeholder)
+		{
+			Log.D("GetLocalUserAvatar for '{0}' with placeholder '{1}'", uid, placeholder);
+
+			// One local-user holder per placeholder size; RegisterLocalUserAvatarUrl connects all of
+			// them to the source of whichever uid signs in.
+			placeholder = CheckPlaceholder(placeholder) ? placeholder : DefaultPlaceholder;
+			var sizeId = TextureSizeId(placeholder);
+
+			ITextureHolder holder;
+			if (!_localUserTextureHolders.TryGetValue(sizeId, out holder))
+			{
+				_localUserTextureHolders.Add(sizeId, holder = new TextureHolder(uid ?? "local user", placeholder, GetLoadingIndicator(placeholder)));
+			}
+
+			uid = uid ?? _localUserUid;
+			if (uid != null)
+			{
+				var source = RegisterTextureSource(uid);
+				source.Connect(holder);
+
+				if (source.IsOutdated)
+				{
+					source.StartLoading();
+				}
 			}
 
 			return holder.Texture;

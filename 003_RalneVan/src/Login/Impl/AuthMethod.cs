@@ -9,6 +9,11 @@ namespace RalneVan.Login.Impl
     internal enum AuthMethod
     {
         /// <summary>
+        /// Not authenticated.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
         /// Authentication by Facebook.
         /// </summary>
         Facebook = 1,

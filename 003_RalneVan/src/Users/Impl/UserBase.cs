@@ -89,7 +89,7 @@ namespace RalneVan.Users.Impl
 				LastSeenAt == other.LastSeenAt &&
 				AvatarURL == other.AvatarURL &&
 				AvatarTimestamp == other.AvatarTimestamp &&
-				Metadata == other.Metadata
+				Equals(Metadata, other.Metadata)
 				;
 		}
 		

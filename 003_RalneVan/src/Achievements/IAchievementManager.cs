@@ -1,0 +1,9 @@
+namespace RalneVan.Achievements
+{
+    /// <summary>
+    ///     Менеджер достижений
+    /// </summary>
+    public interface IAchievementManager
+    {
+    }
+}

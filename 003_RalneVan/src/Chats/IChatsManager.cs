@@ -1,0 +1,9 @@
+namespace RalneVan.Chats
+{
+	/// <summary>
+	///     Менеджер чатов
+	/// </summary>
+	public interface IChatsManager
+	{
+	}
+}
