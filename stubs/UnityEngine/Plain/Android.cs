@@ -4,6 +4,8 @@ using System;
 
 namespace UnityEngine
 {
+    public delegate void AndroidJavaRunnable();
+
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { ClassName = className; }

@@ -49,7 +49,8 @@ namespace UnityEngine
         RightControl = 305,
         LeftControl = 306,
         Menu = 319,
-        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
+        JoystickButton0 = 330, JoystickButton1 = 331
     }
 
     public sealed class Input
