@@ -59,9 +59,8 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            var o = other as Object;
-            if (o == null && other != null) return false;
-            return this == o;
+            if (other != null && !(other is Object)) return false;
+            return this == (Object)other;
         }
 
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
