@@ -78,7 +78,7 @@ namespace RalneVan.Android
         /// </summary>
         public static void RunOnUiThread(Action action)
         {
-            CurrentActivity.Call("runOnUiThread", new AndroidJavaRunnable(action));
+            CurrentActivity.Call("runOnUiThread", new Runnable(action));
         }
 
         /// <summary>
@@ -229,6 +229,25 @@ namespace RalneVan.Android
         private AndroidJavaObject Manager(string getter)
         {
             return _sdk.Call<AndroidJavaObject>(getter);
+        }
+
+        /// <summary>
+        /// A java.lang.Runnable running the action on the thread Java runs it on.
+        /// </summary>
+        private sealed class Runnable : AndroidJavaProxy
+        {
+            private readonly Action _action;
+
+            public Runnable(Action action) : base("java.lang.Runnable")
+            {
+                _action = action;
+            }
+
+            public override AndroidJavaObject Invoke(string methodName, AndroidJavaObject[] javaArgs)
+            {
+                _action();
+                return null;
+            }
         }
     }
 }
