@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using WELDAZO.Definitions;
 using WELDAZO.Generic.Extensions;
 using WELDAZO.Generic.Monads;
 using WELDAZO.Generic.Routines;

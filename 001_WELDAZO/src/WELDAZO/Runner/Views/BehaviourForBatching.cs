@@ -1,4 +1,5 @@
 using System;
+using WELDAZO.Generic.Extensions;
 using WELDAZO.Generic.Monads;
 using WELDAZO.Unity.ObjectPool;
 using UnityEngine;
@@ -39,6 +40,16 @@ namespace WELDAZO.Runner.Views {
             get { return this._unbatchedMeshGOs ?? EmptyObjects; }
         }
         protected override void OnInitialize() {
+        }
+
+        /// <summary>
+        /// Every batching piece of the level is offered every batchable object spawned; a piece
+        /// statically batches the ones that are its own mesh objects under itself.
+        /// </summary>
+        public void SpawnBatchableObject(GameObject batchableObject) {
+            if (Array.IndexOf(MeshGameObjects, batchableObject) >= 0) {
+                StaticBatchingUtility.Combine(new[] { batchableObject }, this.gameObject);
+            }
         }
 
         protected override void OnActivate() {

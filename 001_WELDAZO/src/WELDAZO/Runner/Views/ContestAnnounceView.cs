@@ -4,6 +4,7 @@ namespace WELDAZO.Runner.Views
     using Model.Contests;
     using UnityEngine;
     using Utils;
+    using WELDAZO.Utils;
 
     public class ContestAnnounceView : MonoBehaviour
     {

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Tide;
-using WELDAZO.Factor;
-using WELDAZO.Metagame;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Views

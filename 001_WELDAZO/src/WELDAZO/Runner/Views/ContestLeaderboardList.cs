@@ -6,7 +6,6 @@ using UnityEngine;
 using WELDAZO.Unity.ObjectPool;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Contests;
-using ObjectInstance = WELDAZO.Unity.ObjectPool.PoolResult<WELDAZO.Unity.ObjectPool.PrefabContainer>;
 
 namespace WELDAZO.Runner.Views
 {

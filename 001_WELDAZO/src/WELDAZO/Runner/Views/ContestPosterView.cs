@@ -1,6 +1,7 @@
+using System;
+
 namespace WELDAZO.Runner.Views
 {
-    using System;
     using System.Collections.Generic;
     using WELDAZO.Generic;
     using WELDAZO.Generic.Extensions;

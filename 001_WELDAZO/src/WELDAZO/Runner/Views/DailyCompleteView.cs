@@ -1,4 +1,5 @@
 using WELDAZO.Runner.Model;
+using DailyChallenge = WELDAZO.Runner.Model.DailyChallenge;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Views

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELDAZO.Generic;
 using WELDAZO.Generic.Extensions;
-using WELDAZO.Localization;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Level;
 using WELDAZO.Runner.Model;
@@ -14,7 +13,6 @@ using WELDAZO.Runner.Views.Params;
 using WELDAZO.Unity;
 using WELDAZO.Unity.Extensions;
 using WELDAZO.Unity.ObjectPool;
-using WELDAZO.Unity.Types;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

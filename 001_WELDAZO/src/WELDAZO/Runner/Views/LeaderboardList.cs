@@ -1,9 +1,7 @@
 using UnityEngine;
 using WELDAZO.Unity.ObjectPool;
-using WELDAZO.Unity.Services.Facebook.Graph;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Utility;
-using ObjectInstance = WELDAZO.Unity.ObjectPool.PoolResult<WELDAZO.Unity.ObjectPool.PrefabContainer>;
 
 namespace WELDAZO.Runner.Views {
     /// <summary>

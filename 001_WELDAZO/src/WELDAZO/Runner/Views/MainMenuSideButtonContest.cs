@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using WELDAZO.Runner.Generic.Utilities;
 using WELDAZO.Runner.UI.Extensions;
 using WELDAZO.Runner.Utility;
 using UnityEngine;

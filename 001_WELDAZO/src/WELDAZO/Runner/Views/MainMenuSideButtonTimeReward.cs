@@ -33,7 +33,7 @@ namespace WELDAZO.Runner.Views
 		private void UpdateReward()
 		{
 			// The button is shown only for a reward with a currency type and a non-zero amount.
-			var should = Reward != null && Reward.type != CurrenciesType.None && Reward.amount != 0;
+			var should = Reward != null && Reward.type != TimeRewardType.None && Reward.amount != 0;
 			EnableWithFade(should);
 		}
 

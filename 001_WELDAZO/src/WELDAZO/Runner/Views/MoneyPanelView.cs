@@ -1,6 +1,5 @@
 using System;
 using WELDAZO.Generic.Extensions;
-using WELDAZO.Runner.IAP;
 using WELDAZO.Runner.UI.NGUI;
 using WELDAZO.Runner.Utility;
 using WELDAZO.Unity;

@@ -1,5 +1,5 @@
 using System;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using WELDAZO.Runner.Model;
 using UnityEngine;
 
@@ -15,7 +15,7 @@ namespace WELDAZO.Runner.Views
 
 			public readonly bool isDark;
 
-			public Style(bool isMe, bool isTop, bool isDark = false)
+			public Style(bool isMe, bool isTop = false, bool isDark = false)
 			{
 				this.isMe = isMe;
 				this.isTop = isTop;

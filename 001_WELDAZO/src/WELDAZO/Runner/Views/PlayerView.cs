@@ -14,12 +14,11 @@ using WELDAZO.Runner.Model.Config;
 using WELDAZO.Runner.Model.Level;
 using WELDAZO.Runner.Params;
 using WELDAZO.Runner.Sound;
-using WELDAZO.Unity.SimpleMinMax;
-using WELDAZO.Unity.Exceptions;
 using WELDAZO.Unity.Extensions;
 using UnityEngine;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Signals;
+using PlayerAnimatorWrapper = WELDAZO.Runner.PlayerAnimatorWrapperRio;
 
 namespace WELDAZO.Runner.Views
 {
@@ -437,13 +436,13 @@ namespace WELDAZO.Runner.Views
         public void Act(PlayerMediator.PlayerAction action)
         {
             // Tutorial gating. Restricted blocks every action. A specific action allows only that
-            // action, once, and then returns to Restricted. None allows everything.
+            // action, once, and then returns to Restricted. Unrestricted allows everything.
             if (_tutorialRestrictedAction == PlayerMediator.PlayerAction.Restricted) return;
-            if (_tutorialRestrictedAction != PlayerMediator.PlayerAction.None && _tutorialRestrictedAction != action)
+            if (_tutorialRestrictedAction != PlayerMediator.PlayerAction.Unrestricted && _tutorialRestrictedAction != action)
                 return;
             // The permission is used up before the _canAct check, so an action swallowed by a
             // lockout still consumes it.
-            if (_tutorialRestrictedAction != PlayerMediator.PlayerAction.None)
+            if (_tutorialRestrictedAction != PlayerMediator.PlayerAction.Unrestricted)
                 _tutorialRestrictedAction = PlayerMediator.PlayerAction.Restricted;
 
             if (!_canAct)

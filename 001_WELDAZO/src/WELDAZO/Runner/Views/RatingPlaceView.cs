@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Utility;
-using WELDAZO.Unity.Services.Facebook.Graph;
+using WELDAZO.Unity.Extensions;
 using FriendInfo = WELDAZO.Runner.Model.RatingPlaceRecordInfo;
 
 namespace WELDAZO.Runner.Views {

@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using WELDAZO.Generic.Extensions;
+using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Contests;
 using WELDAZO.Runner.UI.NGUI;
-using ChangeReputationCallback = System.Action<WELDAZO.Runner.Game>;
-using RewardResult = WELDAZO.Runner.Model.Result<WELDAZO.Generic.Exception, WELDAZO.Generic.Unit>;
 using FriendInfo = WELDAZO.Runner.Model.RatingPlaceRecordInfo;
 
 namespace WELDAZO.Runner.Views {

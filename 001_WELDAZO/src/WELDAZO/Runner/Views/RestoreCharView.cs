@@ -1,5 +1,4 @@
-using WELDAZO.Runner.Mediators.RestoreMediator;
-using WELDAZO.Unity.Services.Facebook.Graph;
+using static WELDAZO.Runner.Mediators.RestoreMediator;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Views {

@@ -4,9 +4,9 @@ namespace WELDAZO.Runner.Views
     using System.Collections.Generic;
     using System.Linq;
     using Enums;
+    using Generic.Extensions;
     using Generic.Monads;
     using Level;
-    using Managers;
     using Model;
     using Model.Enums;
     using Params;

@@ -4,7 +4,6 @@ namespace WELDAZO.Runner.Views
     using System.Linq;
     using Generic.Extensions;
     using Generic.Monads;
-    using Managers;
     using UnityEngine;
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using WELDAZO.Common;
 using WELDAZO.Generic.Extensions;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.UI.Extensions;
@@ -11,7 +10,6 @@ using WELDAZO.Runner.Views.Enums;
 using WELDAZO.Runner.Views.Params;
 using WELDAZO.Unity;
 using UnityEngine;
-using WELDAZO.Runner.UI.Emoji;
 
 namespace WELDAZO.Runner.Views
 {
@@ -162,7 +160,7 @@ namespace WELDAZO.Runner.Views
       var result = _customItems.FirstOrDefault(go => go.name == prefabName);
       if (result == null)
       {
-        Log.Error("CustomItem not found = " + prefabName);
+        Debug.LogError("CustomItem not found = " + prefabName);
       }
       return result;
     }
@@ -479,6 +477,18 @@ namespace WELDAZO.Runner.Views
       // allowed.
       _moneyPanel.HidePlus = false;
       _moneyPanel.SetTouchable(canClose);
+    }
+
+    /// <summary>
+    /// The tabs by index, as SwitchToTab and OnTabChanged take them; Inventory is the bank.
+    /// </summary>
+    public enum DisplayingTabs
+    {
+      GetItems,
+
+      EarnItems,
+
+      Inventory
     }
 
     public enum TabState

@@ -83,7 +83,7 @@ namespace WELDAZO.Runner.Views
       set 
       {
         // A missing, none-type or zero-amount reward closes the view instead of showing it.
-        if (value == null || value.type == TimeRewardType.none || value.amount == 0)
+        if (value == null || value.type == TimeRewardType.None || value.amount == 0)
         {
           OnCancel();
           return;

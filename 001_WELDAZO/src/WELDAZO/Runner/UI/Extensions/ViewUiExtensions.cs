@@ -10,7 +10,7 @@ namespace WELDAZO.Runner.UI.Extensions
         /// per branch. Example: 1 h 30 min 5 s shows hours and minutes with updatePeriod 1, and 2
         /// days 3 h shows days and hours without minutes.
         /// </summary>
-        public static string AsTwoComponentString(this TimeSpan time, out float updatePeriod, string firstFormat, string secondFormat)
+        public static string AsTwoComponentString(this TimeSpan time, out float updatePeriod, string firstFormat = "0", string secondFormat = "00")
         {
             string days = Localization.Get("DAYEVENT_DAYS_SHORT");
             string hours = Localization.Get("DAYEVENT_HOURS_SHORT");

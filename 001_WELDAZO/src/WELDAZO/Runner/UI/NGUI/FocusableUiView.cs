@@ -1,0 +1,176 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using WELDAZO.Generic.Extensions;
+using UnityEngine;
+
+namespace WELDAZO.Runner.UI.NGUI
+{
+    /// <summary>
+    /// A view the player acts on. The focusable view shown last has the focus until it starts
+    /// hiding; then the one shown before it gets the focus back. Only the focused view takes the
+    /// native submit and cancel buttons, and its buttons are enabled only while it is focused and
+    /// IsButtonsEnabled is set.
+    /// </summary>
+    public abstract class FocusableUiView : BaseUIView
+    {
+        /// <summary>
+        /// Shown focusable views in the order they were shown; the last one is focused.
+        /// </summary>
+        private static readonly List<FocusableUiView> _shownViews = new List<FocusableUiView>();
+
+        private bool _isButtonsEnabled = true;
+
+        private NativeButtonsManager.IButtonEventsSource _nativeButtons;
+
+        /// <summary>
+        /// Handlers get the view that had the focus before; the new one is CurrInteractibleView.
+        /// </summary>
+        public static event Action<FocusableUiView> CurrInteractibleViewChanged;
+
+        public static FocusableUiView CurrInteractibleView { get; private set; }
+
+        public event Action Submitted;
+
+        public event Action Canceled;
+
+        public bool IsFocused { get; private set; }
+
+        public bool IsButtonsEnabled
+        {
+            get { return _isButtonsEnabled; }
+            set
+            {
+                _isButtonsEnabled = value;
+                UpdateButtons();
+            }
+        }
+
+        protected abstract IEnumerable<UIWidgetContainer> Buttons { get; }
+
+        /// <summary>
+        /// Called with true when the buttons come on (focused and enabled) and false when they go
+        /// off, after the base has enabled or disabled them.
+        /// </summary>
+        protected abstract void EnableButtonsActions(bool enable);
+
+        public override void Show()
+        {
+            base.Show();
+
+            _shownViews.Remove(this);
+            _shownViews.Add(this);
+            UpdateFocus();
+        }
+
+        public override void Hide(IEnumerator hideCoroutine)
+        {
+            _shownViews.Remove(this);
+            UpdateFocus();
+
+            base.Hide(hideCoroutine);
+        }
+
+        public virtual void OnSubmit()
+        {
+            Submitted.Dispatch();
+        }
+
+        public virtual void OnCancel()
+        {
+            Canceled.Dispatch();
+        }
+
+        protected override void OnDestroy()
+        {
+            _shownViews.Remove(this);
+            UpdateFocus();
+
+            base.OnDestroy();
+        }
+
+        protected virtual IEnumerator OnApplicationFocus(bool focus)
+        {
+            yield break;
+        }
+
+        private static void UpdateFocus()
+        {
+            _shownViews.RemoveAll(view => view == null);
+            var focused = _shownViews.Count > 0 ? _shownViews[_shownViews.Count - 1] : null;
+            if (focused == CurrInteractibleView)
+            {
+                return;
+            }
+
+            var previous = CurrInteractibleView;
+            CurrInteractibleView = focused;
+
+            if (previous != null)
+            {
+                previous.SetFocused(false);
+            }
+
+            if (focused != null)
+            {
+                focused.SetFocused(true);
+            }
+
+            CurrInteractibleViewChanged.Dispatch(previous);
+        }
+
+        private void SetFocused(bool focused)
+        {
+            IsFocused = focused;
+
+            if (focused)
+            {
+                _nativeButtons = NativeButtonsManager.GetAgent();
+                _nativeButtons.Pressed += OnNativeButtonPressed;
+            }
+            else if (_nativeButtons != null)
+            {
+                _nativeButtons.Pressed -= OnNativeButtonPressed;
+                _nativeButtons = null;
+            }
+
+            UpdateButtons();
+        }
+
+        private void UpdateButtons()
+        {
+            var enable = IsFocused && _isButtonsEnabled;
+
+            var buttons = Buttons;
+            if (buttons != null)
+            {
+                foreach (var button in buttons)
+                {
+                    if (button != null)
+                    {
+                        button.enabled = enable;
+                    }
+                }
+            }
+
+            EnableButtonsActions(enable);
+        }
+
+        private void OnNativeButtonPressed(NativeButtonsManager.ButtonType button)
+        {
+            if (!IsFocused || !_isButtonsEnabled)
+            {
+                return;
+            }
+
+            if (button == NativeButtonsManager.ButtonType.SubmitCommon)
+            {
+                OnSubmit();
+            }
+            else if (button == NativeButtonsManager.ButtonType.CanselCommon)
+            {
+                OnCancel();
+            }
+        }
+    }
+}
