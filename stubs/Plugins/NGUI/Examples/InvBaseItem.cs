@@ -1,8 +1,6 @@
 // Part of the NGUI stand-in (a small working replacement of the NGUI UI library).
 // InvBaseItem (NGUI's inventory example): an item template of a database: the slot it is worn in
 // and the range of levels its items get.
-using System.Collections.Generic;
-
 [System.Serializable]
 public class InvBaseItem
 {
@@ -23,7 +21,6 @@ public class InvBaseItem
 	/// The id within its database (the low 16 bits of the full id).
 	/// </summary>
 	public int id16;
-	public string name;
 	public Slot slot = Slot.None;
 	public int minItemLevel = 1;
 	public int maxItemLevel = 50;

@@ -24,16 +24,15 @@ public class InvGameItem
 	public Quality quality = Quality.Sturdy;
 	public int itemLevel = 1;
 
-	private int mBaseItemID;
 	private InvBaseItem mBaseItem;
 
+	/// <summary>
+	/// The id is the template's full id; only the template itself is kept here.
+	/// </summary>
 	public InvGameItem(int id, InvBaseItem bi)
 	{
-		mBaseItemID = id;
 		mBaseItem = bi;
 	}
-
-	public int baseItemID { get { return mBaseItemID; } }
 
 	public InvBaseItem baseItem { get { return mBaseItem; } }
 }

@@ -37,8 +37,6 @@ public class UIButtonColor : UIWidgetContainer
 		}
 	}
 
-	public State state { get { return mState; } }
-
 	private void Init()
 	{
 		if (mInitDone) return;

@@ -20,8 +20,6 @@ public class EventDelegate
 		mCallback = call;
 	}
 
-	public bool isValid { get { return mCallback != null; } }
-
 	public bool Execute()
 	{
 		if (mCallback == null) return false;

@@ -29,15 +29,6 @@ public static class Localization
 	private static int mLanguageIndex = -1;
 	private static string mLanguage;
 
-	public static string[] knownLanguages
-	{
-		get
-		{
-			EnsureLoaded();
-			return mLanguages;
-		}
-	}
-
 	/// <summary>
 	/// The language shown. It starts as the one last chosen (kept in PlayerPrefs) or else the
 	/// first of the file; choosing another re-localizes every UILocalize.

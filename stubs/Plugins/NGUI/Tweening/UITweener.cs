@@ -2,7 +2,6 @@
 // UITweener: the base of the tweens. While enabled it moves its factor from 0 (from) to 1 (to),
 // or back, over `duration` seconds after `delay`, and samples the value each frame.
 using System.Collections.Generic;
-using AnimationOrTween;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
@@ -32,8 +31,6 @@ public abstract class UITweener : MonoBehaviour
 		get { return mFactor; }
 		set { mFactor = Mathf.Clamp01(value); }
 	}
-
-	public Direction direction { get { return mSign < 0f ? Direction.Reverse : Direction.Forward; } }
 
 	/// <summary>
 	/// True while the tween runs: a Once tween stops (and turns disabled) when it ends.
@@ -134,7 +131,7 @@ public abstract class UITweener : MonoBehaviour
 	/// <summary>
 	/// Turns the direction round: a tween past its start plays back, one at its start plays forward.
 	/// </summary>
-	public void Toggle()
+	internal void Toggle()
 	{
 		mSign = mFactor > 0f ? -1f : 1f;
 		enabled = true;

@@ -4,9 +4,12 @@ using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
 {
+	[System.Serializable]
 	public class AnchorPoint
 	{
-		public Transform target;
+		/// <summary>
+		/// The distance in pixels from the point the anchor is set to.
+		/// </summary>
 		public int absolute = 0;
 	}
 
@@ -17,8 +20,6 @@ public abstract class UIRect : MonoBehaviour
 		OnStart,
 	}
 
-	public AnchorPoint leftAnchor = new AnchorPoint();
-	public AnchorPoint rightAnchor = new AnchorPoint();
 	public AnchorPoint bottomAnchor = new AnchorPoint();
 	public AnchorPoint topAnchor = new AnchorPoint();
 
