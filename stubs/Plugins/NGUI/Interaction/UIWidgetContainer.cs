@@ -2,6 +2,6 @@
 // UIWidgetContainer: the common base of NGUI's controls (buttons, toggles, bars).
 using UnityEngine;
 
-public abstract class UIWidgetContainer : MonoBehaviour
+public class UIWidgetContainer : MonoBehaviour
 {
 }

@@ -1,10 +1,11 @@
 // Part of the NGUI stand-in (a small working replacement of the NGUI UI library).
 // UITweener: the base of the tweens. While enabled it moves its factor from 0 (from) to 1 (to),
-// or back, over `duration` seconds after `delay`, and samples the value each frame.
+// or back, over `duration` seconds after `delay`, and samples the value each frame. A bare
+// UITweener (standing where a prefab would hold a real tween) keeps the time and changes nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
-public abstract class UITweener : MonoBehaviour
+public class UITweener : MonoBehaviour
 {
 	public enum Style
 	{
@@ -101,7 +102,7 @@ public abstract class UITweener : MonoBehaviour
 		OnUpdate(Mathf.Clamp01(factor), isFinished);
 	}
 
-	protected abstract void OnUpdate(float factor, bool isFinished);
+	protected virtual void OnUpdate(float factor, bool isFinished) { }
 
 	public void PlayForward()
 	{
