@@ -26,8 +26,9 @@ namespace WELDAZO.Runner.Level
 
         /// <summary>
         /// Replaces what the segment had, so regenerating never doubles coins or pickups. Contest
-        /// balls are kept only before the next expected checkpoint; with no checkpoint expected
-        /// their spawn point stays empty.
+        /// balls lie only between the previous and the next expected checkpoint, as many before
+        /// each checkpoint as the balls distribution gives for the player level; the other draws
+        /// of a ball leave the spawn point empty.
         /// </summary>
         public void GeneratePickups(Segment segment, SpeedSettings speedSettings, BallsParams ballsParams)
         {
@@ -51,13 +52,31 @@ namespace WELDAZO.Runner.Level
             {
                 var data = (PickupObjectInstanceData) template.Pickups[i].Data;
                 var pickup = GeneratePickup(BonusController.ResolveBonusGroup(data.BonusGroup), i);
-                var cell = segment.Offset.Distance + template.Pickups[i].Position.Distance;
-                if (pickup is ContestItem && (ballsParams.NextCp <= 0 || cell >= ballsParams.NextCp))
+                if (pickup is ContestItem && !TryInstallBall(segment.Offset.Distance + template.Pickups[i].Position.Distance, ballsParams))
                 {
                     pickup = new Nothing(i);
                 }
                 segment.Pickups.Add(pickup);
             }
+        }
+
+        private static bool TryInstallBall(int cell, BallsParams ballsParams)
+        {
+            int allowed;
+            int installed;
+            var table = ballsParams.ContentBallsDistributionTable;
+            if (ballsParams.NextCp <= 0 || cell <= ballsParams.PrevCp || cell >= ballsParams.NextCp || table == null
+                || !table.BallsPerCheckpoint.TryGetValue(ballsParams.PlayerLevel, out allowed))
+            {
+                return false;
+            }
+            ballsParams.InstalledBalls.TryGetValue(ballsParams.NextCp, out installed);
+            if (installed >= allowed)
+            {
+                return false;
+            }
+            ballsParams.InstalledBalls[ballsParams.NextCp] = installed + 1;
+            return true;
         }
 
         public BasePickup GeneratePickup(Bonus bonus, int spawnPointIndex)

@@ -1,0 +1,56 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Host;
+using WELDAZO.Runner.Mediators;
+using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Params;
+using WELDAZO.Runner.Signals;
+using WELDAZO.Runner.Views;
+using Xunit;
+
+namespace Game.Tests.Level
+{
+    public class CollisionTests
+    {
+        /// <summary>
+        /// The player's capsule stands at the origin (0.1 wide, 0.3 tall) raised by playerY; the
+        /// obstacle is a box at (x, y, z) of size (w, h, l).
+        /// </summary>
+        [Theory]
+        // A wall ahead in the player's lane: a hit, the run ends.
+        [InlineData(0f, 0.3f, 0.12f, 0.2f, 0.6f, 0.2f, 0f, PlayerCollisionParams.TriggerType.FullCollision, PlayerCollisionParams.StumbleType.Front)]
+        // A car alongside in the left lane reaching the player's side: a graze, a stumble.
+        [InlineData(-0.13f, 0.3f, 0f, 0.2f, 0.6f, 0.6f, 0f, PlayerCollisionParams.TriggerType.Stumble, PlayerCollisionParams.StumbleType.LeftWithBounce)]
+        // A low barrier under the player's feet in mid-jump: jumped over, nothing happens.
+        [InlineData(0f, 0.1f, 0f, 0.2f, 0.22f, 0.6f, 0.2f, null, null)]
+        public void ACollisionIsJudgedByWhereTheObstacleMeetsThePlayer(float x, float y, float z, float w, float h, float l,
+            float playerY, PlayerCollisionParams.TriggerType? trigger, PlayerCollisionParams.StumbleType? stumble)
+        {
+            Player.Reset();
+            var player = new GameObject("Player");
+            player.transform.position = new Vector3(0f, playerY, 0f);
+            var capsule = player.AddComponent<CapsuleCollider>();
+            capsule.radius = 0.05f;
+            capsule.height = 0.3f;
+            capsule.center = new Vector3(0f, 0.15f, 0f);
+            var mediator = player.AddComponent<CollisionMediator>();
+            mediator.View = player.AddComponent<CollisionView>();
+            mediator.GameState = Fake<IGameState>.With(("IsRunning", true));
+            mediator.PlayerCollisionSignal = new PlayerCollisionSignal();
+            mediator.ProgressSignal = new ProgressSignal();
+            mediator.StumbleStatusChanged = new StumbleStatusChangedSignal();
+            PlayerCollisionParams hit = null;
+            mediator.PlayerCollisionSignal.AddListener(p => hit = p);
+
+            var obstacle = new GameObject("Obstacle");
+            obstacle.transform.position = new Vector3(x, y, z);
+            var box = obstacle.AddComponent<BoxCollider>();
+            box.size = new Vector3(w, h, l);
+            typeof(CollisionMediator).GetMethod("OnTriggerEnterHandler", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(mediator, new object[] { box });
+
+            Assert.Equal(trigger, hit?.Type);
+            Assert.Equal(stumble, hit?.Stumble);
+        }
+    }
+}
