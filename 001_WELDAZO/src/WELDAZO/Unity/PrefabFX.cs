@@ -200,7 +200,7 @@ namespace WELDAZO.Unity
         /// This does nothing unless the effect is playing. The stashed start delays are restored
         /// before the systems are stopped.
         /// </summary>
-        public void Stop(bool clear)
+        public void Stop(bool clear = false)
         {
             if (this._isPlaying)
             {

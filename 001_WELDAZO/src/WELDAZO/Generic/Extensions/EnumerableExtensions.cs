@@ -19,17 +19,6 @@ namespace WELDAZO.Generic.Extensions
             return list[RandomUtils.Range(0, list.Count)];
         }
 
-        /// <summary>
-        /// Runs at once over the whole sequence (List and Array have their own ForEach).
-        /// </summary>
-        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
-        {
-            foreach (var item in source)
-            {
-                action(item);
-            }
-        }
-
         public static IEnumerable<TResult> Map<T, TResult>(this IEnumerable<T> source, Func<T, TResult> selector)
         {
             return source.Select(selector);
