@@ -39,16 +39,5 @@ namespace WELDAZO.Generic.Extensions
                 action(arg1, arg2, arg3);
             }
         }
-
-        /// <summary>
-        /// IConfigTable.ValidationFailed carries four values.
-        /// </summary>
-        public static void Dispatch<T1, T2, T3, T4>(this Action<T1, T2, T3, T4> action, T1 arg1, T2 arg2, T3 arg3, T4 arg4)
-        {
-            if (action != null)
-            {
-                action(arg1, arg2, arg3, arg4);
-            }
-        }
     }
 }
