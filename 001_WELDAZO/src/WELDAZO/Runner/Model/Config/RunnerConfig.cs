@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using WELDAZO.Generic;
+using WELDAZO.Generic.Extensions;
 
 namespace WELDAZO.Runner.Model.Config
 {
