@@ -1,5 +1,4 @@
 using System;
-using WELDAZO.Generic.Extensions;
 using WELDAZO.Generic.Monads;
 using WELDAZO.Unity.ObjectPool;
 using UnityEngine;

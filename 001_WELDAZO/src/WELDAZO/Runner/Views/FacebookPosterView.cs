@@ -6,6 +6,7 @@ using WELDAZO.Generic.Extensions;
 using WELDAZO.Runner.UI.NGUI;
 using WELDAZO.Unity.Extensions;
 using WELDAZO.Unity.ObjectPool;
+using WELDAZO.Unity.Utils;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Views

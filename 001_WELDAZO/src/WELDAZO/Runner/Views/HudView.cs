@@ -13,6 +13,7 @@ using WELDAZO.Runner.Views.Params;
 using WELDAZO.Unity;
 using WELDAZO.Unity.Extensions;
 using WELDAZO.Unity.ObjectPool;
+using WELDAZO.Unity.Types;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using WELDAZO.Unity.ObjectPool;
+using WELDAZO.Unity.Services.Facebook.Graph;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Utility;
 

@@ -4,6 +4,8 @@ using WELDAZO.Runner.UI;
 using WELDAZO.Runner.UI.NGUI;
 using WELDAZO.Unity;
 using WELDAZO.Unity.Extensions;
+using WELDAZO.Unity.InputDetector;
+using WELDAZO.Unity.SwipeDetector.Details;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Views

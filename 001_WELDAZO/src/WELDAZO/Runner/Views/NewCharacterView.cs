@@ -8,6 +8,7 @@ using WELDAZO.Generic.Extensions;
 using WELDAZO.Generic.Monads;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.UI.NGUI;
+using WELDAZO.Unity.SceneHandling;
 
 namespace WELDAZO.Runner.Views
 {

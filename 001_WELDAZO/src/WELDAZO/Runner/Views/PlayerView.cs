@@ -14,6 +14,8 @@ using WELDAZO.Runner.Model.Config;
 using WELDAZO.Runner.Model.Level;
 using WELDAZO.Runner.Params;
 using WELDAZO.Runner.Sound;
+using WELDAZO.Unity.SimpleMinMax;
+using WELDAZO.Unity.Exceptions;
 using WELDAZO.Unity.Extensions;
 using UnityEngine;
 using WELDAZO.Runner.Controllers;

@@ -3,6 +3,7 @@ using UnityEngine;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Utility;
 using WELDAZO.Unity.Extensions;
+using WELDAZO.Unity.Services.Facebook.Graph;
 using FriendInfo = WELDAZO.Runner.Model.RatingPlaceRecordInfo;
 
 namespace WELDAZO.Runner.Views {

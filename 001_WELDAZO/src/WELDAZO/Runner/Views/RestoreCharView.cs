@@ -1,4 +1,5 @@
 using static WELDAZO.Runner.Mediators.RestoreMediator;
+using WELDAZO.Unity.Services.Facebook.Graph;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Views {

@@ -4,7 +4,6 @@ namespace WELDAZO.Runner.Views
     using System.Collections.Generic;
     using System.Linq;
     using Enums;
-    using Generic.Extensions;
     using Generic.Monads;
     using Level;
     using Model;
