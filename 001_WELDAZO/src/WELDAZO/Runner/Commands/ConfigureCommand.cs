@@ -1,15 +1,10 @@
 using WELDAZO.Generic.Config;
-using WELDAZO.Generic.Logic;
 using WELDAZO.Runner.Controllers;
-using WELDAZO.Runner.Controllers.BagGift;
-using WELDAZO.Runner.Core;
 using WELDAZO.Runner.Model.DailyChallenge;
-using WELDAZO.Runner.Model.World;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Config;
 using WELDAZO.Runner.Stats;
-using WELDAZO.Runner.Util;
 using WELDAZO.UI;
 
 namespace WELDAZO.Runner.Commands

@@ -1,5 +1,4 @@
 using System.Linq;
-using WELDAZO.Runner.Core;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.BagGift;
 using WELDAZO.Runner.Signals;

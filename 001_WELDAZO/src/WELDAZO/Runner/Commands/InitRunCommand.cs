@@ -1,7 +1,6 @@
 using WELDAZO.Runner.Controllers.DailyChallenge;
 using UnityEngine;
 using strange.extensions.command.impl;
-using WELDAZO.Runner.Core;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Sound;

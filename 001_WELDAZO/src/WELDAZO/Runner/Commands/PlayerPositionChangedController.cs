@@ -4,7 +4,6 @@ using WELDAZO.Runner.Level;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Level;
 using WELDAZO.Runner.Stats;
-using WELDAZO.Runner.Timer;
 using UnityEngine;
 using WELDAZO.Runner.Signals;
 using Object = UnityEngine.Object;

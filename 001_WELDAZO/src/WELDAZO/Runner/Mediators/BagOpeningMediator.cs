@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.BagGift;
-using WELDAZO.Runner.Model.Observables;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Sound;
 using WELDAZO.Runner.Stats;
@@ -151,7 +150,7 @@ namespace WELDAZO.Runner.Mediators
             {
                 // Shortfall, for example 150 cost with 120 coins gives 30.
                 int needMore = (int) lot.Price*packCount - Inventory.Coins;
-                List<ShopLot> lots = Shop.GetLots(Enums.LotType.Currency, Enums.Currency.Gold.ToString());
+                List<ShopLot> lots = Shop.GetLots(Model.Enums.LotType.Currency, Model.Enums.Currency.Gold.ToString());
                 // First gold lot that covers the shortfall, or null if none does; only the
                 // shortfall goes on to BuyCurrency.
                 ShopLot bankLot = lots.Find(x => x.Amount >= needMore);

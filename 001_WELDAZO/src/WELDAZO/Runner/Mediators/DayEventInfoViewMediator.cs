@@ -21,7 +21,7 @@ namespace WELDAZO.Runner.Mediators
 			base.OnRegister();
 			var  type = GameState.CurrDayEventBonus;
 			// With no active event, the popup closes at once instead of showing an empty bonus.
-			if(type.type == DayEvent.None)
+			if(type.type == DayEventBonusType.None)
 			{
 				OnViewCanceled();
 			}

@@ -4,7 +4,6 @@ using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Signals;
 using UnityEngine;
-using WELDAZO.Runner.Model.Statistics;
 using WELDAZO.Runner.Params;
 using WELDAZO.Runner.Views;
 using WELDAZO.Runner.Views.Params;

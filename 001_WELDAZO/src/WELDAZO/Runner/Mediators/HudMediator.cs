@@ -6,7 +6,6 @@ using WELDAZO.Generic;
 using WELDAZO.Runner.Level;
 using WELDAZO.Runner.Signals;
 using System.Collections.Generic;
-using WELDAZO.Infra.Enums;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Enums;

@@ -8,7 +8,6 @@ namespace WELDAZO.Runner.Mediators
     using Model;
     using Params;
     using Signals;
-    using Signals.Params;
     using UnityEngine;
     using Views;
     using Views.Params;
@@ -21,6 +20,7 @@ namespace WELDAZO.Runner.Mediators
 	public class PlayerMediator : Mediator {
 		public enum PlayerAction {
 			Unrestricted,
+			None = Unrestricted,
 			Restricted,
 			Jump,
 			Slide,

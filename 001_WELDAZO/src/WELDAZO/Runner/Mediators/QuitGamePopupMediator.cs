@@ -3,7 +3,6 @@ namespace WELDAZO.Runner.Mediators
     using IO.Ads;
     using Model;
     using Signals;
-    using WELDAZO.Model;
     using UnityEngine;
     using Views;
 

@@ -1,7 +1,6 @@
 namespace WELDAZO.Runner.Mediators
 {
     using Model;
-    using WELDAZO.Model;
     using UnityEngine;
     using Views;
 

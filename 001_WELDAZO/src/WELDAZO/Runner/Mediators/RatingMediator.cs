@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
 using RalneVan;
-using RalneVan.Extensions;
 using RalneVan.Leaderboards;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;

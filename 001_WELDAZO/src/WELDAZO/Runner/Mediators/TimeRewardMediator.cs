@@ -3,7 +3,6 @@ using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Stats;
 using WELDAZO.Runner.Views;
-using WELDAZO.Runner.Views.Buttons;
 
 namespace WELDAZO.Runner.Mediators
 {

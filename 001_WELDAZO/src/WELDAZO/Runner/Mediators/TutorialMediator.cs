@@ -3,8 +3,6 @@ using com.adjust.sdk;
 using strange.extensions.mediation.impl;
 using WELDAZO.Runner.Commands.Enums;
 using WELDAZO.Runner.Controllers;
-using WELDAZO.Runner.Facebook;
-using WELDAZO.Runner.Facebook.Facade;
 using WELDAZO.Runner.Level;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Enums;
