@@ -1,0 +1,93 @@
+using System;
+using WELDAZO.Runner.Controllers.DailyChallenge;
+using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Model.Config;
+using WELDAZO.Runner.Model.DailyChallenge;
+using WELDAZO.Runner.Signals;
+using WELDAZO.Runner.Stats;
+using Xunit;
+
+namespace Game.Tests.Game
+{
+    [Collection("Unity player")]
+    public class DailyChallengeControllerTests
+    {
+        private readonly DailyChallengeModel _model = new DailyChallengeModel();
+        private readonly Inventory _inventory = new Inventory();
+        private readonly DailyChallengeStateChangedSignal _stateChanged = new DailyChallengeStateChangedSignal();
+        private readonly DailyChallengeController _controller;
+        private DateTime _now = new DateTime(2026, 3, 2, 10, 0, 0);
+
+        public DailyChallengeControllerTests()
+        {
+            _model.Configure(GameWorld.LoadConfig().GetTable<DailyChallengeConfigTable>());
+            _model.LoadData();
+            _controller = new DailyChallengeController
+            {
+                Model = _model,
+                Inventory = _inventory,
+                StatsSender = new StatsSender(),
+                StateChangedSignal = _stateChanged,
+                ObjectsUpdatedSignal = new DailyChallengeObjectsUpdatedSignal()
+            };
+            _controller.Init(() => _now);
+        }
+
+        private void SpellTheWord()
+        {
+            foreach (var letter in _model.CurrentWord)
+            {
+                _controller.ProcessPickup(letter);
+            }
+        }
+
+        private void NextDays(int days)
+        {
+            _now = _now.AddDays(days);
+            _controller.TryToRotateDailies();
+        }
+
+        [Fact]
+        public void Spelling_the_word_completes_the_day_and_gives_its_reward()
+        {
+            IDailyChallengeInfo shown = null;
+            _stateChanged.AddListener(info => shown = info);
+
+            SpellTheWord();
+
+            Assert.True(shown.IsCompleted);
+            Assert.Equal(1, _model.ConsecutiveDaysCount);
+            Assert.Equal(_model.GetReward(1).ID, shown.IssuedRewardID);
+            Assert.Equal(_model.GetReward(1).CoinsQuantity, _inventory.Coins);
+        }
+
+        [Fact]
+        public void Only_the_next_letter_of_the_word_counts()
+        {
+            _controller.ProcessPickup(_model.CurrentWord[1]);
+
+            Assert.Equal(0, _model.DailyProgress);
+        }
+
+        [Fact]
+        public void Completed_consecutive_days_make_a_streak()
+        {
+            SpellTheWord();
+            NextDays(1);
+            Assert.False(_controller.GetDailyChallengeInfo().IsCompleted);
+            SpellTheWord();
+
+            Assert.Equal(2, _model.ConsecutiveDaysCount);
+        }
+
+        [Fact]
+        public void A_missed_day_ends_the_streak()
+        {
+            SpellTheWord();
+            NextDays(2);
+
+            Assert.Equal(0, _model.ConsecutiveDaysCount);
+            Assert.Equal(0, _controller.GetDailyChallengeInfo().Progress);
+        }
+    }
+}
