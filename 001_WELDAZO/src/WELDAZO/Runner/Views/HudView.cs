@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELDAZO.Generic;
 using WELDAZO.Generic.Extensions;
-using WELDAZO.Localization;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Level;
 using WELDAZO.Runner.Model;

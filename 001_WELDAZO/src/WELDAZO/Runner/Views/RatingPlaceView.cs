@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Utility;
+using WELDAZO.Unity.Extensions;
 using WELDAZO.Unity.Services.Facebook.Graph;
 using FriendInfo = WELDAZO.Runner.Model.RatingPlaceRecordInfo;
 

@@ -1,4 +1,4 @@
-using WELDAZO.Runner.Mediators.RestoreMediator;
+using static WELDAZO.Runner.Mediators.RestoreMediator;
 using WELDAZO.Unity.Services.Facebook.Graph;
 using UnityEngine;
 
