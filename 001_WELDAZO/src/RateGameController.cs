@@ -160,7 +160,7 @@ public class RateGameController : IConfigurable
     public override string ToString()
     {
         return string.Format("RateGameController: _isTriedShowOnGameLoaded: {0}, DontRemind: {1}, _isRateServiceResponceRecieved: {2}\n_loadingsCount: {3}, _firstPause: {4}, _showRate: {5}",
-            _isTriedShowOnGameLoaded, DontRemind, SdkUtils.IsHostReachable(InternetConnectionCheckHost), _loadingsCount, _firstPause, _showRate.ToString("F2"));
+            _isTriedShowOnGameLoaded, DontRemind, SdkMain.Reachability.IsHostReachable(InternetConnectionCheckHost), _loadingsCount, _firstPause, _showRate.ToString("F2"));
     }
 
     /// <summary>
@@ -207,7 +207,7 @@ public class RateGameController : IConfigurable
         if (DontRemind)
             return false;
 
-        if (!SdkUtils.IsHostReachable(InternetConnectionCheckHost))
+        if (!SdkMain.Reachability.IsHostReachable(InternetConnectionCheckHost))
             return false;
 
         // Example: with _firstPause 3, the popup can appear on the third launch at the earliest.

@@ -74,6 +74,11 @@ namespace RalneVan
             get { return _sdk.GetAccountManager(); }
         }
 
+        public static RalneVan.Login.ILoginManager Login
+        {
+            get { return _sdk.GetLoginManager(); }
+        }
+
         public static IUsersManager Users
         {
             get { return _sdk.GetUsersManager(); }

@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using fastJSON;
 using RalneVan;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using strange.extensions.injector.api;
 using WELDAZO.Generic.Config;
 using WELDAZO.Generic.Extensions;

@@ -4,7 +4,7 @@ using Facebook.MiniJSON;
 using Facebook.Unity;
 using RalneVan;
 using RalneVan.Facebook;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using strange.extensions.injector.api;
 using WELDAZO.Generic.Extensions;
 using WELDAZO.Runner.Stats;

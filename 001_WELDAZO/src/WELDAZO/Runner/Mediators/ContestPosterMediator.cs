@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using strange.extensions.mediation.impl;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;

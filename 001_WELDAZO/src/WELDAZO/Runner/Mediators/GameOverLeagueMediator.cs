@@ -6,7 +6,7 @@ using WELDAZO.Runner.Signals;
 using RalneVan.Leaderboards;
 using WELDAZO.Runner.Model.Contests;
 using WELDAZO.Runner.Views;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 
 namespace WELDAZO.Runner.Mediators
 {

@@ -1,5 +1,5 @@
 using System.Collections;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.BagGift;
 using WELDAZO.Runner.Sound;

@@ -12,8 +12,7 @@ using WELDAZO.UI;
 
 using RalneVan;
 
-using RalneVan.SdkMain;
-using RalneVan.SdkMain.Accounts;
+using static RalneVan.SdkMain;
 
 namespace WELDAZO.Runner.Mediators
 {
@@ -77,7 +76,7 @@ namespace WELDAZO.Runner.Mediators
 		}
 
 		private string GetSupportId() {
-			byte[] acc = MainAccount.Id.ToByteArray();
+			byte[] acc = Accounts.MainAccount.Id.ToByteArray();
 			// Little-endian read of the first four id bytes; bytes 01 02 03 04 give 0x04030201,
 			// formatted as "04030201". Negative values still print as eight hex digits.
 			int value = acc[0] | (acc[1] << 8) | (acc[2] << 16) | (acc[3] << 24);

@@ -7,7 +7,7 @@ using WELDAZO.Runner.Model.Enums;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Stats;
 using WELDAZO.Runner.Views;
-using RalneVan.SdkMain.Accounts;
+using static RalneVan.SdkMain;
 using strange.extensions.signal.api;
 using UnityEngine.UI;
 using System.Collections;
@@ -113,7 +113,7 @@ namespace WELDAZO.Runner.Mediators
 			StatsSender.OnUserPressedButton("FacebookLogin", "SpecialOffers");
 			// Remembered so that a user id change after linking can close the running contest
 			// session.
-			_lastUserId = MainAccount.User.Id;
+			_lastUserId = Accounts.MainAccount.User.Id;
 			ClearNewCharactersQueue.Dispatch();
 			SpecialOfferFacebookRequested.Dispatch(true);
 			ViewManager.ShowModal<LoadingPopupView>();
@@ -175,7 +175,7 @@ namespace WELDAZO.Runner.Mediators
 			}
 			// A different user id means the login switched accounts, so the previous contest
 			// session no longer applies.
-			if (_lastUserId != null && MainAccount.User.Id != _lastUserId)
+			if (_lastUserId != null && Accounts.MainAccount.User.Id != _lastUserId)
 			{
 				ContestController.CloseSession();
 			}

@@ -12,7 +12,7 @@ using RalneVan;
 using RalneVan.Facebook;
 using RalneVan.Facebook.Impl;
 using RalneVan.Leaderboards;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Model

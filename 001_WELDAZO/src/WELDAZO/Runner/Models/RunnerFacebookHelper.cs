@@ -7,7 +7,7 @@ using RalneVan.Facebook.Impl;
 using RalneVan.Leaderboards;
 using RalneVan.Login;
 using RalneVan.SdkFacebook;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using WELDAZO.Generic.Extensions;
 using WELDAZO.Runner.Model.Contests;
 using WELDAZO.Runner.Model.Enums;

@@ -7,7 +7,7 @@ using Facebook.Unity;
 using RalneVan;
 using RalneVan.Events;
 using RalneVan.IAP;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using UnityEngine;
 using WELDAZO.Generic.Config;
 using WELDAZO.Generic.Extensions;

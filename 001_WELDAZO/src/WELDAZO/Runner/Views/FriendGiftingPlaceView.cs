@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using WELDAZO.Runner.Model;
 using WELDAZO.Unity.Extensions;
 using UnityEngine;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using WELDAZO.Generic;
 using WELDAZO.Generic.Extensions;
 using WELDAZO.Runner.Model;

@@ -1,5 +1,5 @@
 using System;
-using RalneVan.SdkMain;
+using static RalneVan.SdkMain;
 using WELDAZO.Runner.Model;
 using UnityEngine;
 

@@ -1,0 +1,11 @@
+using RalneVan.Login;
+
+namespace RalneVan.Default.Login
+{
+    /// <summary>
+    /// A sign-in request to the local server.
+    /// </summary>
+    internal class AuthenticationTask : BasicTask, IAuthenticationTask
+    {
+    }
+}
