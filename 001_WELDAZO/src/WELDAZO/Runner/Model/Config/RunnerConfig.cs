@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using WELDAZO.Generic;
+using WELDAZO.Generic.Extensions;
 
 namespace WELDAZO.Runner.Model.Config
 {
@@ -79,6 +80,8 @@ namespace WELDAZO.Runner.Model.Config
 		public IConfigResources Resources {private get;set;}
 
 		public bool IsInited { get { return _loaded; } }
+
+		public AdTable AdTable { get { return GetTable<AdTable>(); } }
 
 		public void LoadAll () {
 			// Tables are added in this order. ValidateAll and ProcessAll visit them in the same
