@@ -7,12 +7,14 @@ namespace WELDAZO.UI
 {
 	/// <summary>
 	/// Switches the language of NGUI's Localization and tells the game it changed. Until the player
-	/// picks one, the device's language is taken if the texts have it, else English.
+	/// picks one, the device's language is taken if the game offers it (the languages of the
+	/// language selection popup), else English.
 	/// </summary>
 	public class LanguageSelector : ILanguageSelector
 	{
 		private const string SelectedLanguageKey = "SelectedLanguage";
 		private const string DefaultLanguage = "English";
+		private static readonly string[] Languages = { "Russian", "English", "Chinese" };
 
 		[Inject]
 		public LanguageSwitchedSignal LanguageSwitchedSignal { private get; set; }
@@ -36,7 +38,7 @@ namespace WELDAZO.UI
 			{
 				language = "Chinese";
 			}
-			if (!Localization.knownLanguages.Contains(language))
+			if (!Languages.Contains(language))
 			{
 				language = DefaultLanguage;
 			}

@@ -1,4 +1,5 @@
 using WELDAZO.Generic.Config;
+using WELDAZO.Generic.Logic;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model.DailyChallenge;
 using WELDAZO.Runner.Signals;

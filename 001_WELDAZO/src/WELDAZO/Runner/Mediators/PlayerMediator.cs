@@ -82,7 +82,7 @@ namespace WELDAZO.Runner.Mediators
 
         private void OnContinueGameSignal()
         {
-            View.ContinueGame(isWatchedToHalfReward: true);
+            View.ContinueGame(true);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace WELDAZO.Runner.Mediators
             // Dispatches only on a real change, so a standing player raises no position events.
             if (currentPosition != newPosition) {
                 PlayerPositionChangedSignal
-                    .Dispatch(Tuple.New(currentPosition, newPosition));
+                    .Dispatch(WELDAZO.Tuple.New(currentPosition, newPosition));
             }
         }
 

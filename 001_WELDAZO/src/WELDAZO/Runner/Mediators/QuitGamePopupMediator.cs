@@ -28,7 +28,7 @@ namespace WELDAZO.Runner.Mediators
                 InitRunSignal.Dispatch();
             }
 
-            UIManager.SwitchTo<MainMenuView>(switchToPrevious: true);
+            UIManager.SwitchTo<MainMenuView>();
         }
 
         protected override void OnViewSubmited() {

@@ -4,6 +4,7 @@ using strange.extensions.mediation.impl;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Sound;
+using WELDAZO.Runner.UI.NGUI;
 using WELDAZO.Runner.Views;
 using UnityEngine;
 using WELDAZO.Runner.Utils;
