@@ -58,7 +58,7 @@ namespace WELDAZO.Runner.Controllers.DailyChallenge
 		{
 			var today = _now().Date;
 			var lastDay = Model.LastCheckTime.Date;
-			if (lastDay == today && Model.Words.ContainsKey(Model.CurrentWordID))
+			if (lastDay == today)
 			{
 				return;
 			}
