@@ -55,7 +55,7 @@ namespace RalneVan.Facebook.Impl
                 var resultReponse = Json.Deserialize( result.RawResult ) as Dictionary<string, object>;
                 if( resultReponse == null )
                 {
-                    MessageQueue.Instance.ScheduleNextFrame( FinishSuccessfully );
+                    MessageQueue.Instance.ScheduleNextFrame( () => FinishSuccessfully() );
                     Log.W( "No understandable answer" );
                     return;
                 }
@@ -67,7 +67,7 @@ namespace RalneVan.Facebook.Impl
                 }
                 else
                 {
-                    MessageQueue.Instance.ScheduleNextFrame( FinishSuccessfully );
+                    MessageQueue.Instance.ScheduleNextFrame( () => FinishSuccessfully() );
                 }
             }
         }
