@@ -3,7 +3,6 @@ namespace WELDAZO.Runner.Mediators
     using IO.Ads;
     using Model;
     using Signals;
-    using WELDAZO.Model;
     using UnityEngine;
     using Views;
 
@@ -29,7 +28,7 @@ namespace WELDAZO.Runner.Mediators
                 InitRunSignal.Dispatch();
             }
 
-            UIManager.SwitchTo<MainMenuView>(switchToPrevious: true);
+            UIManager.SwitchTo<MainMenuView>();
         }
 
         protected override void OnViewSubmited() {
