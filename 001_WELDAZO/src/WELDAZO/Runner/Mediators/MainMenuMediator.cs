@@ -238,7 +238,7 @@ namespace WELDAZO.Runner.Mediators
             // dialog.
             DisablePopups();
 
-            var popup = ViewManager.SwitchTo<QuitGamePopupView>();
+            var popup = ViewManager.SwitchTo<QuitGamePopupView>(overDraw: true);
             // The handler removes itself on the first hide. Popups are then re-enabled once, after
             // the quit dialog is dismissed.
             popup.UIHidden += Once.Action<BaseUIView>(s =>
@@ -377,9 +377,9 @@ namespace WELDAZO.Runner.Mediators
                 // The last-period league reward is tried first. The next contest reward is given
                 // only when that call returns false. Either way, the menu is forced back on screen
                 // after the reward flow.
-                if (!ContestController.GiveLastPeriodLeagueContestRewards(() => ViewManager.SwitchTo<MainMenuView>()))
+                if (!ContestController.GiveLastPeriodLeagueContestRewards(() => ViewManager.SwitchTo<MainMenuView>(overDraw: true)))
                 {
-                    ContestController.GiveNextContestRewards(() => ViewManager.SwitchTo<MainMenuView>());
+                    ContestController.GiveNextContestRewards(() => ViewManager.SwitchTo<MainMenuView>(overDraw: true));
                 }
             }
             else if (action == MainMenuEvent.ContestScoresPanel)

@@ -28,7 +28,7 @@ namespace WELDAZO.Runner.Mediators
                 InitRunSignal.Dispatch();
             }
 
-            UIManager.SwitchTo<MainMenuView>();
+            UIManager.SwitchTo<MainMenuView>(overDraw: true);
         }
 
         protected override void OnViewSubmited() {

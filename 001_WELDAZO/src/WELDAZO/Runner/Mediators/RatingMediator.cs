@@ -336,7 +336,7 @@ namespace WELDAZO.Runner.Mediators {
                 ShowMainMenuSignal.Dispatch(false);
             }
             else {
-                ViewManager.GoBackOrSwitchTo<MainMenuView>();
+                ViewManager.GoBackOrSwitchTo<MainMenuView>(overDraw: true);
             }
         }
 
@@ -443,12 +443,12 @@ namespace WELDAZO.Runner.Mediators {
             View.LeaguesTableReposition();
             // After the reward flow the screen is switched to again without animation so the
             // leagues redraw.
-            ContestController.GiveContestRewards(leagueInfo, () => { ViewManager.SwitchTo<RatingView>(); });
+            ContestController.GiveContestRewards(leagueInfo, () => { ViewManager.SwitchTo<RatingView>(overDraw: true); });
         }
 
         public void OnClaimLastWeekPrizePressed() {
             View.LeaguesTableReposition();
-            ContestController.GiveLastPeriodLeagueContestRewards(() => { ViewManager.SwitchTo<RatingView>(); });
+            ContestController.GiveLastPeriodLeagueContestRewards(() => { ViewManager.SwitchTo<RatingView>(overDraw: true); });
         }
 
         private void OnRulesAndPrizesPressed() {
@@ -475,11 +475,11 @@ namespace WELDAZO.Runner.Mediators {
         /// </summary>
         [ContextMenu("Test claim contest prizes - Silver")]
         void TestClaimSilver() {
-            ContestController.ClaimPrizes(ContestController.ContestRewardType.Silver, ContestController.LeaguesInfo.First(pair => pair.Value.RewardLots != null).Value.RewardLots, () => { ViewManager.SwitchTo<RatingView>(); });
+            ContestController.ClaimPrizes(ContestController.ContestRewardType.Silver, ContestController.LeaguesInfo.First(pair => pair.Value.RewardLots != null).Value.RewardLots, () => { ViewManager.SwitchTo<RatingView>(overDraw: true); });
         }
         [ContextMenu("Test claim contest prizes - Gold")]
         void TestClaimGold() {
-            ContestController.ClaimPrizes(ContestController.ContestRewardType.Gold, ContestController.LeaguesInfo.First(pair => pair.Value.RewardLots != null).Value.RewardLots, () => { ViewManager.SwitchTo<RatingView>(); });
+            ContestController.ClaimPrizes(ContestController.ContestRewardType.Gold, ContestController.LeaguesInfo.First(pair => pair.Value.RewardLots != null).Value.RewardLots, () => { ViewManager.SwitchTo<RatingView>(overDraw: true); });
         }
         [ContextMenu("Test claim contest prizes - Premier")]
         void TestClaimPremier() {
@@ -488,7 +488,7 @@ namespace WELDAZO.Runner.Mediators {
             for (int i = 0; i < 2; i++) {
                 lots.AddRange(ContestController.LeaguesInfo.First(pair => pair.Value.RewardLots != null).Value.RewardLots);
             }
-            ContestController.ClaimPrizes(ContestController.ContestRewardType.Premier, lots, () => { ViewManager.SwitchTo<RatingView>(); });
+            ContestController.ClaimPrizes(ContestController.ContestRewardType.Premier, lots, () => { ViewManager.SwitchTo<RatingView>(overDraw: true); });
         }
     }
 }
