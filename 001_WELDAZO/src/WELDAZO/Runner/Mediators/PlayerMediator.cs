@@ -8,7 +8,6 @@ namespace WELDAZO.Runner.Mediators
     using Model;
     using Params;
     using Signals;
-    using Signals.Params;
     using UnityEngine;
     using Views;
     using Views.Params;
@@ -21,6 +20,7 @@ namespace WELDAZO.Runner.Mediators
 	public class PlayerMediator : Mediator {
 		public enum PlayerAction {
 			Unrestricted,
+			None = Unrestricted,
 			Restricted,
 			Jump,
 			Slide,
@@ -82,7 +82,7 @@ namespace WELDAZO.Runner.Mediators
 
         private void OnContinueGameSignal()
         {
-            View.ContinueGame(isWatchedToHalfReward: true);
+            View.ContinueGame(true);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace WELDAZO.Runner.Mediators
             // Dispatches only on a real change, so a standing player raises no position events.
             if (currentPosition != newPosition) {
                 PlayerPositionChangedSignal
-                    .Dispatch(Tuple.New(currentPosition, newPosition));
+                    .Dispatch(WELDAZO.Tuple.New(currentPosition, newPosition));
             }
         }
 
