@@ -44,20 +44,25 @@ namespace Game.Tests.Sdk
         }
 
         /// <summary>
-        /// The store started on the shop table above, with a fresh listener.
+        /// The store started on the shop table above, with a fresh listener (or the one given).
         /// </summary>
         internal static Listener StartStore()
+        {
+            var listener = new Listener();
+            StartStore(listener);
+            return listener;
+        }
+
+        internal static void StartStore(IPurchaseListener listener)
         {
             SdkHost.StartQueue();
             var resources = Path.Combine(Path.GetTempPath(), "WELDAZO-tests", Path.GetRandomFileName());
             Directory.CreateDirectory(Path.Combine(resources, "Config", "Generated"));
             File.WriteAllText(Path.Combine(resources, "Config", "Generated", "Shop.Shop.csv.txt"), ShopTable);
             Player.ResourcesPath = resources;
-            var listener = new Listener();
             var init = SdkMain.IAP.Init("", listener);
             Player.Step();
             Assert.True(init.Success);
-            return listener;
         }
 
         /// <summary>
