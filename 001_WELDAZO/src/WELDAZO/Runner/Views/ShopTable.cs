@@ -6,7 +6,6 @@ namespace WELDAZO.Runner.Views
     using Enums;
     using Generic.Monads;
     using Level;
-    using Managers;
     using Model;
     using Model.Enums;
     using Params;
