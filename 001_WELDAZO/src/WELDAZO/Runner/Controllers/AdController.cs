@@ -196,7 +196,7 @@ namespace WELDAZO.Runner.Controllers
             _config = Config.AdTable;
             // The signal passes true on pause or loss of focus. Statistics are only sent while the
             // app is in play.
-            PauseOrFocusSignal.On += value => _isOnPlay = !value;
+            PauseOrFocusSignal.AddListener(value => _isOnPlay = !value);
             _chartboost_AppId = _config.Chartboost_AppId;
             Chartboost.didCacheInterstitial += OnDidCacheInterstitial;
             Chartboost.didFailToLoadInterstitial += OnDidFailToLoadInterstitial;

@@ -10,8 +10,6 @@ using WELDAZO.Runner.Model.Config;
 using UnityEngine;
 
 using Object = UnityEngine.Object;
-using WELDAZO.Runner.Commands.Web;
-using WELDAZO.Runner.Web;
 using WELDAZO.Generic.Monads;
 
 namespace WELDAZO.Runner.Controllers

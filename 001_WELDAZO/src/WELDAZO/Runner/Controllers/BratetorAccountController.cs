@@ -188,7 +188,7 @@ namespace WELDAZO.Runner.Controllers
             yield return Finally.Action(() => {
                 if (!facebook)
                 {
-                    StatsSender.SendBratetorAccountCreationDialogResult(IsAccountCreated() ? StatsSender.AccountCreationDialogResult.Ok : StatsSender.AccountCreationDialogResult.Cancel, accountInfo.Avatar);
+                    StatsSender.SendBratetorAccountCreationDialogResult(IsAccountCreated() ? StatsSender.AccountCreationDialogResult.Guest : StatsSender.AccountCreationDialogResult.Error, accountInfo.Avatar);
                 }
                 else
                 {

@@ -14,6 +14,7 @@ using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Signals;
 using UnityEngine;
 using Inventory = WELDAZO.Runner.Model.Inventory;
+using Exception = System.Exception;
 
 namespace WELDAZO.Runner.Controllers
 {

@@ -5,14 +5,11 @@ using System.Linq;
 using RalneVan;
 using RalneVan.Accounts;
 using RalneVan.Competitions;
-using RalneVan.Json;
 using RalneVan.Leaderboards;
-using WELDAZO.Generic.Commands;
 using WELDAZO.Generic.Config;
 using WELDAZO.Generic.Extensions;
 using WELDAZO.Generic.Monads;
 using WELDAZO.Runner.Commands;
-using WELDAZO.Runner.Commands.ParkourRunner;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.BagGift;
 using WELDAZO.Runner.Model.Config;
@@ -22,8 +19,6 @@ using WELDAZO.Runner.Stats;
 using WELDAZO.Runner.Utility;
 using WELDAZO.Runner.Views;
 using UnityEngine;
-using WELDAZO.Generic.Commands.SignalCommands;
-using WELDAZO.Runner.Views.UI.Rewards;
 
 namespace WELDAZO.Runner.Controllers
 {

@@ -3,7 +3,6 @@ namespace WELDAZO.Runner.Controllers
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using WELDAZO.Runner.Strategy.Algorithms;
     using UnityEngine;
 
     /// <summary>

@@ -9,14 +9,14 @@ using WELDAZO.Runner.Model.Config;
 using WELDAZO.Runner.UI.NGUI;
 using WELDAZO.Runner.Views;
 using WELDAZO.Unity;
-using WELDAZO.Unity.CoroutineManagerModule;
+using WELDAZO.Unity.PlayerPrefsParameters;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Controllers
 {
     public class DayEventController : IDayEventController
     {
-        readonly PlayerPrefsParameters.PlayerPrefsParameter<DateTime> _lastReshowTime = PlayerPrefsParameters.CreateDateTime("DayEventLastReshowTime");
+        readonly PlayerPrefsParameter<DateTime> _lastReshowTime = PlayerPrefsParameters.CreateDateTime("DayEventLastReshowTime");
 
         DayEventWeekPlan _weekPlan;
         DayEventPushPlan _pushPlan;

@@ -9,7 +9,6 @@ using RalneVan.SdkMain;
 using strange.extensions.injector.api;
 using WELDAZO.Generic.Config;
 using WELDAZO.Generic.Extensions;
-using WELDAZO.Generic.Settings.Model;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.BagGift;
 using WELDAZO.Runner.Model.Config;
@@ -19,6 +18,7 @@ using WELDAZO.Runner.Utils;
 using WELDAZO.Runner.Views;
 using WELDAZO.Unity.PlayerPrefsParameters;
 using UnityEngine;
+using Exception = System.Exception;
 
 namespace WELDAZO.Runner.Controllers
 {

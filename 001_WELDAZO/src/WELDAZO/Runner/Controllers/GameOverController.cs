@@ -183,7 +183,7 @@ namespace WELDAZO.Runner.Controllers
                 {
                     RunScore = GameState.RunScore,
                     RunCoins = GameState.RunCoins,
-                    RunContestItems = ContestController.Session == null ? ContestController.LastRunSavedItems: ContestController.Session.SavedItemCount,
+                    RunContestItems = (int)(ContestController.Session == null ? ContestController.LastRunSavedItems: ContestController.Session.SavedItemCount),
                     PlayerCoins = Inventory.Coins,
                     PlayerToots = Inventory.Whistles,
                     PlayerScore = Inventory.Score,

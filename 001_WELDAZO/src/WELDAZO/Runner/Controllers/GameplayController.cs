@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using WELDAZO.Generic.Config;
-using WELDAZO.Generic.Signals;
+using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Level;
 using WELDAZO.Runner.Model.Config;
 using WELDAZO.Runner.Signals;

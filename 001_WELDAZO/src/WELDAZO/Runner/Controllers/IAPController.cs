@@ -68,7 +68,7 @@ namespace WELDAZO.Runner.Controllers
         {
             // Outside play mode no coroutine host is used, and the SDK is not started.
             if (!Application.isPlaying) return; //otherwise "Prefab Selection" appear on start
-            SdkMain.IAP.Init(Settings.GoogleIapKey, this).NotifyWhenFinished(OnInitFinished);
+            SdkMain.IAP.Init(RalneVan.Impl.SettingsAttribute.Instance(typeof(IAPController)).GoogleIapKey, this).NotifyWhenFinished(OnInitFinished);
 
             // The stop call gets a fresh enumerator and so does not end the loop already running.
             // A repeated Init, such as one made from IsInited, starts another loop on the same

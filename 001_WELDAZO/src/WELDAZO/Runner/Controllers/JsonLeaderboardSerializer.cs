@@ -48,7 +48,7 @@ namespace WELDAZO.Runner.Controllers {
             sb.Append('{');
             
             AddValue(sb, KUid  , entry.Player.Id);
-            AddValue(sb, KName , entry.Player.GetName(includeLastName: true));
+            AddValue(sb, KName , entry.Player.GetName(true));
             // The score is cast to int, so any fractional part is dropped.
             AddValue(sb, KScore, (int) entry.Value);
             AddValue(sb, KRank , entry.Rank);

@@ -5,6 +5,7 @@ using WELDAZO.Generic.Config;
 using WELDAZO.Generic.Extensions;
 using System.Collections.ObjectModel;
 using UnityEngine;
+using WELDAZO.Runner.Level;
 namespace WELDAZO.Runner.Controllers {
     public class LevelController : ILevelController {
         #region Implementation of ILevelController
@@ -358,7 +359,7 @@ namespace WELDAZO.Runner.Controllers {
 
             // Generation continues from each unconnected end. When there are none, it starts a
             // fresh chain with no previous segment.
-            var connectedSegments = LevelModel.GetNonConnectedSegments(in2Cell: true).ToList();
+            var connectedSegments = LevelModel.GetNonConnectedSegments(true, true).ToList();
             if (connectedSegments.Any()) {
                 connectedSegments.ForEach(
                     x => {

@@ -14,7 +14,6 @@ namespace WELDAZO.Runner.Controllers
 	using Model.Config;
 	using Signals;
 	using Stats;
-	using UI.Dababase;
 	using Controllers;
 
 	internal class LocalNotificationController :  ILocalNotificationController    
@@ -206,7 +205,7 @@ namespace WELDAZO.Runner.Controllers
         {
             // ToDictionary throws on a duplicate key, so every key may be added only once in
             // FormAvailableNotifications. That is why DAYEVENT_ entries are grouped by key below.
-            IDictionary<string, Tuple<string, string, string>> availableNotification =
+            IDictionary<string, WELDAZO.Tuple<string, string, string>> availableNotification =
                 FormAvailableNotifications().ToDictionary(i => i.First);
 
             // Only config rows whose key is currently available stay in the plan. Several rows
@@ -297,9 +296,9 @@ namespace WELDAZO.Runner.Controllers
         /// <summary>
         /// Выполняет сбор текущих(доступных) нотификаций без учёта минимального интервала
         /// </summary>
-        private IEnumerable<Tuple<string, string, string>> FormAvailableNotifications()
+        private IEnumerable<WELDAZO.Tuple<string, string, string>> FormAvailableNotifications()
         {
-            List<Tuple<string, string, string>> list = new List<Tuple<string, string, string>>();
+            List<WELDAZO.Tuple<string, string, string>> list = new List<WELDAZO.Tuple<string, string, string>>();
 
             string message = String.Empty;
             string key = string.Empty;
@@ -308,7 +307,7 @@ namespace WELDAZO.Runner.Controllers
 
             // The lambda captures key, message and commonTitle as variables and reads them only
             // when it is invoked. Each block must set all of them before calling it.
-            Action addNotificationToOutputList = () => list.Add(new Tuple<string, string, string>(key, commonTitle, message));
+            Action addNotificationToOutputList = () => list.Add(new WELDAZO.Tuple<string, string, string>(key, commonTitle, message));
 
             var questsCountToComplete = ProgressManager.CurrentQuests.Where(q => !q.Accomplished).Count();
 
@@ -385,7 +384,7 @@ namespace WELDAZO.Runner.Controllers
                 return minCount;
             };
 
-            Tuple<string, int, int> leastRemainsUniform = null;//CharacterName, RemainsCount, Uniform No
+            WELDAZO.Tuple<string, int, int> leastRemainsUniform = null;//CharacterName, RemainsCount, Uniform No
 
             foreach (var character in Characters.AvailableCharacters)
             {
@@ -409,7 +408,7 @@ namespace WELDAZO.Runner.Controllers
                         continue;
                     
                     leastRemainsUniform =
-                        new Tuple<string, int, int>(
+                        new WELDAZO.Tuple<string, int, int>(
                             string.Join(" ", Localization.Get(character.Name).Split(new []{'\n'})), 
 							remainsToCollect,
                             uniform.No);

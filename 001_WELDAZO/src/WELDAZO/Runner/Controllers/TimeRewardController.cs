@@ -11,8 +11,8 @@ using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.UI.NGUI;
 using WELDAZO.Runner.Views;
 using WELDAZO.Unity;
+using WELDAZO.Unity.PlayerPrefsParameters;
 using UnityEngine;
-using ILogger = WELDAZO.Generic.Logging.ILogger;
 
 namespace WELDAZO.Runner.Controllers
 {
@@ -95,16 +95,16 @@ namespace WELDAZO.Runner.Controllers
 	    /// Both values persist in PlayerPrefs across sessions and are also exported through GetSave
 	    /// for cloud saves.
 	    /// </summary>
-	    private PlayerPrefsParameters.PlayerPrefsParameter<TimeSpan> _timeToClaimLeft
+	    private PlayerPrefsParameter<TimeSpan> _timeToClaimLeft
 	        = PlayerPrefsParameters.CreateTimeSpan(TimeToClimeLeftKey);
-	    private PlayerPrefsParameters.PlayerPrefsParameter<int> _currTimeRewardProcess
+	    private PlayerPrefsParameter<int> _currTimeRewardProcess
 	        = PlayerPrefsParameters.CreateInt(TimeRewardProcIndexKey);
 
 	    /// <summary>
 	    /// Only whether this key exists matters; its presence marks the popup as already shown
 	    /// once.
 	    /// </summary>
-	    private PlayerPrefsParameters.PlayerPrefsParameter<int> _firstShowingView = PlayerPrefsParameters.CreateInt("TR_controller_first_view_showing");
+	    private PlayerPrefsParameter<int> _firstShowingView = PlayerPrefsParameters.CreateInt("TR_controller_first_view_showing");
         
         private ReadOnlyCollection<TimeRewardsConfigTable.Entry> _rewardConfigs;
 
@@ -497,8 +497,8 @@ namespace WELDAZO.Runner.Controllers
 
 		private bool CheckForEmptyReward(TimeRewardsConfigTable.Entry reward)
 		{
-			// A null entry, NONE type or zero amount all count as no reward.
-			return reward == null || reward.type == TimeRewardType.NONE || reward.amount == 0;
+			// A null entry, None type or zero amount all count as no reward.
+			return reward == null || reward.type == TimeRewardType.None || reward.amount == 0;
 		}
 
 		private void CalculateReward(TimeRewardType type, uint amount, Action boxOpenFinishAction = null)

@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using WELDAZO.Generic;
-using WELDAZO.Generic.Signals;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Views;
 using WELDAZO.Runner.Views.Common;

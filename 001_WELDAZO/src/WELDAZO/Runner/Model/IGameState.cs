@@ -4,7 +4,6 @@ using WELDAZO.Runner.Level;
 using WELDAZO.Runner.Model.BagGift;
 using WELDAZO.Unity.PlayerPrefsParameters;
 using UnityEngine;
-using Logger = WELDAZO.Unity.Logger;
 
 namespace WELDAZO.Runner.Model {
 	/// <summary>
@@ -48,13 +47,13 @@ namespace WELDAZO.Runner.Model {
 
 		float RunMeters { get; set;}
 
-		void AddBagGift(BagGift gift);
+		void AddBagGift(BagGift.BagGift gift);
 
-		IEnumerable<BagGift> BagGifts { get; }
+		IEnumerable<BagGift.BagGift> BagGifts { get; }
 
 		void ClearBagGifts();
 
-		void RemoveBagGift(BagGift gift);
+		void RemoveBagGift(BagGift.BagGift gift);
         /// <summary>
         /// Амount of truntime in seconds. The timer is stopped while the game paused, entered the shop, etc.
         /// </summary>

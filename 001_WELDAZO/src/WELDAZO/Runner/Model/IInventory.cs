@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using WELDAZO.Runner.Level;
 using System;
 using WELDAZO.Runner.Controllers;
-using Uniform = WELDAZO.Runner.Uniform;
+using Uniform = WELDAZO.Runner.Model.Uniform;
 
 namespace WELDAZO.Runner.Model
 {

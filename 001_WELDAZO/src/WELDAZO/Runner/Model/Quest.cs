@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using RalneVan;
+using Leaderboards = RalneVan.Leaderboards;
+using Users = RalneVan.Users;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Model

@@ -1,6 +1,5 @@
 using System;
 using WELDAZO.Generic.Extensions;
-using WELDAZO.Generic.Log;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 

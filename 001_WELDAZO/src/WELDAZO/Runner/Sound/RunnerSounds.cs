@@ -135,7 +135,7 @@ namespace WELDAZO.Runner.Sound
             // Stops steps or the scooter loop before the crash sound so no run sound plays over
             // it.
             StopRun();
-            RunnerSoundID sound = forward ? RunnerSoundID.CrashForwardStart : RunnerSoundID.CrashBackward;
+            RunnerSoundID sound = forward ? RunnerSoundID.CrashForward : RunnerSoundID.CrashDown;
             SoundDispatcher.PlaySoundWithTag(sound);
         }
 

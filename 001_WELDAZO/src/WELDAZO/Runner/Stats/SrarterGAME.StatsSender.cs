@@ -11,7 +11,6 @@ using RalneVan.SdkMain;
 using UnityEngine;
 using WELDAZO.Generic.Config;
 using WELDAZO.Generic.Extensions;
-using WELDAZO.Generic.Services;
 using WELDAZO.LocalNotifications;
 using WELDAZO.LocalyticsWrapper;
 using WELDAZO.Runner.Controllers;
@@ -22,13 +21,12 @@ using WELDAZO.Runner.Model.BagGift;
 using WELDAZO.Runner.Model.Config;
 using WELDAZO.Runner.Model.Contests;
 using WELDAZO.Runner.Model.Enums;
-using WELDAZO.Runner.Modules;
 using WELDAZO.Runner.Params;
 using WELDAZO.Runner.Signals;
-using WELDAZO.Runner.Signals.Messages;
 using WELDAZO.Runner.UI.NGUI;
 using WELDAZO.Runner.Views;
 using WELDAZO.Unity;
+using WELDAZO.Unity.PlayerPrefsParameters;
 
 
 namespace WELDAZO.Runner.Stats

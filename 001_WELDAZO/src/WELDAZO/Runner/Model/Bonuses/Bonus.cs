@@ -1,6 +1,5 @@
 using System;
 using WELDAZO.Generic.Extensions;
-using WELDAZO.Runner.Controllers.Analytics;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Model.Bonuses

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using WELDAZO.Generic.Config;
-using WELDAZO.Runner.Model.Characters.Characteristics;
 using WELDAZO.Runner.Model.Config;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;

@@ -6,6 +6,7 @@ using WELDAZO.Generic.Config;
 using WELDAZO.Generic.Extensions;
 using WELDAZO.Generic.Monads;
 using WELDAZO.Runner.Model.Config;
+using UnityEngine;
 
 namespace WELDAZO.Runner.Model.DailyChallenge
 {

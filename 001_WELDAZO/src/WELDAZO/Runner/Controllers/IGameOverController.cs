@@ -1,0 +1,10 @@
+namespace WELDAZO.Runner.Controllers
+{
+	/// <summary>
+	/// What follows the end of a run.
+	/// </summary>
+	public interface IGameOverController
+	{
+		void Init();
+	}
+}
