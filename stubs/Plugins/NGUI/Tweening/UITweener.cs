@@ -1,11 +1,11 @@
 // Part of the NGUI stand-in (a small working replacement of the NGUI UI library).
 // UITweener: the base of the tweens. While enabled it moves its factor from 0 (from) to 1 (to),
-// or back, over `duration` seconds after `delay`, and samples the value each frame.
+// or back, over `duration` seconds after `delay`, and samples the value each frame. A bare
+// UITweener (standing where a prefab would hold a real tween) keeps the time and changes nothing.
 using System.Collections.Generic;
-using AnimationOrTween;
 using UnityEngine;
 
-public abstract class UITweener : MonoBehaviour
+public class UITweener : MonoBehaviour
 {
 	public enum Style
 	{
@@ -32,8 +32,6 @@ public abstract class UITweener : MonoBehaviour
 		get { return mFactor; }
 		set { mFactor = Mathf.Clamp01(value); }
 	}
-
-	public Direction direction { get { return mSign < 0f ? Direction.Reverse : Direction.Forward; } }
 
 	/// <summary>
 	/// True while the tween runs: a Once tween stops (and turns disabled) when it ends.
@@ -104,7 +102,7 @@ public abstract class UITweener : MonoBehaviour
 		OnUpdate(Mathf.Clamp01(factor), isFinished);
 	}
 
-	protected abstract void OnUpdate(float factor, bool isFinished);
+	protected virtual void OnUpdate(float factor, bool isFinished) { }
 
 	public void PlayForward()
 	{
@@ -134,7 +132,7 @@ public abstract class UITweener : MonoBehaviour
 	/// <summary>
 	/// Turns the direction round: a tween past its start plays back, one at its start plays forward.
 	/// </summary>
-	public void Toggle()
+	internal void Toggle()
 	{
 		mSign = mFactor > 0f ? -1f : 1f;
 		enabled = true;

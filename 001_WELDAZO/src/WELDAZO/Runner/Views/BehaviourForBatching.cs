@@ -41,6 +41,16 @@ namespace WELDAZO.Runner.Views {
         protected override void OnInitialize() {
         }
 
+        /// <summary>
+        /// Every batching piece of the level is offered every batchable object spawned; a piece
+        /// statically batches the ones that are its own mesh objects under itself.
+        /// </summary>
+        public void SpawnBatchableObject(GameObject batchableObject) {
+            if (Array.IndexOf(MeshGameObjects, batchableObject) >= 0) {
+                StaticBatchingUtility.Combine(new[] { batchableObject }, this.gameObject);
+            }
+        }
+
         protected override void OnActivate() {
             if (this._renderers != null) {
                 this._renderers.ForEach(r => { if (r != null) r.enabled = true; });
