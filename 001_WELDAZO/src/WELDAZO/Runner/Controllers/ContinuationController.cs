@@ -80,7 +80,7 @@ namespace WELDAZO.Runner.Controllers
 			CameraTunnelSignal.Dispatch(new CameraCollisionParams(false));
 			GameState.IsRunning = true;
 			ContinueGameSignal.Dispatch();
-			RunnerSounds.StartRun(0, null);
+			RunnerSounds.StartRun(0);
 		}
 
 		/// <summary>

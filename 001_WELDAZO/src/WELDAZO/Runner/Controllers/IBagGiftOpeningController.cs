@@ -9,6 +9,7 @@ namespace WELDAZO.Runner.Controllers
 	{
 		bool IsOnProcces { get; }
 
-		void StartOpening(Action actionOnFinish, bool popup);
+		/// <param name="popup">Shows the bags over the current view rather than switching to them.</param>
+		void StartOpening(Action actionOnFinish, bool popup = false);
 	}
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using WELDAZO.Generic.Extensions;
 using WELDAZO.Runner.Models;
 using WELDAZO.Unity;
+using WELDAZO.Unity.PlayerPrefsParameters;
 using UnityEngine;
 
 namespace WELDAZO.Runner.Models
@@ -14,7 +15,7 @@ namespace WELDAZO.Runner.Models
     /// </summary>
     public abstract class SavingDictionary<Tkey, Tvalue> : IDictionary<Tkey, Tvalue>
     {
-        private readonly PlayerPrefsParameters.PlayerPrefsParameter<string> _save;
+        private readonly PlayerPrefsParameter<string> _save;
         private IDictionary<Tkey, Tvalue> _cash = new Dictionary<Tkey, Tvalue>();
         private bool _needToSave;
         

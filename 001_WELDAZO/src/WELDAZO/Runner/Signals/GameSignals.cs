@@ -215,7 +215,7 @@ namespace WELDAZO.Runner.Signals
 	#region CONTESTS SIGNALS
 	
 	public class ContestInitializedSignal : Signal {}
-	public class StumbleStatusChangedSignal : Signal<HUDCardsView.StumbleStatus, float> {}
+	public class StumbleStatusChangedSignal : Signal<Views.HUDCardsView.StumbleStatus, float> {}
 	public class RateGameRequiredSignal : Signal {}
 
 	public class ContestMediatorReadySignal : Signal{}

@@ -29,7 +29,7 @@ namespace WELDAZO.Runner.Sound
 		/// Needs a MonoBehaviour because Unity coroutines can only be started from one. That is how
 		/// the delayed start can wait.
 		/// </summary>
-		void StartRun(float delay, MonoBehaviour coroutineCarrier);
+		void StartRun(float delay = 0, MonoBehaviour coroutineCarrier = null);
 		void StopRun();
 
 		void StartTraficJam();
