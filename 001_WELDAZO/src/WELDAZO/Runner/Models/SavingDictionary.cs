@@ -24,7 +24,7 @@ namespace WELDAZO.Runner.Models
         {
             _save = PlayerPrefsParameters.CreateString(saveKey);
             // Loading runs from the base constructor, before the derived constructor body has run.
-            SetData(_save);
+            SetData(_save.Value);
             // Requires RunnerContext.MonoInstance to exist at construction; saving stops once it
             // is disabled or destroyed.
             RunnerContext.MonoInstance.StartCoroutine(SaveCoroutine(RunnerContext.MonoInstance));

@@ -292,7 +292,7 @@ namespace WELDAZO.Runner.Signals
 		/// </summary>
 		public readonly int Count;
 
-		public ProgressParams(GameAction action, string name, int count)
+		public ProgressParams(GameAction action, string name = null, int count = 1)
 		{
 			Action = action;
 			Name = name;
