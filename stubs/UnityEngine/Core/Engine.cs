@@ -1,5 +1,6 @@
 // Part of the Unity engine stand-in: the scene (root objects), component life cycle (Awake, OnEnable, Start,
-// Update, LateUpdate, OnDisable, OnDestroy), destruction at frame end, level loads and the frame loop.
+// Update, LateUpdate, OnDisable, OnDestroy), destruction at frame end, level loads, the frame loop, and the
+// application messages the host sends (OnApplicationPause, OnApplicationFocus, OnApplicationQuit).
 using System;
 using System.Collections.Generic;
 
@@ -336,13 +337,22 @@ namespace UnityEngine
             Input.Latch();
             RunStarts();
             CallOnEnabled("FixedUpdate", true);
+            PhysicsWorld.Step();
             CallOnEnabled("Update", true);
             Invokes.Run();
             Coroutines.ResumeAfterUpdate();
+            Animator.UpdateAll();
             CallOnEnabled("LateUpdate", true);
             Coroutines.ResumeEndOfFrame();
             RunDestroys();
             RunLoads();
+        }
+
+        // An application message to every script on the active scene objects (enabled or not, as Unity sends it).
+        internal static void SendToAll(string message, object value)
+        {
+            foreach (GameObject go in new List<GameObject>(ActiveObjects()))
+                Messages.SendToObject(go, message, value);
         }
 
         internal static void Reset()
@@ -358,6 +368,8 @@ namespace UnityEngine
             Coroutines.Reset();
             Invokes.Reset();
             AutoFill.Reset();
+            PhysicsWorld.Reset();
+            Animator.ResetAll();
         }
     }
 }

@@ -118,6 +118,24 @@ namespace UnityEngine.Host
             }
         }
 
+        // The application goes to the background (true) or comes back (false), as on a phone: OnApplicationFocus(false)
+        // then OnApplicationPause(true); OnApplicationPause(false) then OnApplicationFocus(true).
+        public static void Pause(bool paused)
+        {
+            if (paused) Engine.SendToAll("OnApplicationFocus", false);
+            Engine.SendToAll("OnApplicationPause", paused);
+            if (!paused) Engine.SendToAll("OnApplicationFocus", true);
+        }
+
+        // The program ends (the host calls it once before exiting, also after Application.Quit set QuitRequested):
+        // OnApplicationQuit to every script, PlayerPrefs saved.
+        public static void Quit()
+        {
+            Engine.SendToAll("OnApplicationQuit", null);
+            PlayerPrefs.Save();
+            QuitRequested = true;
+        }
+
         public static void SetMouse(Vector3 position, bool down) { Input.SetMouse(0, position, down); }
 
         public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }

@@ -1,6 +1,6 @@
-// Part of the Unity engine stand-in: animation (Animator, Animation, clips, curves) and particles. Plain: there
-// are no clips here, so a played state or animation is complete at once (Animator normalizedTime 1, Animation and
-// ParticleSystem not playing). Animator parameters are kept; AnimationCurve evaluates its keys.
+// Part of the Unity engine stand-in: legacy animation (Animation, clips), curves and particles. Plain: there are no
+// clips here, so a played animation is complete at once (Animation and ParticleSystem not playing). AnimationCurve
+// evaluates its keys. The Animator is in Services/Animator.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,124 +15,6 @@ namespace UnityEngine
         Default = 0,
         ClampForever = 8,
         Clamp = 1
-    }
-
-    public enum AnimatorUpdateMode
-    {
-        Normal = 0,
-        AnimatePhysics = 1,
-        UnscaledTime = 2
-    }
-
-    public enum AnimatorCullingMode
-    {
-        AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
-        CullCompletely = 2
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
-    }
-
-    public struct AnimatorStateInfo
-    {
-        internal int m_Hash;
-        internal float m_NormalizedTime;
-
-        public int nameHash { get { return m_Hash; } }
-        public int shortNameHash { get { return m_Hash; } }
-        public int fullPathHash { get { return m_Hash; } }
-        public float normalizedTime { get { return m_NormalizedTime; } }
-        public float length { get { return 0f; } }
-        public bool loop { get { return false; } }
-        public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
-        public bool IsTag(string tag) { return false; }
-    }
-
-    public sealed class Animator : Behaviour
-    {
-        private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
-        private readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
-        private readonly Dictionary<int, int> m_States = new Dictionary<int, int>();
-
-        // A stable hash of the name (FNV-1a), the same on every run.
-        public static int StringToHash(string name)
-        {
-            unchecked
-            {
-                uint h = 2166136261;
-                foreach (char c in name ?? string.Empty)
-                {
-                    h ^= c;
-                    h *= 16777619;
-                }
-                return (int)h;
-            }
-        }
-
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public bool isInitialized { get { return runtimeAnimatorController != null; } }
-        public int layerCount { get { return 1; } }
-
-        public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, float.NegativeInfinity); }
-        public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
-        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer, float normalizedTime) { m_States[layer < 0 ? 0 : layer] = stateNameHash; }
-
-        public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-        public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
-        public void CrossFade(int stateNameHash, float transitionDuration, int layer) { Play(stateNameHash, layer); }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            int hash;
-            m_States.TryGetValue(layerIndex, out hash);
-            return new AnimatorStateInfo { m_Hash = hash, m_NormalizedTime = 1f };
-        }
-
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-        public bool IsInTransition(int layerIndex) { return false; }
-
-        private T Get<T>(int id)
-        {
-            object v;
-            return m_Parameters.TryGetValue(id, out v) && v is T ? (T)v : default(T);
-        }
-
-        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-        public void SetTrigger(int id) { m_Parameters[id] = true; }
-        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-        public void ResetTrigger(int id) { m_Parameters[id] = false; }
-        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-        public void SetBool(int id, bool value) { m_Parameters[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { return Get<bool>(id); }
-        public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-        public void SetInteger(int id, int value) { m_Parameters[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { return Get<int>(id); }
-        public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-        public void SetFloat(int id, float value) { m_Parameters[id] = value; }
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(StringToHash(name), value); }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { return Get<float>(id); }
-
-        public void SetLayerWeight(int layerIndex, float weight) { m_LayerWeights[layerIndex] = weight; }
-        public float GetLayerWeight(int layerIndex)
-        {
-            float w;
-            return m_LayerWeights.TryGetValue(layerIndex, out w) ? w : (layerIndex == 0 ? 1f : 0f);
-        }
-
-        public void Update(float deltaTime) { }
-        public void Rebind() { }
     }
 
     public sealed class AnimationEvent

@@ -1,5 +1,6 @@
-// Part of the Unity engine stand-in: physics (colliders, rigidbodies, raycasts). Plain: nothing collides and
-// raycasts hit nothing; CharacterController.Move moves its transform by the motion given.
+// Part of the Unity engine stand-in: physics (colliders, rigidbodies, raycasts). Collider.bounds is the world box
+// around the collider's shape (position, rotation, lossy scale). Core/PhysicsWorld.cs works on those boxes: trigger
+// messages, raycasts, CharacterController.Move against solid colliders. Rigidbodies do not simulate (no forces).
 using System;
 
 namespace UnityEngine
@@ -26,9 +27,36 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public Bounds bounds { get { return WorldBounds(); } }
         public PhysicMaterial sharedMaterial { get; set; }
         public PhysicMaterial material { get; set; }
+
+        internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
+
+        // The world box around a local box (center, half size) under a matrix.
+        internal static Bounds Box(Matrix4x4 m, Vector3 center, Vector3 extents)
+        {
+            var e = new Vector3(
+                Math.Abs(m.m00) * extents.x + Math.Abs(m.m01) * extents.y + Math.Abs(m.m02) * extents.z,
+                Math.Abs(m.m10) * extents.x + Math.Abs(m.m11) * extents.y + Math.Abs(m.m12) * extents.z,
+                Math.Abs(m.m20) * extents.x + Math.Abs(m.m21) * extents.y + Math.Abs(m.m22) * extents.z);
+            return new Bounds(m.MultiplyPoint3x4(center), e * 2f);
+        }
+
+        // A capsule along a local axis (0 x, 1 y, 2 z): the radius scales with the larger of the other two axes' scale.
+        internal static Bounds Capsule(Transform t, Vector3 center, float radius, float height, int direction)
+        {
+            Vector3 s = t.lossyScale;
+            s = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z));
+            int d = direction < 0 || direction > 2 ? 1 : direction;
+            float r = radius * Math.Max(s[(d + 1) % 3], s[(d + 2) % 3]);
+            float half = Math.Max(height * s[d] * 0.5f - r, 0f);
+            var axis = new Vector3();
+            axis[d] = 1f;
+            axis = t.rotation * axis * half;
+            var e = new Vector3(Math.Abs(axis.x) + r, Math.Abs(axis.y) + r, Math.Abs(axis.z) + r);
+            return new Bounds(t.TransformPoint(center), e * 2f);
+        }
     }
 
     public sealed class PhysicMaterial : Object
@@ -39,12 +67,21 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
+
+        internal override Bounds WorldBounds() { return Box(transform.localToWorldMatrix, center, size * 0.5f); }
     }
 
     public sealed class SphereCollider : Collider
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
+
+        internal override Bounds WorldBounds()
+        {
+            Vector3 s = transform.lossyScale;
+            float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+            return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
+        }
     }
 
     public sealed class CapsuleCollider : Collider
@@ -53,12 +90,21 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public int direction { get; set; } = 1;
+
+        internal override Bounds WorldBounds() { return Capsule(transform, center, radius, height, direction); }
     }
 
     public sealed class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
         public bool convex { get; set; }
+
+        internal override Bounds WorldBounds()
+        {
+            if (sharedMesh == null) return base.WorldBounds();
+            Bounds b = sharedMesh.bounds;
+            return Box(transform.localToWorldMatrix, b.center, b.extents);
+        }
     }
 
     public sealed class CharacterController : Collider
@@ -74,12 +120,18 @@ namespace UnityEngine
         public Vector3 velocity { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
 
+        internal override Bounds WorldBounds() { return Capsule(transform, center, radius, height, 1); }
+
+        // Moves by the motion, stopped by solid colliders (see PhysicsWorld.Move); disabled, it does not move.
         public CollisionFlags Move(Vector3 motion)
         {
-            transform.position += motion;
+            if (!enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
+            Vector3 start = transform.position;
+            collisionFlags = PhysicsWorld.Move(this, motion);
+            isGrounded = (collisionFlags & CollisionFlags.Below) != 0;
             float dt = Time.deltaTime;
-            velocity = dt > 0f ? motion / dt : Vector3.zero;
-            return collisionFlags = CollisionFlags.None;
+            velocity = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
+            return collisionFlags;
         }
 
         public bool SimpleMove(Vector3 speed)
@@ -148,23 +200,43 @@ namespace UnityEngine
     {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
+        public const int DefaultRaycastLayers = ~(1 << 2);
+
+        // Raycasts meet the colliders' world boxes (triggers too, as queriesHitTriggers is on by default); a collider
+        // that holds the origin is not hit.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            RaycastHit[] hits = RaycastAll(origin, direction, maxDistance, layerMask);
+            hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
+            return hits.Length > 0;
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
+        {
+            RaycastHit hit;
+            return Raycast(origin, direction, out hit, maxDistance, DefaultRaycastLayers);
+        }
 
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layermask) { return new RaycastHit[0]; }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
+        }
+
+        // Nearest first.
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layermask)
+        {
+            return PhysicsWorld.Raycast(origin, direction, maxDistance, layermask);
+        }
+
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
+        {
+            return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
+        }
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
     }

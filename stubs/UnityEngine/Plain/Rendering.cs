@@ -1,5 +1,6 @@
 // Part of the Unity engine stand-in: rendering (textures, materials, shaders, meshes, renderers, cameras,
-// lights, gizmos). Plain: members keep what is set and return neutral values; nothing is drawn.
+// lights, gizmos). Plain: members keep what is set and return neutral values; nothing is drawn. Renderer.bounds is the
+// world box around the mesh's bounds (a point at the position without a mesh).
 using System;
 using System.Collections.Generic;
 
@@ -318,7 +319,7 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public bool isVisible { get { return false; } }
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public Bounds bounds { get { return WorldBounds(); } }
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
         public int sortingOrder { get; set; }
@@ -353,10 +354,19 @@ namespace UnityEngine
             get { return sharedMaterials; }
             set { sharedMaterials = value; }
         }
+
+        internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
     }
 
     public sealed class MeshRenderer : Renderer
     {
+        internal override Bounds WorldBounds()
+        {
+            MeshFilter filter = GetComponent<MeshFilter>();
+            Mesh mesh = filter == null ? null : filter.sharedMesh;
+            if (mesh == null) return base.WorldBounds();
+            return Collider.Box(transform.localToWorldMatrix, mesh.bounds.center, mesh.bounds.extents);
+        }
     }
 
     public sealed class SkinnedMeshRenderer : Renderer
@@ -366,6 +376,18 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
         public Transform rootBone { get; set; }
+
+        internal override Bounds WorldBounds()
+        {
+            Transform root = rootBone != null ? rootBone : transform;
+            return Collider.Box(root.localToWorldMatrix, localBounds.center, localBounds.extents);
+        }
+    }
+
+    // Static batching only joins meshes for drawing: nothing to do here.
+    public static class StaticBatchingUtility
+    {
+        public static void Combine(GameObject[] gos, GameObject staticBatchRoot) { }
     }
 
     public sealed class ParticleSystemRenderer : Renderer

@@ -6,7 +6,10 @@
 //    (a UnityEngine.Object field, or list/array of them, holds Resources paths, loaded in turn);
 //  - an empty file is a placeholder for missing art: a blank object of the asked type (a GameObject is a
 //    blank prefab); asked for as Object, the extension picks the type (.prefab GameObject, .mat Material,
-//    .png Texture2D, .wav AudioClip, .controller RuntimeAnimatorController, .anim AnimationClip, .ttf Font ...).
+//    .png Texture2D, .wav AudioClip, .controller RuntimeAnimatorController, .anim AnimationClip, .ttf Font ...);
+//  - a non-empty .prefab file is a JSON description of the prefab (Services/Prefabs.cs); asked for as a component
+//    type, a prefab gives its root's component of that type;
+//  - a non-empty .controller file is an animator controller's states as JSON (Services/Animator.cs).
 // Loaded assets are kept out of the scene and cached per path.
 using System;
 using System.Collections;
@@ -39,6 +42,18 @@ namespace UnityEngine
 
         internal static void ClearCache() { s_Cache.Clear(); }
 
+        // The loaded asset as the type asked for: a prefab's GameObject and its root's components stand for each other.
+        private static Object Match(Object o, Type type)
+        {
+            if (o == null) return null;
+            if (type.IsInstanceOfType(o)) return o;
+            var component = o as Component;
+            GameObject go = o as GameObject ?? (component != null ? component.gameObject : null);
+            if (go == null) return null;
+            if (type == typeof(GameObject)) return go;
+            return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
+        }
+
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -51,7 +66,10 @@ namespace UnityEngine
             List<Object> loaded;
             if (s_Cache.TryGetValue(key, out loaded))
                 foreach (Object o in loaded)
-                    if (o != null && type.IsInstanceOfType(o)) return o;
+                {
+                    Object match = Match(o, type);
+                    if (match != null) return match;
+                }
             string file = FindFile(key, type);
             if (file == null) return null;
             Object asset = LoadFile(file, type);
@@ -154,11 +172,16 @@ namespace UnityEngine
                 else
                     asset = new TextAsset(bytes);
             }
+            else if (Extension(file).Equals("prefab", StringComparison.OrdinalIgnoreCase))
+                asset = Prefabs.Read(file, assetName);
+            else if (Extension(file).Equals("controller", StringComparison.OrdinalIgnoreCase))
+                asset = AnimatorData.Read(File.ReadAllBytes(file), assetName);
             else
                 asset = Placeholder(assetName, type == typeof(Object) ? ExtensionType(file) : type);
+            asset = Match(asset, type);
             if (asset == null) return null;
-            if (!(asset is GameObject)) asset.name = assetName;
-            return type.IsInstanceOfType(asset) ? asset : null;
+            if (!(asset is GameObject) && !(asset is Component)) asset.name = assetName;
+            return asset;
         }
 
         private static Type ExtensionType(string file)
@@ -204,28 +227,48 @@ namespace UnityEngine
             }
             var so = (ScriptableObject)SerializedFields.NewInstance(type);
             so.name = assetName;
-            Populate(so, json, 0);
+            Populate(so, json, 0, null);
             ScriptableObject.SendCreated(so);
             return so;
         }
 
-        private static void Populate(object target, JObject json, int depth)
+        private static readonly Dictionary<Type, string[]> s_Axes = new Dictionary<Type, string[]>
+        {
+            { typeof(Vector2), new[] { "x", "y" } }, { typeof(Vector3), new[] { "x", "y", "z" } },
+            { typeof(Vector4), new[] { "x", "y", "z", "w" } }, { typeof(Quaternion), new[] { "x", "y", "z", "w" } },
+            { typeof(Color), new[] { "r", "g", "b", "a" } }
+        };
+
+        private static void Populate(object target, JObject json, int depth, Func<string, Type, Object> resolve)
         {
             foreach (System.Reflection.FieldInfo f in SerializedFields.Fields(target.GetType()))
             {
                 JToken token = json.GetValue(f.Name, StringComparison.Ordinal) ?? json.GetValue(f.Name, StringComparison.OrdinalIgnoreCase);
                 if (token == null) continue;
-                f.SetValue(target, Convert(token, f.FieldType, depth));
+                f.SetValue(target, Convert(token, f.FieldType, depth, resolve));
             }
             var receiver = target as ISerializationCallbackReceiver;
             if (receiver != null) receiver.OnAfterDeserialize();
         }
 
-        private static object Convert(JToken token, Type t, int depth)
+        // A JSON value as the type. A UnityEngine.Object is given by a string: a Resources path, or what resolve
+        // makes of it. Vectors, quaternions and colours may be arrays.
+        internal static object Convert(JToken token, Type t, int depth, Func<string, Type, Object> resolve)
         {
             if (token.Type == JTokenType.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
             if (typeof(Object).IsAssignableFrom(t))
-                return token.Type == JTokenType.String ? Resources.Load((string)token, t) : null;
+            {
+                if (token.Type != JTokenType.String) return null;
+                return resolve != null ? resolve((string)token, t) : Resources.Load((string)token, t);
+            }
+            string[] axes;
+            if (token is JArray && s_Axes.TryGetValue(t, out axes))
+            {
+                var o = new JObject();
+                if (t == typeof(Color)) o["a"] = 1f;
+                for (int i = 0; i < Math.Min(axes.Length, ((JArray)token).Count); i++) o[axes[i]] = token[i];
+                return o.ToObject(t);
+            }
             Type element = SerializedFields.ElementType(t);
             if (element != null)
             {
@@ -233,17 +276,17 @@ namespace UnityEngine
                 if (t.IsArray)
                 {
                     Array array = Array.CreateInstance(element, items.Count);
-                    for (int i = 0; i < items.Count; i++) array.SetValue(Convert(items[i], element, depth + 1), i);
+                    for (int i = 0; i < items.Count; i++) array.SetValue(Convert(items[i], element, depth + 1, resolve), i);
                     return array;
                 }
                 var list = (IList)Activator.CreateInstance(t);
-                foreach (JToken item in items) list.Add(Convert(item, element, depth + 1));
+                foreach (JToken item in items) list.Add(Convert(item, element, depth + 1, resolve));
                 return list;
             }
             if (token is JObject && !SerializedFields.IsPlainValue(t) && depth < 8)
             {
                 object inst = SerializedFields.NewInstance(t);
-                Populate(inst, (JObject)token, depth + 1);
+                Populate(inst, (JObject)token, depth + 1, resolve);
                 return inst;
             }
             return token.ToObject(t);
