@@ -1,10 +1,32 @@
-// Stand-in for the Unity player (the host's part): loads the game and runs its frames.
+// Stand-in for the Unity player (the host's part): loads the game's assemblies, makes the first scene's start
+// object (a GameObject "Context" with the game's ContextView), runs frames with a fixed time step, and reads
+// plain commands from standard input:
+//   wait <seconds>            runs frames for that long
+//   click <name or path>      NGUI's OnClick sent to the active object ("Button" or "MainMenuView(Clone)/Play")
+//   swipe <left|right|up|down>, tap   a finger (the mouse) on the screen, as the game's input reads it
+//   screen                    prints the active views and their labels' texts
+//   quit                      ends (so does the end of the input)
+// Debug.Log is written to standard output by the engine stand-in.
+using System;
+using System.IO;
+
 namespace UnityPlayer
 {
     public static class Program
     {
         public static int Main(string[] args)
         {
+            Game.Boot();
+            var commands = new Commands(Console.Out);
+            string line;
+            while (!UnityEngine.Host.Player.QuitRequested && (line = Console.In.ReadLine()) != null)
+            {
+                if (!commands.Run(line))
+                {
+                    break;
+                }
+            }
+            Game.Quit();
             return 0;
         }
     }

@@ -1,0 +1,62 @@
+// Stand-in for the Unity player (the host's part): starts the game as Unity starts a built player.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
+using UnityEngine;
+using UnityEngine.Host;
+
+namespace UnityPlayer
+{
+    public static class Game
+    {
+        /// <summary>
+        /// Loads every assembly of the player's folder built against UnityEngine (the game, the SDK and its
+        /// platforms), as Unity loads its Managed folder, then makes the first scene's start object.
+        /// </summary>
+        public static GameObject Boot()
+        {
+            LoadAssemblies();
+            var context = new GameObject("Context");
+            context.AddComponent<WELDAZO.Runner.RunnerContextView>();
+            return context;
+        }
+
+        /// <summary>
+        /// The end of the program: PlayerPrefs are saved, as Unity saves them on exit.
+        /// </summary>
+        public static void Quit()
+        {
+            PlayerPrefs.Save();
+        }
+
+        private static void LoadAssemblies()
+        {
+            var loaded = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name).ToList();
+            foreach (var path in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+            {
+                var name = Path.GetFileNameWithoutExtension(path);
+                if (!loaded.Contains(name) && BuiltAgainstUnity(path))
+                {
+                    Assembly.Load(AssemblyName.GetAssemblyName(path));
+                }
+            }
+        }
+
+        private static bool BuiltAgainstUnity(string path)
+        {
+            using (var stream = File.OpenRead(path))
+            using (var pe = new PEReader(stream))
+            {
+                if (!pe.HasMetadata)
+                {
+                    return false;
+                }
+                var md = pe.GetMetadataReader();
+                return md.AssemblyReferences.Any(r => md.GetString(md.GetAssemblyReference(r).Name) == "UnityEngine");
+            }
+        }
+    }
+}
