@@ -38,7 +38,7 @@ namespace UnityPlayer
                     {
                         return Error("wait takes a number of seconds");
                     }
-                    Player.RunFor(seconds);
+                    Game.Run(seconds);
                     return true;
                 case "click":
                     var target = Find(arg);
@@ -47,7 +47,7 @@ namespace UnityPlayer
                         return Error("no active object '" + arg + "'");
                     }
                     target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-                    Player.Step();
+                    Game.Step();
                     return true;
                 case "swipe":
                     Vector2 direction;
@@ -90,12 +90,12 @@ namespace UnityPlayer
             var middle = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             var end = middle + (Vector3)(direction * (Mathf.Min(Screen.width, Screen.height) / 5f));
             Player.SetMouse(middle, true);
-            Player.Step();
+            Game.Step();
             Player.SetMouse(end, true);
-            Player.Step();
+            Game.Step();
             Player.SetMouse(end, false);
-            Player.Step();
-            Player.Step();
+            Game.Step();
+            Game.Step();
         }
 
         /// <summary>

@@ -25,6 +25,45 @@ namespace UnityPlayer
         }
 
         /// <summary>
+        /// Runs frames until the given (unscaled) seconds have passed.
+        /// </summary>
+        public static void Run(float seconds)
+        {
+            float end = Time.unscaledTime + seconds - Player.TimeStep * 0.001f;
+            while (Time.unscaledTime < end)
+            {
+                Step();
+            }
+        }
+
+        /// <summary>
+        /// One frame. When a level has finished loading in it, every active script gets OnLevelWasLoaded
+        /// with the level's index in the build, before the next frame, as Unity sends it.
+        /// </summary>
+        public static void Step()
+        {
+            var level = Application.loadedLevelName;
+            Player.Step();
+            if (Application.loadedLevelName == level)
+            {
+                return;
+            }
+            var index = Math.Max(0, Array.IndexOf(BuildLevels, Application.loadedLevelName));
+            foreach (var root in Player.RootObjects())
+            {
+                if (root != null && root.activeInHierarchy)
+                {
+                    root.BroadcastMessage("OnLevelWasLoaded", index, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The levels of the build: the first scene (Context), then the main scene.
+        /// </summary>
+        private static readonly string[] BuildLevels = { "Start", "MainScene" };
+
+        /// <summary>
         /// The end of the program: PlayerPrefs are saved, as Unity saves them on exit.
         /// </summary>
         public static void Quit()

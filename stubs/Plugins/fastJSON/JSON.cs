@@ -25,6 +25,8 @@ namespace fastJSON
 
         public object Parse(string json)
         {
+            // No text (a save never written) holds no value.
+            if (string.IsNullOrEmpty(json)) return null;
             using (var reader = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None })
             {
                 return ToPlain(JToken.ReadFrom(reader));

@@ -108,7 +108,7 @@ namespace Game.Tests.Config
             Assert.All(config.GetTable<CharactersConfigTable>().Rows, r => Assert.Contains(r[7], uniforms));
             Assert.All(config.GetTable<RankConfigTable>().Ranks.SelectMany(r => r.questIds), id => Assert.Contains(id, quests));
             Assert.All(config.GetTable<BonusGroupsConfigTable>().Header.Skip(1), id => Assert.Contains(id, bonuses));
-            Assert.Contains(config.GetTable<VariablesConfigTable>().Rows.Single(r => r[0] == "SuperkickBonus")[1],
+            Assert.Contains(config.GetTable<VariablesConfigTable>().Rows.Single(r => r[0] == "SuperkickBonusValue")[1],
                 config.GetTable<BonusGroupsConfigTable>().Rows.Select(r => r[0]));
             Assert.All(config.GetTable<EarnCoinsLinksConfigTable>().Recources, l => Assert.DoesNotContain(l.shopLotId.ToString(), lots.Keys));
         }

@@ -196,17 +196,18 @@ namespace WELDAZO.Runner
 
         /// <summary>
         /// The objects the first scene holds under Context (so they stay when the main scene loads): the UI
-        /// root with its view manager and camera, the sound dispatcher and the level generator with its
-        /// database; the pool, pickups generator and props changer they work with.
+        /// root with its camera, view manager and the views' prefabs (as its description in Resources
+        /// sets them up), the sound dispatcher and the level generator with its database; the pool,
+        /// pickups generator and props changer they work with.
         /// </summary>
         private void MapSceneObjects()
         {
             var context = contextView.transform;
 
-            var uiRoot = new GameObject("UI Root");
-            uiRoot.transform.SetParent(context, false);
-            uiRoot.AddComponent<UICamera>();
-            injectionBinder.Bind<IRootUIViewManager>().ToValue(uiRoot.AddComponent<RootUIViewManager>());
+            var uiRootDescription = Resources.Load<GameObject>("Start/UI Root");
+            var uiRoot = (GameObject)UnityEngine.Object.Instantiate(uiRootDescription, context);
+            uiRoot.name = uiRootDescription.name;
+            injectionBinder.Bind<IRootUIViewManager>().ToValue(uiRoot.GetComponent<RootUIViewManager>());
 
             var sound = new GameObject("SoundDispatcher");
             sound.transform.SetParent(context, false);
@@ -226,40 +227,22 @@ namespace WELDAZO.Runner
         }
 
         /// <summary>
-        /// The objects the main scene holds, made when it has loaded, under "Views" (the loader then
-        /// moves it under Context): the level, the camera, the player and the frame updates.
+        /// The objects a loaded level holds. The main scene's are under "Views" (the loader then moves
+        /// it under Context): the level with the level's prefabs, the player, the camera, the frame
+        /// updates and the tutorial, as its description in Resources sets them up.
         /// </summary>
         public void CreateLevelObjects(string level)
         {
-            if (level != Consts.Scene.MainScene.ToString())
+            var description = Resources.Load<GameObject>(level + "/Views");
+            if (description == null)
             {
                 return;
             }
 
-            var views = new GameObject("Views");
-
-            var levelView = new GameObject("Level");
-            levelView.SetActive(false);
-            levelView.transform.SetParent(views.transform, false);
-            levelView.AddComponent<LevelView>().Prefabs = Resources.LoadAll<GameObject>("Level/Prefabs");
-            levelView.SetActive(true);
-
-            var camera = new GameObject("GameCamera");
-            camera.transform.SetParent(views.transform, false);
-            camera.AddComponent<Camera>();
-            camera.AddComponent<GameCameraView>();
-
-            var player = new GameObject("Player");
-            player.transform.SetParent(views.transform, false);
-            player.AddComponent<PlayerView>();
-
-            var update = new GameObject("GameUpdate");
-            update.transform.SetParent(views.transform, false);
-            update.AddComponent<GameUpdateView>();
-
-            var tutorial = new GameObject("Tutorial");
-            tutorial.transform.SetParent(views.transform, false);
-            tutorial.AddComponent<TutorialView>();
+            var views = (GameObject)UnityEngine.Object.Instantiate(description);
+            views.name = description.name;
+            views.GetComponentInChildren<LevelView>(true).Prefabs = Resources.LoadAll<GameObject>("Level/Prefabs");
+            views.SetActive(true);
         }
 
         private void MapMediators()

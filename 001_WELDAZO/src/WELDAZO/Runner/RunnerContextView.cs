@@ -15,8 +15,6 @@ namespace WELDAZO.Runner
         [SerializeField]
         private string _apiToken = "WELDAZO";
 
-        private string _loadedLevel;
-
         public string ApiToken
         {
             get { return _apiToken; }
@@ -24,24 +22,17 @@ namespace WELDAZO.Runner
 
         private void Awake()
         {
-            _loadedLevel = Application.loadedLevelName;
             var runnerContext = new RunnerContext(this);
             context = runnerContext;
             runnerContext.Start();
         }
 
         /// <summary>
-        /// Engine scenes are not written: when a level has loaded, the objects it holds are made here,
-        /// before any other script of that frame reads them.
+        /// Engine scenes are not written: the objects a loaded level holds are made here.
         /// </summary>
-        private void Update()
+        private void OnLevelWasLoaded(int level)
         {
-            if (Application.loadedLevelName == _loadedLevel)
-            {
-                return;
-            }
-            _loadedLevel = Application.loadedLevelName;
-            ((RunnerContext)context).CreateLevelObjects(_loadedLevel);
+            ((RunnerContext)context).CreateLevelObjects(Application.loadedLevelName);
         }
     }
 }

@@ -1,12 +1,20 @@
 // Part of the NGUI stand-in (a small working replacement of the NGUI UI library).
-// EventDelegate: a callback kept in the lists NGUI components fire (onClick, onChange, onFinished).
+// EventDelegate: a callback kept in the lists NGUI components fire (onClick, onChange, onFinished); one set
+// in a prefab names its target script and the method (without parameters) to call on it.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
 
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
-	private Callback mCallback;
+	[SerializeField] private MonoBehaviour mTarget;
+	[SerializeField] private string mMethodName;
+
+	[NonSerialized] private Callback mCallback;
 
 	/// <summary>
 	/// A one-shot delegate is taken out of its list after it has run once.
@@ -22,6 +30,11 @@ public class EventDelegate
 
 	public bool Execute()
 	{
+		if (mCallback == null && mTarget != null && !string.IsNullOrEmpty(mMethodName))
+		{
+			var method = mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			if (method != null) mCallback = (Callback)Delegate.CreateDelegate(typeof(Callback), mTarget, method);
+		}
 		if (mCallback == null) return false;
 		mCallback();
 		return true;

@@ -15,6 +15,7 @@ using WELDAZO.Runner.Utility;
 using WELDAZO.Runner.Commands.Enums;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Params;
+using WELDAZO.Generic.Extensions;
 
 namespace WELDAZO.Runner.Views {
     public class LevelView : View {
@@ -293,6 +294,8 @@ namespace WELDAZO.Runner.Views {
                     batching.SpawnBatchableObject(bachableObj);
                 }
             }
+
+            ObjectsPlaced.Dispatch();
         }
 
         public void PlaceRegeneratedPickups(int end, float runningSpeed, float animSpeed)

@@ -15,7 +15,7 @@ namespace WELDAZO.Runner.Model.Config {
             foreach (var name in new[] { "TimeCard", "RateGameShowRate", "EventPosterShowRate", "FacebookPosterShowRate" }) {
                 res &= ValidateSetting(name, ValidateFloat);
             }
-            res &= ValidateSetting("SuperkickBonus", ValidateString);
+            res &= ValidateSetting("SuperkickBonusValue", ValidateString);
             if (FindRow("SettingChangeTau") >= 0) {
                 res &= ValidateSetting("SettingChangeTau", ValidateFloat);
             }
