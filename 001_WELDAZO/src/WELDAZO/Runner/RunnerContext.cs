@@ -41,7 +41,7 @@ namespace WELDAZO.Runner
         /// The MonoBehaviour that runs the coroutines of objects that are not MonoBehaviours (the
         /// ContextView, kept across scene loads).
         /// </summary>
-        public static MonoBehaviour MonoInstance { get; private set; }
+        public static MonoBehaviour MonoInstance { get; set; }
 
         /// <summary>
         /// Ids of the remote content that may hold the config bundle, tried in order.
