@@ -57,9 +57,13 @@ namespace WELDAZO.Runner.UI.NGUI
 
         public State CurrState { get; protected set; }
 
+        /// <summary>
+        /// A view turned off from outside (as the loader turns off the views it made early) is not
+        /// showing, whatever its state.
+        /// </summary>
         public bool IsShowing
         {
-            get { return CurrState == State.Opening || CurrState == State.Opened; }
+            get { return (CurrState == State.Opening || CurrState == State.Opened) && gameObject.activeSelf; }
         }
 
         public virtual bool IsFullScreen
