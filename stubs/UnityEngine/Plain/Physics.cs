@@ -238,7 +238,8 @@ namespace UnityEngine
             return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
+        // The layer collision matrix: layers set apart neither trigger nor block each other (Core/PhysicsWorld.cs).
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { PhysicsWorld.IgnoreLayers(layer1, layer2, ignore); }
     }
 
     public struct LayerMask
