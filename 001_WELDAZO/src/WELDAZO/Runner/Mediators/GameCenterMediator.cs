@@ -286,7 +286,7 @@ namespace WELDAZO.Runner.Mediators
 		private void BuyCurrency(ShopLot bankLot, int needMore)
 		{
 			// Only a lot whose ObjId is "Toot" opens toot offers. Any other lot opens gold offers.
-			var bankType = (bankLot.ObjId == "Toot"? SpecialOfferType.Toots: SpecialOfferType.Gold);
+			var bankType = (bankLot.ObjId == "Toot"? SpecialOfferType.Whistles: SpecialOfferType.Coins);
 
 			var offersPopup = ViewManager.ShowPopup<SpecialOffersView>();
 			offersPopup.SetData(bankType, Shop.GetSpecialOffers(bankType), needMore);

@@ -326,7 +326,7 @@ namespace WELDAZO.Runner.Mediators
         {
             StatsSender.PurchaseStartedFrom = PurchaseScreen.ShopBoostsNotEnoughtCoins;
             
-            SpecialOfferType type = bankLot.ObjId == "Toot" ? SpecialOfferType.Toot : SpecialOfferType.Coins;
+            SpecialOfferType type = bankLot.ObjId == "Toot" ? SpecialOfferType.Whistles : SpecialOfferType.Coins;
             ViewManager.ShowPopup<SpecialOffersView>().SetData(type, Shop.GetSpecialOffers(type), needMore);
             View.IsButtonsEnabled = false;
 
