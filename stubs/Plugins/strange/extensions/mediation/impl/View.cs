@@ -38,7 +38,8 @@ namespace strange.extensions.mediation.impl
                 _context.RemoveView(this);
         }
 
-        /// The context of the nearest ContextView above (or on) this object, else the first context.
+        /// The context of the nearest ContextView above (or on) this object, else the first context
+        /// while its ContextView lives.
         /// A view that finds none in Awake tries again in Start; none then is an error.
         private void RegisterWithContext(bool finalTry)
         {
@@ -49,7 +50,9 @@ namespace strange.extensions.mediation.impl
                 if (contextView != null)
                     context = contextView.context as Context;
             }
-            context = context ?? Context.firstContext;
+            // A first context whose ContextView is gone (the scene was torn down) takes no views.
+            if (context == null && Context.firstContext != null && Context.firstContext.contextView != null)
+                context = Context.firstContext;
             if (context == null)
             {
                 if (finalTry)
