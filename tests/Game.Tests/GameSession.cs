@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Host;
+using WELDAZO.Runner;
+using WELDAZO.Runner.Views;
+using Commands = UnityPlayer.Commands;
+using PlayerGame = UnityPlayer.Game;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The game started as the player starts it (Context with the game's ContextView, the shipped
+    /// config and Resources), on saves of its own, driven by the player's frames and commands.
+    /// </summary>
+    public class GameSession : IDisposable
+    {
+        private readonly string _saves = Path.Combine(Path.GetTempPath(), "WELDAZO-tests", Path.GetRandomFileName());
+        private readonly Commands _commands = new Commands(TextWriter.Null);
+
+        /// <summary>A fresh engine on this session's saves (PlayerPrefs and the SDK's local data), then the start.</summary>
+        public void Boot()
+        {
+            Player.Reset();
+            Player.PrefsPath = Path.Combine(_saves, "PlayerPrefs.json");
+            Player.DataPath = _saves;
+            PlayerGame.Boot();
+        }
+
+        /// <summary>Boots on an empty save, creates the account the first boot asks for, and waits for the main menu.</summary>
+        public void BootToMainMenu()
+        {
+            Boot();
+            Assert(RunUntil(IsShowing<AccountView>, 120), "the account window");
+            Command("click Create");
+            Assert(RunUntil(IsShowing<MainMenuView>, 30), "the main menu");
+        }
+
+        /// <summary>A player command: click, swipe, tap, wait...</summary>
+        public bool Command(string line)
+        {
+            return _commands.Run(line);
+        }
+
+        public T Get<T>()
+        {
+            return RunnerContext.GetInstance<T>();
+        }
+
+        public bool IsShowing<T>() where T : WELDAZO.Runner.UI.NGUI.BaseUIView
+        {
+            return Get<IRootUIViewManager>().IsShowing<T>();
+        }
+
+        public bool RunUntil(Func<bool> done, float seconds)
+        {
+            var end = Time.unscaledTime + seconds;
+            while (!done())
+            {
+                if (Time.unscaledTime >= end)
+                {
+                    return false;
+                }
+                PlayerGame.Step();
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+            Player.Reset();
+            if (Directory.Exists(_saves))
+            {
+                Directory.Delete(_saves, true);
+            }
+        }
+
+        private static void Assert(bool reached, string what)
+        {
+            if (!reached)
+            {
+                throw new InvalidOperationException("The game did not reach " + what);
+            }
+        }
+    }
+}
