@@ -393,7 +393,7 @@ namespace WELDAZO.Runner.Model
 
         private bool Matches(QuestInfo info, RunningGameEvent gameEvent)
         {
-            return (info.ActionMask & gameEvent.GameAction) != 0
+            return info.ActionMask == gameEvent.GameAction
                 && info.NameMask.Match(gameEvent.ObjectName)
                 && info.PowerupTypeMask.Match(gameEvent.ActivePowerups)
                 && (!info.IsShielded || gameEvent.IsShielded)
