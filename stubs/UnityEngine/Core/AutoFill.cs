@@ -2,6 +2,9 @@
 // is added, each null serialized field of type GameObject or of a concrete Component type gets a blank child
 // object named after the field; arrays and lists of them get empty collections, except collections of an
 // abstract component type, which get one blank prefab (kept out of the scene) per concrete subclass.
+// As Unity's serializer leaves them, serialized fields of a [Serializable] plain class are never null: a null one
+// gets a new instance, a null list or array of them an empty one (null items new instances), and so on for their
+// own serialized fields, down to Unity's serialization depth limit; references inside them are left as they are.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,6 +14,7 @@ namespace UnityEngine
 {
     internal static class AutoFill
     {
+        private const int MaxDepth = 7;
         private static readonly List<Type> s_Building = new List<Type>();
         private static readonly Dictionary<Type, GameObject> s_Prefabs = new Dictionary<Type, GameObject>();
         private static readonly Dictionary<Type, Type[]> s_Subclasses = new Dictionary<Type, Type[]>();
@@ -31,9 +35,13 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in SerializedFields.Fields(ct))
                 {
-                    if (f.GetValue(c) != null) continue;
-                    object value = Make(c, f);
-                    if (value != null) f.SetValue(c, value);
+                    object value = f.GetValue(c);
+                    if (value == null)
+                    {
+                        value = Make(c, f);
+                        if (value != null) f.SetValue(c, value);
+                    }
+                    if (value != null) FillData(value, 1);
                 }
             }
             finally
@@ -47,9 +55,58 @@ namespace UnityEngine
             return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
         }
 
+        // A class Unity serializes by value: [Serializable], not an engine object, string, list or array.
+        private static bool IsData(Type t)
+        {
+            return t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && SerializedFields.ElementType(t) == null
+                && SerializedFields.IsSerializableType(t);
+        }
+
+        // A value for a null field of plain data: a new instance, or an empty list or array of them; else null.
+        private static object NewData(Type t)
+        {
+            if (IsData(t)) return SerializedFields.NewInstance(t);
+            Type element = SerializedFields.ElementType(t);
+            if (element == null || !IsData(element)) return null;
+            return t.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(t);
+        }
+
+        // The plain data inside a serialized value: null items of a list or array of plain data, and null plain data
+        // fields of a plain data object, get new values, down to the depth limit.
+        private static void FillData(object value, int depth)
+        {
+            if (depth > MaxDepth) return;
+            Type t = value.GetType();
+            Type element = SerializedFields.ElementType(t);
+            if (element != null)
+            {
+                if (!IsData(element)) return;
+                var items = (IList)value;
+                for (int i = 0; i < items.Count; i++)
+                {
+                    if (items[i] == null) items[i] = SerializedFields.NewInstance(element);
+                    FillData(items[i], depth + 1);
+                }
+                return;
+            }
+            if (!IsData(t)) return;
+            foreach (FieldInfo f in SerializedFields.Fields(t))
+            {
+                object v = f.GetValue(value);
+                if (v == null && depth < MaxDepth)
+                {
+                    v = NewData(f.FieldType);
+                    if (v != null) f.SetValue(value, v);
+                }
+                if (v != null) FillData(v, depth + 1);
+            }
+        }
+
         private static object Make(Component owner, FieldInfo f)
         {
             Type ft = f.FieldType;
+            object data = NewData(ft);
+            if (data != null) return data;
             Type element = SerializedFields.ElementType(ft);
             if (element != null)
             {
