@@ -8,7 +8,7 @@
 //    blank prefab); asked for as Object, the extension picks the type (.prefab GameObject, .mat Material,
 //    .png Texture2D, .wav AudioClip, .controller RuntimeAnimatorController, .anim AnimationClip, .ttf Font ...);
 //  - a non-empty .prefab file is a JSON description of the prefab (Services/Prefabs.cs); asked for as a component
-//    type, a prefab gives its root's component of that type;
+//    type (Load or LoadAll), a prefab gives its root's component of that type;
 //  - a non-empty .controller file is an animator controller's states as JSON (Services/Animator.cs).
 // Loaded assets are kept out of the scene and cached per path.
 using System;
@@ -83,7 +83,8 @@ namespace UnityEngine
 
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 
-        // Every asset of the type in the folder and its subfolders (each file loaded as what its extension makes it).
+        // Every asset of the type in the folder and its subfolders (each file loaded as what its extension makes it;
+        // for a component type, the root component of each prefab that has one).
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             var result = new List<Object>();
@@ -100,8 +101,8 @@ namespace UnityEngine
                     string rel = Path.GetRelativePath(root, f).Replace('\\', '/');
                     string assetPath = Path.HasExtension(rel) ? rel.Substring(0, rel.Length - Path.GetExtension(rel).Length) : rel;
                     if (!seen.Add(assetPath)) continue;
-                    Object o = Load(assetPath, typeof(ScriptableObject).IsAssignableFrom(type) ? type : typeof(Object));
-                    if (o != null && type.IsInstanceOfType(o)) result.Add(o);
+                    Object o = Match(Load(assetPath, typeof(ScriptableObject).IsAssignableFrom(type) ? type : typeof(Object)), type);
+                    if (o != null) result.Add(o);
                 }
             }
             else
