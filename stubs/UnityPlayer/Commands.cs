@@ -42,11 +42,18 @@ namespace UnityPlayer
                     return true;
                 case "click":
                     var target = Find(arg);
-                    if (target == null)
+                    if (target != null)
                     {
-                        return Error("no active object '" + arg + "'");
+                        target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
                     }
-                    target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                    else if (Player.GuiButtons().Contains(arg))
+                    {
+                        Player.PressGuiButton(arg);
+                    }
+                    else
+                    {
+                        return Error("no active object or GUI button '" + arg + "'");
+                    }
                     Game.Step();
                     return true;
                 case "swipe":
@@ -150,7 +157,8 @@ namespace UnityPlayer
 
         /// <summary>
         /// Each active view (its type and object name), then the texts of its active labels that show any,
-        /// those of views inside it under that view.
+        /// those of views inside it under that view; then the buttons of an open IMGUI dialog (those the last
+        /// OnGUI pass drew).
         /// </summary>
         private void PrintScreen()
         {
@@ -164,6 +172,15 @@ namespace UnityPlayer
                     {
                         _out.WriteLine("  " + label.name + ": " + label.text);
                     }
+                }
+            }
+            var buttons = Player.GuiButtons();
+            if (buttons.Length > 0)
+            {
+                _out.WriteLine("[GUI]");
+                foreach (var text in buttons)
+                {
+                    _out.WriteLine("  button: " + text);
                 }
             }
             _out.WriteLine("--------------");

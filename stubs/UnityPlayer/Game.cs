@@ -14,11 +14,13 @@ namespace UnityPlayer
     {
         /// <summary>
         /// Loads every assembly of the player's folder built against UnityEngine (the game, the SDK and its
-        /// platforms), as Unity loads its Managed folder, then makes the first scene's start object.
+        /// platforms), as Unity loads its Managed folder, sets the build's levels (the first scene, then the main
+        /// scene), then makes the first scene's start object.
         /// </summary>
         public static GameObject Boot()
         {
             LoadAssemblies();
+            Player.Levels = new[] { "Start", "MainScene" };
             var context = new GameObject("Context");
             context.AddComponent<WELDAZO.Runner.RunnerContextView>();
             return context;
@@ -37,31 +39,12 @@ namespace UnityPlayer
         }
 
         /// <summary>
-        /// One frame. When a level has finished loading in it, every active script gets OnLevelWasLoaded
-        /// with the level's index in the build, before the next frame, as Unity sends it.
+        /// One frame (a level loaded in it sends OnLevelWasLoaded with its index in the build's levels).
         /// </summary>
         public static void Step()
         {
-            var level = Application.loadedLevelName;
             Player.Step();
-            if (Application.loadedLevelName == level)
-            {
-                return;
-            }
-            var index = Math.Max(0, Array.IndexOf(BuildLevels, Application.loadedLevelName));
-            foreach (var root in Player.RootObjects())
-            {
-                if (root != null && root.activeInHierarchy)
-                {
-                    root.BroadcastMessage("OnLevelWasLoaded", index, SendMessageOptions.DontRequireReceiver);
-                }
-            }
         }
-
-        /// <summary>
-        /// The levels of the build: the first scene (Context), then the main scene.
-        /// </summary>
-        private static readonly string[] BuildLevels = { "Start", "MainScene" };
 
         /// <summary>
         /// The end of the program: PlayerPrefs are saved, as Unity saves them on exit.

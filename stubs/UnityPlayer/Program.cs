@@ -2,9 +2,10 @@
 // object (a GameObject "Context" with the game's ContextView), runs frames with a fixed time step, and reads
 // plain commands from standard input:
 //   wait <seconds>            runs frames for that long
-//   click <name or path>      NGUI's OnClick sent to the active object ("Button" or "MainMenuView(Clone)/Play")
+//   click <name or path>      NGUI's OnClick sent to the active object ("Button" or "MainMenuView(Clone)/Play"),
+//                             else the IMGUI button with that text pressed (the SDK's test-purchase "Buy")
 //   swipe <left|right|up|down>, tap   a finger (the mouse) on the screen, as the game's input reads it
-//   screen                    prints the active views and their labels' texts
+//   screen                    prints the active views and their labels' texts, and an IMGUI dialog's buttons
 //   quit                      ends (so does the end of the input)
 // Debug.Log is written to standard output by the engine stand-in.
 using System;

@@ -1,6 +1,6 @@
 // Part of the Unity engine stand-in: the scene (root objects), component life cycle (Awake, OnEnable, Start,
-// Update, LateUpdate, OnDisable, OnDestroy), destruction at frame end, level loads, the frame loop, and the
-// application messages the host sends (OnApplicationPause, OnApplicationFocus, OnApplicationQuit).
+// Update, LateUpdate, OnGUI, OnDisable, OnDestroy), destruction at frame end, level loads (OnLevelWasLoaded), the
+// frame loop, and the application messages the host sends (OnApplicationPause, OnApplicationFocus, OnApplicationQuit).
 using System;
 using System.Collections.Generic;
 
@@ -303,6 +303,7 @@ namespace UnityEngine
                 LoadedLevelName = load.Level;
                 Time.LevelLoaded();
                 load.Operation.m_IsDone = true;
+                SendToAll("OnLevelWasLoaded", Array.IndexOf(Host.Player.Levels, load.Level));
             }
         }
 
@@ -343,6 +344,9 @@ namespace UnityEngine
             Coroutines.ResumeAfterUpdate();
             Animator.UpdateAll();
             CallOnEnabled("LateUpdate", true);
+            GUI.BeginPass();
+            CallOnEnabled("OnGUI", true);
+            GUI.EndPass();
             Coroutines.ResumeEndOfFrame();
             RunDestroys();
             RunLoads();

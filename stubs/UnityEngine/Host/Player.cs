@@ -66,6 +66,9 @@ namespace UnityEngine.Host
         public static string DeviceId { get; set; } = "linux-player";
         public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
+        // The levels of the build, in order: OnLevelWasLoaded gets a loaded level's index here (-1 if not listed).
+        public static string[] Levels { get; set; } = new string[0];
+
         private static string Env(string name)
         {
             string v = Environment.GetEnvironmentVariable(name);
@@ -88,10 +91,12 @@ namespace UnityEngine.Host
             ScreenHeight = 1280;
             ScreenDpi = 320f;
             Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Levels = new string[0];
+            GUI.Reset();
         }
 
-        // One frame: input latch, pending Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate,
-        // end-of-frame coroutines, destroys, then level loads asked for in an earlier frame.
+        // One frame: input latch, pending Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, OnGUI,
+        // end-of-frame coroutines, destroys, then level loads asked for in an earlier frame (OnLevelWasLoaded).
         public static void Step() { Engine.Frame(); }
 
         public static void Step(int frames)
@@ -143,6 +148,12 @@ namespace UnityEngine.Host
         public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
 
         public static void SetAxis(string axisName, float value) { Input.SetAxis(axisName, value); }
+
+        // The next OnGUI pass presses the IMGUI button (GUI.Button, GUILayout.Button) whose text is this.
+        public static void PressGuiButton(string text) { GUI.Press(text); }
+
+        // The texts of the IMGUI buttons drawn in the last OnGUI pass, in order (an open dialog's buttons).
+        public static string[] GuiButtons() { return GUI.LastButtons(); }
 
         // The scene's root objects, in creation order (prefabs and loaded assets are not in the scene).
         public static GameObject[] RootObjects() { return Engine.Roots(); }

@@ -1,5 +1,9 @@
-// Part of the Unity engine stand-in: immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin). Plain: nothing is
-// drawn, buttons are never pressed, styles keep what is set.
+// Part of the Unity engine stand-in: immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin). Nothing is drawn and
+// styles keep what is set. OnGUI runs once a frame (Core/Engine.cs); in it a window calls its function, and a
+// button returns true when its text is the one the host pressed for this pass (Host.Player.PressGuiButton); the
+// texts of the buttons a pass drew are kept for the host.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum TextAnchor
@@ -108,8 +112,47 @@ namespace UnityEngine
         public static int depth { get; set; }
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+        private static string s_Requested;
+        private static string s_Pressed;
+        private static readonly List<string> s_Drawn = new List<string>();
+        private static string[] s_LastDrawn = new string[0];
+
+        internal static void Press(string text) { s_Requested = text; }
+
+        internal static string[] LastButtons() { return s_LastDrawn; }
+
+        internal static void BeginPass()
+        {
+            s_Pressed = s_Requested;
+            s_Requested = null;
+            s_Drawn.Clear();
+        }
+
+        internal static void EndPass()
+        {
+            s_Pressed = null;
+            s_LastDrawn = s_Drawn.ToArray();
+        }
+
+        internal static void Reset()
+        {
+            s_Requested = s_Pressed = null;
+            s_Drawn.Clear();
+            s_LastDrawn = new string[0];
+        }
+
+        // A button drawn in this pass: true once, for the first enabled one with the pressed text.
+        internal static bool Pressed(string text)
+        {
+            if (text == null) return false;
+            s_Drawn.Add(text);
+            if (!enabled || text != s_Pressed) return false;
+            s_Pressed = null;
+            return true;
+        }
+
+        public static bool Button(Rect position, string text) { return Pressed(text); }
+        public static bool Button(Rect position, string text, GUIStyle style) { return Pressed(text); }
         public static bool Button(Rect position, Texture image) { return false; }
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
@@ -118,16 +161,22 @@ namespace UnityEngine
         public static void DrawTexture(Rect position, Texture image) { }
         public static string TextField(Rect position, string text) { return text; }
         public static bool Toggle(Rect position, bool value, string text) { return value; }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
-        public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
-        public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { return clientRect; }
+        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return DoWindow(id, clientRect, func); }
+        public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text) { return DoWindow(id, clientRect, func); }
+        public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { return DoWindow(id, clientRect, func); }
+
+        private static Rect DoWindow(int id, Rect clientRect, WindowFunction func)
+        {
+            if (func != null) func(id);
+            return clientRect;
+        }
         public static void DragWindow() { }
     }
 
     public sealed class GUILayout
     {
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Pressed(text); }
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static void Box(string text, params GUILayoutOption[] options) { }
