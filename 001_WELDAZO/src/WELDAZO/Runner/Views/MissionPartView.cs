@@ -97,6 +97,9 @@ namespace WELDAZO.Runner.Views
 
         private void UpdateProgressText()
         {
+            // The screen fills its rows when its mediator registers, in the screen's own Awake,
+            // which comes before the rows' Awake.
+            if (this._progressText == null) this.Awake();
             // The progress number fills {0} and the localized text follows it, e.g. 7 and "runs"
             // gives "7 runs"; null shows as 0.
             this._progressText.text = string.Format("{0} " + this._progressTxt, (this._progress.HasValue ? this._progress.Value : 0u).ToString());

@@ -70,12 +70,13 @@ namespace WELDAZO.Runner.Views
     
     public override void Show()
     {
+      // Shown first: the countdown coroutine starts only on an active view.
+      base.Show();
       var state = RunnerContext.GetInstance<IGameState>();
       if (state != null)
       {
         CurrReward = state.CurrTimeReward;
       }
-      base.Show();
     }
 
     public TimeReward CurrReward 
