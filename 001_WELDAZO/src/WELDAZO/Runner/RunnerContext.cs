@@ -122,6 +122,7 @@ namespace WELDAZO.Runner
             commandBinder.Bind<GameCenterGetUniformSignal>().To<GameCenterActionCommand>();
             commandBinder.Bind<ShowAccountWindowSignal>().To<ShowNewAccountCommand>();
             commandBinder.Bind<ShowGameCenterSignal>().To<ShowGameCenterCommand>();
+            commandBinder.Bind<ShowAwardsSignal>().To<ShowAwardsCommand>();
             commandBinder.Bind<ShowSettingsSignal>().To<ShowSettingsCommand>();
             commandBinder.Bind<ShowShopSignal>().To<ShowShopCommand>();
             commandBinder.Bind<SaveDataSignal>().To<SaveDataCommand>();
@@ -259,6 +260,7 @@ namespace WELDAZO.Runner
             mediationBinder.Bind<StartSegmentView>().To<StartSegmentMediator>();
             mediationBinder.Bind<TutorialView>().To<TutorialMediator>();
             mediationBinder.Bind<AccountView>().To<AccountMediator>();
+            mediationBinder.Bind<AwardsView>().To<AwardsMediator>();
             mediationBinder.Bind<BagOpeningView>().To<BagOpeningMediator>();
             mediationBinder.Bind<BuyCurrencyView>().To<BuyCurrencyMediator>();
             mediationBinder.Bind<ContestLoginContainerView>().To<ContestLoginMediator>();
