@@ -189,7 +189,7 @@ namespace WELDAZO.Runner.Commands
                 this.ProtectedCrashSignal.Dispatch();
                 this.ClearTrackSignal.Dispatch(this.GameState.PlayerPosition.z - 1.5f);
                 // Restricted lane hits continue the game after a shielded crash.
-                if ( collisionParams.CollidedWith.CompareTag("RestrictedLane"))
+                if ( collisionParams.CollidedWith != null && collisionParams.CollidedWith.CompareTag("RestrictedLane"))
                 {
                     this.ContinueGameSignal.Dispatch();
                 }
@@ -197,7 +197,8 @@ namespace WELDAZO.Runner.Commands
             else
             {
                 var crashType = PlayerCollisionParams.CrashType.Default;
-                var obstacle = collisionParams.CollidedWith.GetComponent<MovingObstacle>();
+                // A fall off the level is reported with no collider: a crash of the default type.
+                var obstacle = collisionParams.CollidedWith != null ? collisionParams.CollidedWith.GetComponent<MovingObstacle>() : null;
                 // Moving-obstacle crash types apply only to front hits while the obstacle is still
                 // moving.
                 if (obstacle && !obstacle.FinishedMoving && collisionParams.Stumble == PlayerCollisionParams.StumbleType.Front)

@@ -15,7 +15,7 @@ namespace WELDAZO.Runner.Views
         /// count as straight, middle or normal.
         /// </summary>
         [SerializeField]
-        private Vector3 _stubmleTolerance = new Vector3(0.2f, 0.3f, 0.2f);
+        private Vector3 _stubmleTolerance = new Vector3(0.05f, 0.2f, 0.02f);
 
         /// <summary>
         /// Every stumble is only a stumble: no warning and no red card.

@@ -259,7 +259,8 @@ namespace WELDAZO.Runner.Views {
 
             var newBachableObjectsOnStart = new List<GameObject>();
 		
-            foreach (var segment in _segments)
+            // A copy: segments added while this pass waits a frame lie past its end.
+            foreach (var segment in _segments.ToList())
             {
                 PlaceObstacles(segment, obstacleGroupTmp, end, runningSpeed, animSpeed, newBachableObjectsOnStart);
                 PlaceTriggers(segment, end);

@@ -164,10 +164,8 @@ namespace WELDAZO.Runner.Views
 
         protected override void Awake()
         {
-            base.Awake();
-
-            // The mission panel is built once in Awake. Its MissionPartView children are the slots
-            // that SetValues fills.
+            // The mission panel is built once in Awake, before base.Awake registers the mediator,
+            // whose first refresh fills its MissionPartView slots through SetValues.
             _missionPanel =
                 GameObjectUtils.InstantiatePrefab(_missionsPanelPrefab, _missionsPanelTransform)
                     .GetComponent<MissionStandalonePanel>();
@@ -183,6 +181,8 @@ namespace WELDAZO.Runner.Views
                 GameObjectUtils.InstantiatePrefabAndGetComponent<DailyChallengePausePanelView>(
                     _dailyChallengePanelPrefab, _dailyChallengePanelTransform).CheckNull(
                         "Couldn't find DailyChallengePausePanelView!");
+
+            base.Awake();
         }
         #endregion
 
