@@ -393,7 +393,7 @@ namespace WELDAZO.Runner.Model
 
         private bool Matches(QuestInfo info, RunningGameEvent gameEvent)
         {
-            return info.ActionMask == gameEvent.GameAction
+            return (info.ActionMask & gameEvent.GameAction) != 0
                 && info.NameMask.Match(gameEvent.ObjectName)
                 && info.PowerupTypeMask.Match(gameEvent.ActivePowerups)
                 && (!info.IsShielded || gameEvent.IsShielded)
