@@ -29,7 +29,7 @@ namespace WELDAZO.Runner.Controllers
 
         private TAdState _earnCoinsAdState;
         public event Action<TAdState> EarnCoinsStateChanged;
-        private ChartboostSDK.CBLocation _chartboostLocation;
+        private ChartboostSDK.CBLocation _chartboostLocation = CBLocation.HomeScreen;
         private bool _chartboostInited = false;
         private string _chartboost_AppId;
         private bool _fuseInited = false;
@@ -187,9 +187,9 @@ namespace WELDAZO.Runner.Controllers
         /// <returns>Корутину</returns>
         IEnumerator LazyInit()
         {
-            // The injected dependencies arrive after construction, so initialisation waits one
-            // frame at a time until none of them is null.
-            while (InitObjects.FirstOrDefault(o => o == null) != null)
+            // The injected dependencies arrive after construction, and the config tables are loaded
+            // later still, so initialisation waits one frame at a time until both are there.
+            while (InitObjects.Any(o => o == null) || !Config.IsInited)
             {
                 yield return null;
             }
@@ -204,6 +204,7 @@ namespace WELDAZO.Runner.Controllers
             Chartboost.didCloseInterstitial += OnDidCloseInterstitial;
             Chartboost.didClickInterstitial += OnDidDisplayInterstitial;
             Chartboost.shouldDisplayInterstitial += OnShouldDisplayInterstitial;
+            _chartboostInited = true;
             
             CheckViewLimit();
             CashChartboostAd();
@@ -400,8 +401,8 @@ namespace WELDAZO.Runner.Controllers
             if (!soundMute)
                 Sounds.BaseMelody();
             UIManager.HideModal<LoadingPopupView>();
-            // A closed ad with no reward callback yields adNone instead of adViewed.
-            EarnCoinsAdState = _rewardRecieved ? TAdState.adViewed : TAdState.adNone;
+            // A closed ad with no reward callback yields adNone instead of adRewardReceived.
+            EarnCoinsAdState = _rewardRecieved ? TAdState.adRewardReceived : TAdState.adNone;
             // The shown ad is used up, so the next StartCacheVideo must preload a new one.
             _rewardRecieved = _lastCasheAdResult = false;
             StartCacheVideo();
@@ -418,7 +419,7 @@ namespace WELDAZO.Runner.Controllers
         public void StartShowingEarnCoinsAd()
         {
             // Shows the cached ad if there is one. Otherwise it triggers caching instead.
-            if (!_fuseInited) return;
+            if (!IsInited) return;
             if (_lastCasheAdResult)
             {
                 RunnerContext.MonoInstance.StartCoroutine(ShowEarnCoinsAdCoroutine(_config.Fuse_ZoneId));

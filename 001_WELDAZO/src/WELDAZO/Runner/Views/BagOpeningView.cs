@@ -871,7 +871,6 @@ namespace WELDAZO.Runner.Views
 
         protected override void Awake()
         {
-            base.Awake();
             MoneyPanelView =
                 (GameObjectUtils.InstantiatePrefab<MoneyPanelView>(_moneyPanelPrefab, _moneyPanelMountpoint))
                 .GetComponent<MoneyPanelView>();
@@ -879,6 +878,8 @@ namespace WELDAZO.Runner.Views
             // Automatic updates are off, so the panel shows only what UpdateMoneyPanel pushes.
             MoneyPanelView.AutoUpdateValues = false;
             MoneyPanelView.HidePlus = true;
+            // The mediator registers in the base Awake and reads the money panel made above.
+            base.Awake();
             _unopenedShow.Stop(true);
             // These flags open the buy buttons once the prize popup or the offer panel has fully
             // appeared.

@@ -186,14 +186,13 @@ namespace WELDAZO.Runner.Views
       _gridBoosts.Setup(this, ShopEventType.GetItems, HeaderType.SPECIALS_HEADER, HeaderType.SINGLE_USE_HEADER, HeaderType.UPGRADES_HEADER);
       _gridEarnItems.Setup(this, ShopEventType.EarnItems, HeaderType.EARN_COINS);
       _gridStore.Setup(this, ShopEventType.Store, HeaderType.GET_COINS_HEADER, HeaderType.GET_TOOTS_HEADER);
+      _scrollView = _scrollPanel.GetComponent<UIScrollView>();
 
       base.Awake();
     }
 
     protected override void Start()
     {
-      _scrollView = _scrollPanel.GetComponent<UIScrollView>();
-
       _shopTabs.TabChanged += OnTabChanged;
       _shopTabs.TabButtonClicked += OnTabButtonClicked;
       base.Start();
