@@ -1,0 +1,158 @@
+using System.Linq;
+using RalneVan.Default.IAP;
+using WELDAZO.Runner.Controllers;
+using WELDAZO.Runner.Level;
+using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Views;
+using Xunit;
+using Assert = Xunit.Assert;
+using Commands = UnityPlayer.Commands;
+using static Game.Tests.Shop.ShopTests;
+
+namespace Game.Tests.Shop
+{
+    /// <summary>
+    /// The rules the shop's jobs rest on, in the booted game.
+    /// </summary>
+    public class ShopRulesTests
+    {
+        [Fact]
+        public void Short_of_coins_the_coin_offers_tell_what_is_missing_and_nothing_is_spent()
+        {
+            using (var game = Boot())
+            {
+                var inventory = game.Get<IInventory>();
+                inventory.Coins = 120;
+                var shields = inventory.Shields;
+                OpenShop(game);
+
+                Click(game, "Boosts/201/Buy");
+
+                Assert.True(game.IsShowing<SpecialOffersView>());
+                Assert.Contains("You need more coins", Labels(game.Get<IRootUIViewManager>().GetView<SpecialOffersView>()));
+                Assert.Equal(120, inventory.Coins);
+                Assert.Equal(shields, inventory.Shields);
+            }
+        }
+
+        [Fact]
+        public void A_pack_paid_in_whistles_unlocks_its_uniform_and_character()
+        {
+            using (var game = Boot())
+            {
+                var inventory = game.Get<IInventory>();
+                inventory.Whistles = 40;
+                OpenShop(game);
+
+                Click(game, "Boosts/103/Buy");
+
+                Assert.Equal(10, inventory.Whistles);
+                Assert.True(inventory.IsUniformUnlocked("Sam_Facebook"));
+                Assert.True(inventory.IsCharacterUnlocked("Sam"));
+            }
+        }
+
+        [Fact]
+        public void An_upgrade_at_its_top_grade_is_no_longer_for_sale()
+        {
+            using (var game = Boot())
+            {
+                game.Get<IInventory>().Coins = 2000;
+                OpenShop(game);
+
+                Click(game, "Boosts/301/Buy");
+                game.RunUntil(() => false, 0.5f);
+
+                Assert.Equal(1000, game.Get<IInventory>().Coins);
+                Assert.Equal(1, game.Get<IProgressManager>().PowerupGrades.Single(g => g.Powerup == PowerupType.Boots && g.Target == ImprovementTarget.Duration).Grade);
+                Assert.Null(Commands.Find("Boosts/301/Buy"));
+            }
+        }
+
+        [Fact]
+        public void The_first_video_of_the_day_pays_coins_and_the_next_a_box()
+        {
+            using (var game = Boot())
+            {
+                var inventory = game.Get<IInventory>();
+                OpenShop(game, "EarnItems");
+                Click(game, "Daily/Watch");
+                Assert.True(game.RunUntil(() => inventory.Coins == 100, 10));
+
+                Click(game, "Sponsored/Watch");
+
+                Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 10));
+                var gift = game.Get<IGameState>().BagGifts.Single();
+                Assert.Equal(WELDAZO.Runner.Model.BagGift.BagGiftType.Money, gift.Gift);
+                Assert.InRange((int)gift.Count, 100, 200);
+                Assert.Equal(100, inventory.Coins);
+            }
+        }
+
+        [Fact]
+        public void Videos_stop_once_the_view_limit_is_reached()
+        {
+            using (var game = Boot())
+            {
+                var ad = game.Get<IAdController>();
+                var limit = game.Get<WELDAZO.Runner.Model.Config.IRunnerConfig>().AdTable.ViewLimit;
+
+                for (var i = 0; i < limit; i++)
+                {
+                    Assert.True(game.RunUntil(() => ad.GetEarnCoinsAdState() == TAdState.adReadyToShow, 10));
+                    ad.StartShowingEarnCoinsAd();
+                    Assert.True(game.RunUntil(() => ad.GetEarnCoinsAdState() != TAdState.adShowing, 10));
+                }
+
+                Assert.Equal(TAdState.adDisabled, ad.GetEarnCoinsAdState());
+                Assert.Equal(EarnCoinsVideoState.Unavailable, game.Get<EarnCoinsController>().CurrState);
+                Assert.Equal(limit, game.Get<IGameState>().RewardAdTimesWatched);
+            }
+        }
+
+        [Fact]
+        public void Coins_bought_from_the_offers_in_a_paid_store_are_given_and_the_offers_close()
+        {
+            using (var game = Boot())
+            {
+                var inventory = game.Get<IInventory>();
+                inventory.Coins = 120;
+                OpenShop(game);
+                Click(game, "Boosts/201/Buy");
+                Click(game, "Coins/Offer1/Blue/Button");
+                Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PurchaseMenu>() != null, 5));
+                InAppPurchaseManagerDefault.StorePaid = true;
+                try
+                {
+                    Sdk.PurchaseTests.Press("Buy");
+                }
+                finally
+                {
+                    InAppPurchaseManagerDefault.StorePaid = false;
+                }
+
+                Assert.True(game.RunUntil(() => !game.IsShowing<SpecialOffersView>(), 5));
+                Assert.Equal(120 + 1500, inventory.Coins);
+                Click(game, "Boosts/201/Buy");
+                Assert.Equal(120 + 1500 - 300, inventory.Coins);
+            }
+        }
+
+        [Fact]
+        public void Quick_buy_on_the_main_menu_trades_200_coins_for_a_shield_and_nothing_for_less()
+        {
+            using (var game = Boot())
+            {
+                var inventory = game.Get<IInventory>();
+                inventory.Coins = 399;
+                var shields = inventory.Shields;
+
+                game.Command("click ScooterBuy");
+                game.Command("click ScooterBuy");
+
+                Assert.Equal(199, inventory.Coins);
+                Assert.Equal(shields + 1, inventory.Shields);
+            }
+        }
+    }
+}

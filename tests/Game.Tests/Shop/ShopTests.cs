@@ -1,0 +1,145 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Model.BagGift;
+using WELDAZO.Runner.Signals;
+using WELDAZO.Runner.Views;
+using Xunit;
+using Assert = Xunit.Assert;
+using Commands = UnityPlayer.Commands;
+
+namespace Game.Tests.Shop
+{
+    /// <summary>
+    /// The shop's jobs from the main menu of the booted game, through the player's clicks.
+    /// </summary>
+    public class ShopTests
+    {
+        /// <summary>
+        /// Opens the shop from the main menu on the tab given and waits until its rows are there.
+        /// </summary>
+        /// <summary>
+        /// The game booted to its main menu, with the ad services as a new process finds them.
+        /// </summary>
+        internal static GameSession Boot()
+        {
+            AdServices.Forget();
+            var game = new GameSession();
+            game.BootToMainMenu();
+            return game;
+        }
+
+        internal static void OpenShop(GameSession game, string tab = null)
+        {
+            game.Command("click Shop");
+            Assert.True(game.RunUntil(() => Commands.Find("Boosts/201/Buy") != null, 5));
+            if (tab != null)
+            {
+                game.Command("click Tabs/" + tab);
+            }
+        }
+
+        internal static void Click(GameSession game, string path)
+        {
+            Assert.True(game.RunUntil(() => Commands.Find(path) != null, 5), path);
+            game.Command("click " + path);
+        }
+
+        [Fact]
+        public void A_shield_bought_with_coins_is_in_the_inventory()
+        {
+            using (var game = Boot())
+            {
+                var inventory = game.Get<IInventory>();
+                inventory.Coins = 1000;
+                var shields = inventory.Shields;
+                OpenShop(game);
+
+                Click(game, "Boosts/201/Buy");
+
+                Assert.Equal(shields + 1, inventory.Shields);
+                Assert.Equal(700, inventory.Coins);
+            }
+        }
+
+        [Fact]
+        public void A_coins_pack_paid_in_the_store_fails_on_Buy_and_is_cancelled_on_Cancel_and_gives_nothing()
+        {
+            using (var game = Boot())
+            {
+                var inventory = game.Get<IInventory>();
+                var results = new System.Collections.Generic.List<string>();
+                game.Get<ShopLotPurchaseFailed>().AddListener(lot => results.Add("failed " + lot.Id));
+                game.Get<ShopLotPurchaseCancelled>().AddListener(lot => results.Add("cancelled " + lot.Id));
+                OpenShop(game, "Store");
+
+                foreach (var button in new[] { "Buy", "Cancel" })
+                {
+                    Click(game, "Store/101/Buy");
+                    Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PurchaseMenu>() != null, 5));
+                    Sdk.PurchaseTests.Press(button);
+                    Assert.True(game.RunUntil(game.IsShowing<MessagePopupView>, 5));
+                    Assert.Contains("The purchase was cancelled", Labels(game.Get<IRootUIViewManager>().GetView<MessagePopupView>()));
+                    Click(game, "MessagePopupView/Ok");
+                }
+
+                Assert.Equal(new[] { "failed 401", "cancelled 401" }, results);
+                Assert.Equal(0, inventory.Coins);
+                Assert.False(game.IsShowing<LoadingPopupView>());
+            }
+        }
+
+        [Fact]
+        public void A_video_watched_from_the_shop_gives_the_daily_coins()
+        {
+            using (var game = Boot())
+            {
+                var inventory = game.Get<IInventory>();
+                OpenShop(game, "EarnItems");
+
+                Click(game, "Daily/Watch");
+
+                Assert.True(game.RunUntil(() => inventory.Coins == 100, 10));
+            }
+        }
+
+        [Fact]
+        public void A_box_bought_in_the_shop_opens_on_a_tap_and_gives_its_gift()
+        {
+            using (var game = Boot())
+            {
+                var inventory = game.Get<IInventory>();
+                inventory.Coins = 100;
+                OpenShop(game);
+
+                Click(game, "Boosts/204/Buy");
+                Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 5));
+                var gift = game.Get<IGameState>().BagGifts.Single();
+                var before = Held(inventory, gift);
+                game.RunUntil(() => false, 1);
+                game.Command("click BagOpeningView");
+
+                Assert.True(game.RunUntil(() => Held(inventory, gift) == before + gift.Count, 5));
+                Assert.Empty(game.Get<IGameState>().BagGifts);
+            }
+        }
+
+        private static int Held(IInventory inventory, BagGift gift)
+        {
+            switch (gift.Gift)
+            {
+                case BagGiftType.Money: return inventory.Coins;
+                case BagGiftType.Shield: return inventory.Shields;
+                case BagGiftType.Toot: return inventory.Whistles;
+                case BagGiftType.Collection: return inventory.GetCollectionItemsCount(gift.Name);
+                default: throw new InvalidOperationException("A gift the box does not hold: " + gift);
+            }
+        }
+
+        internal static string[] Labels(Component view)
+        {
+            return view.GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
+        }
+    }
+}
