@@ -4,6 +4,7 @@ using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Level;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Views;
+using UnityEngine.Host;
 using Xunit;
 using Assert = Xunit.Assert;
 using Commands = UnityPlayer.Commands;
@@ -26,7 +27,7 @@ namespace Game.Tests.Shop
                 var shields = inventory.Shields;
                 OpenShop(game);
 
-                Click(game, "Boosts/201/Buy");
+                Click(game, "Boosts/201/BuyButton");
 
                 Assert.True(game.IsShowing<SpecialOffersView>());
                 Assert.Contains("You need more coins", Labels(game.Get<IRootUIViewManager>().GetView<SpecialOffersView>()));
@@ -44,7 +45,7 @@ namespace Game.Tests.Shop
                 inventory.Whistles = 40;
                 OpenShop(game);
 
-                Click(game, "Boosts/103/Buy");
+                Click(game, "Boosts/103/BuyButton");
 
                 Assert.Equal(10, inventory.Whistles);
                 Assert.True(inventory.IsUniformUnlocked("Sam_Facebook"));
@@ -60,12 +61,12 @@ namespace Game.Tests.Shop
                 game.Get<IInventory>().Coins = 2000;
                 OpenShop(game);
 
-                Click(game, "Boosts/301/Buy");
+                Click(game, "Boosts/301/BuyButton");
                 game.RunUntil(() => false, 0.5f);
 
                 Assert.Equal(1000, game.Get<IInventory>().Coins);
                 Assert.Equal(1, game.Get<IProgressManager>().PowerupGrades.Single(g => g.Powerup == PowerupType.Boots && g.Target == ImprovementTarget.Duration).Grade);
-                Assert.Null(Commands.Find("Boosts/301/Buy"));
+                Assert.Null(Commands.Find("Boosts/301/BuyButton"));
             }
         }
 
@@ -118,13 +119,13 @@ namespace Game.Tests.Shop
                 var inventory = game.Get<IInventory>();
                 inventory.Coins = 120;
                 OpenShop(game);
-                Click(game, "Boosts/201/Buy");
+                Click(game, "Boosts/201/BuyButton");
                 Click(game, "Coins/Offer1/Blue/Button");
-                Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PurchaseMenu>() != null, 5));
+                Assert.True(game.RunUntil(() => Player.GuiButtons().Contains("Buy"), 5));
                 InAppPurchaseManagerDefault.StorePaid = true;
                 try
                 {
-                    Sdk.PurchaseTests.Press("Buy");
+                    game.Command("click Buy");
                 }
                 finally
                 {
@@ -133,7 +134,7 @@ namespace Game.Tests.Shop
 
                 Assert.True(game.RunUntil(() => !game.IsShowing<SpecialOffersView>(), 5));
                 Assert.Equal(120 + 1500, inventory.Coins);
-                Click(game, "Boosts/201/Buy");
+                Click(game, "Boosts/201/BuyButton");
                 Assert.Equal(120 + 1500 - 300, inventory.Coins);
             }
         }

@@ -5,6 +5,7 @@ using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.BagGift;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
+using UnityEngine.Host;
 using Xunit;
 using Assert = Xunit.Assert;
 using Commands = UnityPlayer.Commands;
@@ -20,11 +21,11 @@ namespace Game.Tests.Shop
         /// Opens the shop from the main menu on the tab given and waits until its rows are there.
         /// </summary>
         /// <summary>
-        /// The game booted to its main menu, with the ad services as a new process finds them.
+        /// The game booted to its main menu, its static events and ad services as a new process finds them.
         /// </summary>
         internal static GameSession Boot()
         {
-            AdServices.Forget();
+            NewProcess.Start();
             var game = new GameSession();
             game.BootToMainMenu();
             return game;
@@ -33,7 +34,7 @@ namespace Game.Tests.Shop
         internal static void OpenShop(GameSession game, string tab = null)
         {
             game.Command("click Shop");
-            Assert.True(game.RunUntil(() => Commands.Find("Boosts/201/Buy") != null, 5));
+            Assert.True(game.RunUntil(() => Commands.Find("Boosts/201/BuyButton") != null, 5));
             if (tab != null)
             {
                 game.Command("click Tabs/" + tab);
@@ -56,7 +57,7 @@ namespace Game.Tests.Shop
                 var shields = inventory.Shields;
                 OpenShop(game);
 
-                Click(game, "Boosts/201/Buy");
+                Click(game, "Boosts/201/BuyButton");
 
                 Assert.Equal(shields + 1, inventory.Shields);
                 Assert.Equal(700, inventory.Coins);
@@ -76,9 +77,9 @@ namespace Game.Tests.Shop
 
                 foreach (var button in new[] { "Buy", "Cancel" })
                 {
-                    Click(game, "Store/101/Buy");
-                    Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PurchaseMenu>() != null, 5));
-                    Sdk.PurchaseTests.Press(button);
+                    Click(game, "Store/101/BuyButton");
+                    Assert.True(game.RunUntil(() => Player.GuiButtons().Contains("Buy"), 5));
+                    game.Command("click " + button);
                     Assert.True(game.RunUntil(game.IsShowing<MessagePopupView>, 5));
                     Assert.Contains("The purchase was cancelled", Labels(game.Get<IRootUIViewManager>().GetView<MessagePopupView>()));
                     Click(game, "MessagePopupView/Ok");
@@ -113,7 +114,7 @@ namespace Game.Tests.Shop
                 inventory.Coins = 100;
                 OpenShop(game);
 
-                Click(game, "Boosts/204/Buy");
+                Click(game, "Boosts/204/BuyButton");
                 Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 5));
                 var gift = game.Get<IGameState>().BagGifts.Single();
                 var before = Held(inventory, gift);
