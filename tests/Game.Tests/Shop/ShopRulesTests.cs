@@ -1,10 +1,10 @@
 using System.Linq;
 using RalneVan.Default.IAP;
+using UnityEngine.Host;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Level;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Views;
-using UnityEngine.Host;
 using Xunit;
 using Assert = Xunit.Assert;
 using Commands = UnityPlayer.Commands;

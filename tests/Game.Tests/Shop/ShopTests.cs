@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Host;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.BagGift;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
-using UnityEngine.Host;
 using Xunit;
 using Assert = Xunit.Assert;
 using Commands = UnityPlayer.Commands;
@@ -18,10 +19,7 @@ namespace Game.Tests.Shop
     public class ShopTests
     {
         /// <summary>
-        /// Opens the shop from the main menu on the tab given and waits until its rows are there.
-        /// </summary>
-        /// <summary>
-        /// The game booted to its main menu, its static events and ad services as a new process finds them.
+        /// The game booted to its main menu, its static state as a new process finds it.
         /// </summary>
         internal static GameSession Boot()
         {
@@ -31,6 +29,9 @@ namespace Game.Tests.Shop
             return game;
         }
 
+        /// <summary>
+        /// Opens the shop from the main menu on the tab given and waits until its rows are there.
+        /// </summary>
         internal static void OpenShop(GameSession game, string tab = null)
         {
             game.Command("click Shop");
@@ -70,7 +71,7 @@ namespace Game.Tests.Shop
             using (var game = Boot())
             {
                 var inventory = game.Get<IInventory>();
-                var results = new System.Collections.Generic.List<string>();
+                var results = new List<string>();
                 game.Get<ShopLotPurchaseFailed>().AddListener(lot => results.Add("failed " + lot.Id));
                 game.Get<ShopLotPurchaseCancelled>().AddListener(lot => results.Add("cancelled " + lot.Id));
                 OpenShop(game, "Store");
@@ -123,6 +124,27 @@ namespace Game.Tests.Shop
 
                 Assert.True(game.RunUntil(() => Held(inventory, gift) == before + gift.Count, 5));
                 Assert.Empty(game.Get<IGameState>().BagGifts);
+            }
+        }
+
+        [Fact]
+        public void The_double_coins_banner_sells_the_double_coins_in_the_store_and_closes()
+        {
+            using (var game = Boot())
+            {
+                var cancelled = new List<string>();
+                game.Get<ShopLotPurchaseCancelled>().AddListener(lot => cancelled.Add(lot.ObjId));
+                game.Get<IRootUIViewManager>().ShowModal<DoubleCoinBannerView>();
+
+                Click(game, "DoubleCoinBannerView/BuyButton");
+                Assert.True(game.RunUntil(() => Player.GuiButtons().Contains("Cancel"), 5));
+                game.Command("click Cancel");
+                Click(game, "MessagePopupView/Ok");
+                Click(game, "DoubleCoinBannerView/Close");
+
+                Assert.Equal(new[] { "DoubleCoins" }, cancelled);
+                Assert.Empty(game.Get<IInventory>().BundlesOwned);
+                Assert.False(game.IsShowing<DoubleCoinBannerView>());
             }
         }
 
