@@ -56,19 +56,19 @@ namespace WELDAZO.LocalNotifications
 
 		/// <summary>
 		/// Calls back at once with the custom info of the notification the app was started from,
-		/// or with null when it was not started from one.
+		/// or with an empty one (no Key) when it was not started from one.
 		/// </summary>
 		public void BeginRetreatStartNotificationCustomInfo(Action<LocalNotificationCustomInfo> callback)
 		{
 			var intent = CurrentActivity().Call<AndroidJavaObject>("getIntent");
 			var json = intent == null ? null : intent.Call<string>("getStringExtra", CustomInfoExtra);
 			var values = string.IsNullOrEmpty(json) ? null : JSON.Instance.ToObject<Dictionary<string, string>>(json);
+			var customInfo = new LocalNotificationCustomInfo();
 			if (values == null)
 			{
-				callback(null);
+				callback(customInfo);
 				return;
 			}
-			var customInfo = new LocalNotificationCustomInfo();
 			foreach (var pair in values)
 			{
 				customInfo[pair.Key] = pair.Value;

@@ -3,8 +3,9 @@ using System.Globalization;
 namespace RalneVan.Default
 {
     /// <summary>
-    /// The country of this machine's regional settings (e.g. LANG=en_GB.UTF-8 gives GB); empty when
-    /// the machine has none (the invariant region).
+    /// The country of the regional settings the game runs under (the machine's, e.g. LANG=en_GB.UTF-8
+    /// gives GB, unless the running thread's culture is set otherwise); empty when they name no
+    /// region (the invariant culture, as with LANG=C, or a language alone).
     /// </summary>
     internal class DeviceInfo : IDeviceInfo
     {
@@ -12,8 +13,8 @@ namespace RalneVan.Default
         {
             get
             {
-                var region = RegionInfo.CurrentRegion;
-                return region.Name == CultureInfo.InvariantCulture.Name || region.TwoLetterISORegionName == "IV" ? "" : region.TwoLetterISORegionName;
+                var culture = CultureInfo.CurrentCulture;
+                return culture.Name == CultureInfo.InvariantCulture.Name || culture.IsNeutralCulture ? "" : new RegionInfo(culture.Name).TwoLetterISORegionName;
             }
         }
     }

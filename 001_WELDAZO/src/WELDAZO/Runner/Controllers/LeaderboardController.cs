@@ -569,6 +569,7 @@ namespace WELDAZO.Runner.Controllers
             if (task.Success)
             {
                 this._friendsLeaderboard = task.Result.FirstOrDefault((ILeaderboard l) => l.Identifier == FriendsLeaderboardId);
+                this._overallContestLeaderboard = task.Result.FirstOrDefault((ILeaderboard l) => l.Identifier == ContestOverallLeaderboardId);
                 if (this.Competition != null)
                 {
                     this._contestLeaderboard = task.Result.FirstOrDefault((ILeaderboard l) => l.Identifier == this.Competition.LeaderboardId);

@@ -96,7 +96,7 @@ namespace WELDAZO.Runner.Controllers
         /// </summary>
         public LocalNotificationController()
         {
-            _notifications = new LocalNotificationsAndroid();
+            _notifications = Application.platform == RuntimePlatform.Android ? (ILocalNotifications)new LocalNotificationsAndroid() : new LocalNotificationsEditor();
             _notifications.SetDefaultIcons("small_push_icon", "large_push_icon");
 
             RunnerContext.MonoInstance.StartCoroutine(LazyInit());

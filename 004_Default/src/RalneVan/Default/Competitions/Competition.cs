@@ -75,11 +75,21 @@ namespace RalneVan.Default.Competitions
             return LocalServer.Answer(() => Leaderboard.PlayerScore(LeaderboardId, asked, account, true));
         }
 
+        /// <summary>
+        /// The league's players, best first; the asking account is one of them, placed last at 0
+        /// while it has no score.
+        /// </summary>
         public ITask<IEnumerable<IScore>> RequestScores(int period = -1, Guid? accountId = null)
         {
+            var account = accountId ?? _account;
             var asked = period < 0 ? _period : period;
-            return LocalServer.Answer(() => LeaderboardsServer.Ranking(LeaderboardId, asked)
-                .Select((e, i) => (IScore)new Score(e.Value, i + 1, e.Date, e.Account)).ToList().AsEnumerable());
+            return LocalServer.Answer(() =>
+            {
+                var scores = LeaderboardsServer.Ranking(LeaderboardId, asked)
+                    .Select((e, i) => (IScore)new Score(e.Value, i + 1, e.Date, e.Account)).ToList();
+                if (scores.All(s => s.Player.Id != account.ToString())) { scores.Add(Leaderboard.PlayerScore(LeaderboardId, asked, account, true)); }
+                return scores.AsEnumerable();
+            });
         }
     }
 

@@ -6,11 +6,14 @@ using UnityEngine;
 namespace RalneVan.Default.Reachability
 {
     /// <summary>
-    /// The maker's host is the local server, which answers while the machine reports a network;
-    /// no other host is reached from here, so any other named host does not answer.
+    /// The maker's host is the local server, which answers while the machine reports a network, and
+    /// Facebook's host answers through the Facebook SDK stand-in; no other host is reached from
+    /// here, so any other named host does not answer.
     /// </summary>
     internal class ReachabilityManagerDefault : IReachabilityManager
     {
+        private static readonly string[] FacebookHosts = { "facebook.com", "www.facebook.com" };
+
         private readonly Func<string> _serverUrl;
 
         public ReachabilityManagerDefault(Func<string> serverUrl)
@@ -29,11 +32,11 @@ namespace RalneVan.Default.Reachability
         }
 
         /// <summary>
-        /// Only the maker's host (the url the SDK was started with) answers.
+        /// Only the maker's host (the url the SDK was started with) and Facebook's answer.
         /// </summary>
         public bool IsHostReachable(string url)
         {
-            return IsBratetorReachable() && !string.IsNullOrEmpty(url) && Host(url) == Host(_serverUrl());
+            return IsBratetorReachable() && !string.IsNullOrEmpty(url) && (Host(url) == Host(_serverUrl()) || Array.IndexOf(FacebookHosts, Host(url)) >= 0);
         }
 
         public void IsHostReachable(string url, Action<bool> callback)

@@ -1,10 +1,13 @@
-// Stands in for the maker's leaderboard and competition server: the competitions the game has asked
-// about (each with a weekly leaderboard of its own id) and, per leaderboard and period, the best score
-// each account reported, kept in the file leaderboards.json beside the other server files. Ranks are
-// counted from those scores.
+// Stands in for the maker's leaderboard and competition server: the leaderboards and competitions it
+// runs for the game (setup.json: each competition has a weekly leaderboard of its own id) and those the
+// game has asked about, and, per leaderboard and period, the best score each account reported (the sum
+// of its reports on a leaderboard of totals), kept in the file leaderboards.json beside the other
+// server files. Ranks are counted from those scores.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
+using RalneVan.Impl;
 using RalneVan.Leaderboards;
 
 namespace RalneVan.Default.Server
@@ -21,7 +24,22 @@ namespace RalneVan.Default.Server
         internal class Board
         {
             public TimeScope Scope;
+            /// <summary>
+            /// Each report adds to the account's score instead of replacing a lower one.
+            /// </summary>
+            public bool Total;
             public Dictionary<int, List<Entry>> Periods = new Dictionary<int, List<Entry>>();
+        }
+
+        /// <summary>
+        /// What the server runs for the game: leaderboards with their scopes, which of them keep
+        /// totals, and competitions.
+        /// </summary>
+        internal class Setup
+        {
+            public Dictionary<string, TimeScope> Leaderboards = new Dictionary<string, TimeScope>();
+            public List<string> Totals = new List<string>();
+            public List<string> Competitions = new List<string>();
         }
 
         internal class State
@@ -53,6 +71,12 @@ namespace RalneVan.Default.Server
                 {
                     _folder = LocalServer.Folder;
                     _state = LocalServer.Load<State>(FileName);
+                    var setup = JsonConvert.DeserializeObject<Setup>(System.Text.Encoding.UTF8.GetString(EmbededResources.LoadResource(typeof(LeaderboardsServer).Assembly, "setup.json")));
+                    foreach (var board in setup.Leaderboards.Where(b => !_state.Boards.ContainsKey(b.Key)))
+                    {
+                        _state.Boards[board.Key] = new Board { Scope = board.Value, Total = setup.Totals.Contains(board.Key) };
+                    }
+                    setup.Competitions.ForEach(AddCompetition);
                 }
                 return _state;
             }
@@ -77,7 +101,7 @@ namespace RalneVan.Default.Server
         }
 
         /// <summary>
-        /// Keeps the account's best score of the current period.
+        /// Keeps the account's best score (or total) of the current period.
         /// </summary>
         public static void Report(string boardId, Guid account, float value)
         {
@@ -87,6 +111,7 @@ namespace RalneVan.Default.Server
             if (!board.Periods.TryGetValue(period, out entries)) { board.Periods[period] = entries = new List<Entry>(); }
             var entry = entries.FirstOrDefault(e => e.Account == account);
             if (entry == null) { entries.Add(new Entry { Account = account, Value = value, Date = DateTime.UtcNow }); }
+            else if (board.Total) { entry.Value += value; entry.Date = DateTime.UtcNow; }
             else if (value > entry.Value) { entry.Value = value; entry.Date = DateTime.UtcNow; }
             LocalServer.Save(FileName, _state);
         }

@@ -4,7 +4,7 @@ using WELDAZO.Generic.Config;
 
 namespace WELDAZO.Runner.Model.Config {
     /// <summary>
-    /// Gifts friends send (FriendGifting.GiftList): the gift (a bag id) and its weight in a draw.
+    /// Gifts friends send (FriendGifting.GiftList): the gift (a TimeRewardType name) and its weight in a draw.
     /// </summary>
     public class FriendGiftsConfigTable : ConfigTable {
         private Dictionary<string, int> _gifts = new Dictionary<string, int>();
