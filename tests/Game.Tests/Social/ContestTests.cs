@@ -1,0 +1,104 @@
+using System.Linq;
+using RalneVan;
+using UnityEngine;
+using WELDAZO.Runner;
+using WELDAZO.Runner.Controllers;
+using WELDAZO.Runner.Params;
+using WELDAZO.Runner.Signals;
+using WELDAZO.Runner.Views;
+using Xunit;
+using Assert = Xunit.Assert;
+using PlayerGame = UnityPlayer.Game;
+
+namespace Game.Tests.Social
+{
+    /// <summary>
+    /// The shipped config runs one weekly contest, WeeklyCup, for players in GB, US and six other
+    /// countries; its run has a checkpoint after 30 seconds.
+    /// </summary>
+    public class ContestTests
+    {
+        [Fact]
+        public void ARunsContestItemsReachTheCompetitionsLeaderboardAndTheRatingViewShowsThePlayer()
+        {
+            using (SocialGame.Region("en-GB"))
+            using (var game = SocialGame.NewSession())
+            {
+                game.BootPastTutorial();
+                var contest = game.Get<ContestController>();
+                var leaderboard = game.Get<ILeaderboardController>();
+                Assert.True(game.RunUntil(() => contest.ContestReady && leaderboard.ContestScore != null, 30));
+
+                game.Command("click Play");
+                Assert.True(game.RunUntil(() => contest.Session != null, 30));
+                // Three of the contest's balls picked up, then the checkpoint the level placed passed.
+                var collisions = game.Get<PlayerCollisionSignal>();
+                var ball = new GameObject("Ball_Contest");
+                for (var i = 0; i < 3; i++)
+                {
+                    collisions.Dispatch(new PlayerCollisionParams(ball, PlayerCollisionParams.TriggerType.Pickup, PlayerCollisionParams.PickupType.ContestItem));
+                }
+                BoxCollider checkpoint = null;
+                Assert.True(game.RunUntil(() => contest.Session.SavedItemCount > 0 || (checkpoint = PlacedCheckpoint()) != null, 120));
+                if (contest.Session.SavedItemCount == 0)
+                {
+                    collisions.Dispatch(new PlayerCollisionParams(checkpoint.gameObject, PlayerCollisionParams.TriggerType.Pickup, PlayerCollisionParams.PickupType.ContestCheckPoint));
+                }
+                var saved = contest.Session.SavedItemCount;
+                Assert.True(saved >= 3);
+
+                var competitions = SdkMain.Competitions.RequestPlayerCompetitions();
+                Assert.True(game.RunUntil(() => competitions.Finished, 5));
+                var scores = competitions.Result.Single(c => c.Id == "WeeklyCup").CurrentStage.RequestScores();
+                Assert.True(game.RunUntil(() => scores.Finished, 5));
+                var player = SdkMain.Accounts.MainAccount.User;
+                Assert.Equal(saved, scores.Result.Single(s => s.Player.Id == player.Id).Value);
+
+                PlayerGame.Quit();
+                game.Boot();
+                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
+                game.Command("click Friends");
+                Assert.True(game.RunUntil(() => SocialGame.Active<LeagueRatingPlaceView>()
+                    .Any(row => row.PointsLabel.text == saved.ToString() && row.GetComponentsInChildren<UILabel>().Any(l => l.text == player.GetName(true))), 10));
+            }
+        }
+
+        [Fact]
+        public void ThereIsNoContestWhereTheMachineNamesNoCountry()
+        {
+            using (SocialGame.Region(""))
+            using (var game = SocialGame.NewSession())
+            {
+                game.BootPastTutorial();
+                game.Command("wait 5");
+
+                Assert.False(game.Get<ContestController>().IsContestEnabled);
+                Assert.Null(game.Get<ILeaderboardController>().Competition);
+            }
+        }
+
+        [Fact]
+        public void EachBankingRaisesTheMultiplierThatLaterItemsCountWith()
+        {
+            System.Action earn, save;
+            var session = new ContestSession(out earn, out save, 0, 2, 3);
+
+            earn();
+            save();
+            earn();
+            save();
+            save();
+            save();
+            earn();
+
+            Assert.Equal(2u + 3u, session.SavedItemCount);
+            Assert.Equal(2u + 3u, session.Multiplier);
+            Assert.Equal(5u, session.CurrItemCount);
+        }
+
+        private static BoxCollider PlacedCheckpoint()
+        {
+            return SocialGame.Active<BoxCollider>().FirstOrDefault(b => b.CompareTag("ContestTrigger") && b.transform.position.y > -1000);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System.Linq;
+using WELDAZO.Runner.Sound;
+using WELDAZO.Runner.Views;
+using Xunit;
+using Assert = Xunit.Assert;
+using PlayerGame = UnityPlayer.Game;
+
+namespace Game.Tests.Social
+{
+    public class SettingsTests
+    {
+        [Fact]
+        public void TheLanguageSwitchReLocalizesLabelsAndSoundOffIsKept()
+        {
+            using (var game = SocialGame.NewSession())
+            {
+                game.BootToMainMenu();
+                game.Command("click MainMenuView/Settings");
+                Assert.True(game.RunUntil(game.IsShowing<SettingsView>, 5));
+                game.Command("wait 1");
+                var title = UnityPlayer.Commands.Find("SettingsView/Title").GetComponent<UILabel>();
+                Assert.Equal("Settings", title.text);
+
+                game.Command("click SettingsView/Sound");
+                game.Command("click SettingsView/Language");
+                game.Command("click LanguagePopup/Russian");
+
+                Assert.Equal("Настройки", title.text);
+                Assert.True(game.Get<IRunnerSounds>().SoundMuted);
+                PlayerGame.Quit();
+                game.Boot();
+                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
+                Assert.True(game.Get<IRunnerSounds>().SoundMuted);
+                Assert.Equal("Russian", Localization.language);
+            }
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using WELDAZO.Runner;
+using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Signals;
+using WELDAZO.Runner.Views;
+using PlayerGame = UnityPlayer.Game;
+
+namespace Game.Tests.Social
+{
+    /// <summary>
+    /// Starts for the social jobs' tests: a player past the tutorial, and the machine's region.
+    /// </summary>
+    internal static class SocialGame
+    {
+        /// <summary>
+        /// A session started as in a new process: the texts are read again from the game's
+        /// Resources (a test before may have had them read from elsewhere), and the game's static
+        /// events hold no handlers of earlier sessions and tests (every StatsSender made, injected
+        /// or not, answers focus changes).
+        /// </summary>
+        public static GameSession NewSession()
+        {
+            Localization.localizationHasBeenSet = false;
+            foreach (var type in typeof(RunnerContext).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            {
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral)
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+            }
+            return new GameSession();
+        }
+
+        /// <summary>
+        /// The first boot (account made), the tutorial marked done as its end does, and a second
+        /// boot to the main menu on the same saves.
+        /// </summary>
+        public static void BootPastTutorial(this GameSession game)
+        {
+            game.BootToMainMenu();
+            game.Get<IGameState>().TutorialFinished = true;
+            game.Get<SaveDataSignal>().Dispatch();
+            PlayerGame.Quit();
+            game.Boot();
+            if (!game.RunUntil(game.IsShowing<MainMenuView>, 120))
+            {
+                throw new InvalidOperationException("The game did not reach the main menu");
+            }
+        }
+
+        /// <summary>
+        /// The active objects with the component.
+        /// </summary>
+        public static T[] Active<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToArray();
+        }
+
+        /// <summary>
+        /// The regional settings the game runs under (as LANG sets them), for the test's thread.
+        /// </summary>
+        public static IDisposable Region(string culture)
+        {
+            var previous = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = culture.Length == 0 ? CultureInfo.InvariantCulture : new CultureInfo(culture);
+            return new Restore(() => CultureInfo.CurrentCulture = previous);
+        }
+
+        private class Restore : IDisposable
+        {
+            private readonly Action _restore;
+
+            public Restore(Action restore)
+            {
+                _restore = restore;
+            }
+
+            public void Dispose()
+            {
+                _restore();
+            }
+        }
+    }
+}
