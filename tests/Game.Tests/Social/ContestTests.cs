@@ -14,7 +14,7 @@ namespace Game.Tests.Social
 {
     /// <summary>
     /// The shipped config runs one weekly contest, WeeklyCup, for players in GB, US and six other
-    /// countries; its run has a checkpoint after 30 seconds.
+    /// countries; its run has a first checkpoint after 10 seconds.
     /// </summary>
     public class ContestTests
     {
@@ -29,6 +29,7 @@ namespace Game.Tests.Social
                 var leaderboard = game.Get<ILeaderboardController>();
                 Assert.True(game.RunUntil(() => contest.ContestReady && leaderboard.ContestScore != null, 30));
 
+                game.OnMainMenu();
                 game.Command("click Play");
                 Assert.True(game.RunUntil(() => contest.Session != null, 30));
                 // Three of the contest's balls picked up, then the checkpoint the level placed passed.
@@ -57,6 +58,7 @@ namespace Game.Tests.Social
                 PlayerGame.Quit();
                 game.Boot();
                 Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
+                game.OnMainMenu();
                 game.Command("click Friends");
                 Assert.True(game.RunUntil(() => SocialGame.Active<LeagueRatingPlaceView>()
                     .Any(row => row.PointsLabel.text == saved.ToString() && row.GetComponentsInChildren<UILabel>().Any(l => l.text == player.GetName(true))), 10));

@@ -21,6 +21,7 @@ namespace Game.Tests.Social
                 try
                 {
                     game.BootToMainMenu();
+                    game.OnMainMenu();
                     game.Command("click Friends");
                     game.Command("wait 1");
 

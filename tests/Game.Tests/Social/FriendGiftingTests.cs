@@ -22,6 +22,7 @@ namespace Game.Tests.Social
             using (var game = SocialGame.NewSession())
             {
                 game.BootToMainMenu();
+                game.OnMainMenu();
                 game.Command("click Friends");
                 game.Command("wait 1");
                 game.Command("click Tabs/Gifting");

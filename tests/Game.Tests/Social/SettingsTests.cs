@@ -15,6 +15,7 @@ namespace Game.Tests.Social
             using (var game = SocialGame.NewSession())
             {
                 game.BootToMainMenu();
+                game.OnMainMenu();
                 game.Command("click MainMenuView/Settings");
                 Assert.True(game.RunUntil(game.IsShowing<SettingsView>, 5));
                 game.Command("wait 1");

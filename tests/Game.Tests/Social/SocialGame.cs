@@ -3,9 +3,11 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Host;
 using WELDAZO.Runner;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Signals;
+using WELDAZO.Runner.UI.NGUI;
 using WELDAZO.Runner.Views;
 using PlayerGame = UnityPlayer.Game;
 
@@ -53,6 +55,29 @@ namespace Game.Tests.Social
             {
                 throw new InvalidOperationException("The game did not reach the main menu");
             }
+        }
+
+        /// <summary>
+        /// Closes with the back button what covers the main menu (a poster, a popup), as a player
+        /// would, until the menu has the focus and its buttons answer.
+        /// </summary>
+        public static void OnMainMenu(this GameSession game)
+        {
+            for (var i = 0; i < 5 && !game.RunUntil(MenuFocused, 2); i++)
+            {
+                Player.SetKey(KeyCode.Escape, true);
+                game.Command("wait 0.1");
+                Player.SetKey(KeyCode.Escape, false);
+            }
+            if (!MenuFocused())
+            {
+                throw new InvalidOperationException("The main menu stays covered");
+            }
+        }
+
+        private static bool MenuFocused()
+        {
+            return FocusableUiView.CurrInteractibleView is MainMenuView;
         }
 
         /// <summary>
