@@ -98,5 +98,37 @@ namespace Game.Tests.Game
             Assert.Equal(1, progress.GetPowerupGrade(PowerupType.StaticScoreBoost, ImprovementTarget.Force));
             Assert.DoesNotContain(progress.CurrentQuests, q => q.Accomplished);
         }
+
+        [Fact]
+        public void A_quest_counts_only_the_pickups_its_name_pattern_names()
+        {
+            var progress = NewProgressManager();
+            progress.CurrentRank = 2;
+            var powerUp = progress.CurrentQuests.Single(q => q.QuestInfo.NameMask.Match("Gloves") && !q.QuestInfo.NameMask.Match("Coin"));
+
+            _progressSignal.Dispatch(new[] { new ProgressParams(GameAction.Collect, "Coin(Clone)", 5) });
+            Assert.False(powerUp.Accomplished);
+            _progressSignal.Dispatch(new[] { new ProgressParams(GameAction.Collect, "Gloves", 1) });
+
+            Assert.True(powerUp.Accomplished);
+        }
+
+        [Fact]
+        public void A_crash_starts_a_no_crash_quest_again_and_it_counts_nothing_until_the_next_run()
+        {
+            var progress = NewProgressManager();
+            progress.CurrentRank = 3;
+            var noCrash = progress.CurrentQuests.Single(q => q.QuestInfo.WithoutCrash);
+            var jump = new[] { new ProgressParams(noCrash.QuestInfo.ActionMask, "Player", 1) };
+            _progressSignal.Dispatch(jump);
+
+            progress.HasCrashes = true;
+            _progressSignal.Dispatch(jump);
+            Assert.Equal(0, noCrash.QuestInfo.Progress);
+            progress.HasCrashes = false;
+            _progressSignal.Dispatch(jump);
+
+            Assert.Equal(1, noCrash.QuestInfo.Progress);
+        }
     }
 }

@@ -1,0 +1,45 @@
+using System.Linq;
+using Game.Tests.Social;
+using UnityEngine;
+using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Views;
+using Xunit;
+
+namespace Game.Tests.Meta
+{
+    public class GameCenterTests
+    {
+        /// <summary>
+        /// Max costs 250 coins. On the team tab his card leads to him; the select button buys him,
+        /// makes him the selected character and shows him in the new character popup.
+        /// </summary>
+        [Fact]
+        public void Choosing_another_character_in_the_game_center_makes_it_the_selected_one()
+        {
+            using (var game = SocialGame.NewSession())
+            {
+                game.BootPastTutorial();
+                var inventory = game.Get<IInventory>();
+                inventory.Coins = 250;
+                game.OnQuietMainMenu();
+
+                game.Click("MainMenuView/Me");
+                game.Click("Tabs/Team");
+                // The card's button calls TeamButtonClick on the card's CharacterData; a prefab
+                // description points a button at an object's first script, here its UIPlayTween.
+                var card = SocialGame.Active<CharacterData>().Single(c => c.Character.Name == "Max" && c.GetComponent<UIButton>() != null);
+                card.SendMessage("TeamButtonClick");
+                Assert.True(game.RunUntil(() => MetaGame.Label("GameCenterView/Panels/Me/Name") == "Max", 5));
+                game.Click("Select/SelectOptions");
+
+                Assert.Equal("Max", inventory.SelectedCharacter);
+                Assert.True(inventory.IsCharacterUnlocked("Max"));
+                Assert.Equal(0, inventory.Coins);
+                Assert.True(game.RunUntil(() => UnityPlayer.Commands.Find("NewCharacterView/TapToContinue") != null, 10));
+                Assert.Equal("Max", MetaGame.Label("NewCharacterView/_characterName"));
+                game.Click("NewCharacterView/Touch");
+                Assert.True(game.RunUntil(() => !game.IsShowing<NewCharacterView>(), 5));
+            }
+        }
+    }
+}
