@@ -3,6 +3,7 @@ using RalneVan;
 using UnityEngine;
 using WELDAZO.Runner;
 using WELDAZO.Runner.Controllers;
+using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Params;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
@@ -14,7 +15,7 @@ namespace Game.Tests.Social
 {
     /// <summary>
     /// The shipped config runs one weekly contest, WeeklyCup, for players in GB, US and six other
-    /// countries; its run has a first checkpoint after 10 seconds.
+    /// countries; its run has a first checkpoint after 5 seconds, placed as the run starts.
     /// </summary>
     public class ContestTests
     {
@@ -25,6 +26,7 @@ namespace Game.Tests.Social
             using (var game = SocialGame.NewSession())
             {
                 game.BootPastTutorial();
+                game.Get<IInventory>().Whistles += 100;
                 var contest = game.Get<ContestController>();
                 var leaderboard = game.Get<ILeaderboardController>();
                 Assert.True(game.RunUntil(() => contest.ContestReady && leaderboard.ContestScore != null, 30));
@@ -39,8 +41,19 @@ namespace Game.Tests.Social
                 {
                     collisions.Dispatch(new PlayerCollisionParams(ball, PlayerCollisionParams.TriggerType.Pickup, PlayerCollisionParams.PickupType.ContestItem));
                 }
+                // A crash before the checkpoint is continued with whistles, as the save-me popup
+                // offers once its intro is skipped.
                 BoxCollider checkpoint = null;
-                Assert.True(game.RunUntil(() => contest.Session.SavedItemCount > 0 || (checkpoint = PlacedCheckpoint()) != null, 120));
+                for (var i = 0; i < 10 && contest.Session.SavedItemCount == 0 && checkpoint == null; i++)
+                {
+                    Assert.True(game.RunUntil(() => contest.Session.SavedItemCount > 0 || (checkpoint = PlacedCheckpoint()) != null || game.IsShowing<SaveMePopupView>(), 120));
+                    if (checkpoint == null && game.IsShowing<SaveMePopupView>())
+                    {
+                        game.Command("click SaveMePopupView/Close");
+                        game.Command("click SaveMePopupView/Continue");
+                        game.RunUntil(() => game.Get<IGameState>().IsRunning, 10);
+                    }
+                }
                 if (contest.Session.SavedItemCount == 0)
                 {
                     collisions.Dispatch(new PlayerCollisionParams(checkpoint.gameObject, PlayerCollisionParams.TriggerType.Pickup, PlayerCollisionParams.PickupType.ContestCheckPoint));
