@@ -27,13 +27,13 @@ namespace WELDAZO.Unity.PlayerPrefsParameters
         }
 
         /// <summary>
-        /// Stored as ticks.
+        /// Stored as the TimeSpan's text, the form a cloud save carries and restores into the key.
         /// </summary>
         public static PlayerPrefsParameter<TimeSpan> CreateTimeSpan(string key)
         {
             return new PlayerPrefsParameter<TimeSpan>(key,
-                k => TimeSpan.FromTicks(long.Parse(PlayerPrefs.GetString(k), CultureInfo.InvariantCulture)),
-                (k, v) => PlayerPrefs.SetString(k, v.Ticks.ToString(CultureInfo.InvariantCulture)));
+                k => TimeSpan.Parse(PlayerPrefs.GetString(k), CultureInfo.InvariantCulture),
+                (k, v) => PlayerPrefs.SetString(k, v.ToString()));
         }
     }
 }

@@ -1,0 +1,34 @@
+using System.Linq;
+using WELDAZO.Runner.Controllers;
+using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Views;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace Game.Tests.Social
+{
+    public class LeaderboardTests
+    {
+        [Fact]
+        public void ABestScoreReportedComesBackFromTheFriendsLeaderboard()
+        {
+            using (var game = SocialGame.NewSession())
+            {
+                game.BootToMainMenu();
+                var inventory = game.Get<IInventory>();
+                inventory.Score = 1234;
+                game.Get<ILeaderboardController>().SendScoreToServer();
+                game.Command("wait 1");
+                // The device forgets it, as one that lost its save.
+                inventory.Score = 0;
+
+                game.OnMainMenu();
+                game.Command("click Friends");
+
+                Assert.True(game.RunUntil(() => inventory.Score == 1234, 10));
+                Assert.True(game.RunUntil(() => SocialGame.Active<RatingPlaceView>()
+                    .Any(row => row.GetComponentsInChildren<UILabel>().Any(l => l.text == "1 234") && row.GetComponentsInChildren<UILabel>().Any(l => l.text == "Player")), 10));
+            }
+        }
+    }
+}
