@@ -13,16 +13,17 @@ namespace Game.Tests.Level
     public class CollisionTests
     {
         /// <summary>
-        /// The player's capsule stands at the origin (0.1 wide, 0.3 tall) raised by playerY; the
-        /// obstacle is a box at (x, y, z) of size (w, h, l).
+        /// The player's trigger capsule as the main scene's player has it (0.2 wide, 0.7 tall, in a
+        /// lane 0.2 wide) stands at the origin raised by playerY; the obstacle is a box at (x, y, z)
+        /// of size (w, h, l), the sizes of the level's obstacle prefabs.
         /// </summary>
         [Theory]
-        // A wall ahead in the player's lane: a hit, the run ends.
-        [InlineData(0f, 0.3f, 0.12f, 0.2f, 0.6f, 0.2f, 0f, PlayerCollisionParams.TriggerType.FullCollision, PlayerCollisionParams.StumbleType.Front)]
-        // A car alongside in the left lane reaching the player's side: a graze, a stumble.
-        [InlineData(-0.13f, 0.3f, 0f, 0.2f, 0.6f, 0.6f, 0f, PlayerCollisionParams.TriggerType.Stumble, PlayerCollisionParams.StumbleType.LeftWithBounce)]
+        // A wall ahead in the player's lane, met by the front of the capsule: a hit, the run ends.
+        [InlineData(0f, 0.45f, 0.23f, 0.16f, 0.9f, 0.3f, 0f, PlayerCollisionParams.TriggerType.FullCollision, PlayerCollisionParams.StumbleType.Front)]
+        // A long obstacle alongside in the left lane reaching the player's side: a graze, a stumble.
+        [InlineData(-0.17f, 0.45f, 0f, 0.16f, 0.9f, 1.8f, 0f, PlayerCollisionParams.TriggerType.Stumble, PlayerCollisionParams.StumbleType.LeftWithBounce)]
         // A low barrier under the player's feet in mid-jump: jumped over, nothing happens.
-        [InlineData(0f, 0.1f, 0f, 0.2f, 0.22f, 0.6f, 0.2f, null, null)]
+        [InlineData(0f, 0.06f, 0f, 0.16f, 0.12f, 0.3f, 0.1f, null, null)]
         public void ACollisionIsJudgedByWhereTheObstacleMeetsThePlayer(float x, float y, float z, float w, float h, float l,
             float playerY, PlayerCollisionParams.TriggerType? trigger, PlayerCollisionParams.StumbleType? stumble)
         {
@@ -30,9 +31,9 @@ namespace Game.Tests.Level
             var player = new GameObject("Player");
             player.transform.position = new Vector3(0f, playerY, 0f);
             var capsule = player.AddComponent<CapsuleCollider>();
-            capsule.radius = 0.05f;
-            capsule.height = 0.3f;
-            capsule.center = new Vector3(0f, 0.15f, 0f);
+            capsule.radius = 0.1f;
+            capsule.height = 0.7f;
+            capsule.center = new Vector3(0f, 0.35f, 0f);
             var mediator = player.AddComponent<CollisionMediator>();
             mediator.View = player.AddComponent<CollisionView>();
             mediator.GameState = Fake<IGameState>.With(("IsRunning", true));

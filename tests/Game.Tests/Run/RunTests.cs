@@ -1,0 +1,159 @@
+using UnityEngine;
+using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Views;
+using Xunit;
+using Commands = UnityPlayer.Commands;
+
+namespace Game.Tests.Run
+{
+    /// <summary>
+    /// Runs played from the main menu of a fresh save: the first run is the tutorial, which slows
+    /// the game at each hint and takes only the hinted move.
+    /// </summary>
+    public class RunTests
+    {
+        /// <summary>
+        /// The tutorial's moves, in the order its hints ask for them, up to the slide.
+        /// </summary>
+        private static readonly string[] HintedMoves = { "swipe left", "swipe right", "swipe up", "swipe down" };
+
+        private static string Label(string path)
+        {
+            return Commands.Find(path).GetComponent<UILabel>().text;
+        }
+
+        /// <summary>
+        /// Makes each hinted move from the given one on as soon as its hint shows, until the run
+        /// ends in a crash (the slide comes too early for the barrier it is meant for, if nothing
+        /// stops the run before).
+        /// </summary>
+        private static void PlayUntilTheCrash(GameSession game, int firstMove = 0)
+        {
+            var gameState = game.Get<IGameState>();
+            for (var i = firstMove; i < HintedMoves.Length; i++)
+            {
+                var move = HintedMoves[i];
+                game.RunUntil(() => gameState.TutorialSlowdown || game.IsShowing<SaveMePopupView>(), 60);
+                if (game.IsShowing<SaveMePopupView>())
+                {
+                    return;
+                }
+                game.Command(move);
+            }
+            Assert.True(game.RunUntil(game.IsShowing<SaveMePopupView>, 60));
+        }
+
+        [Fact]
+        public void ARunEndsInTheGameOverWithItsScoreAndCoinsAddedToTheInventory()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootToMainMenu();
+                var gameState = game.Get<IGameState>();
+                var inventory = game.Get<IInventory>();
+                var player = Object.FindObjectOfType<PlayerView>();
+                game.Command("click Play");
+
+                Assert.True(game.RunUntil(() => gameState.TutorialSlowdown, 30));
+                game.Command("swipe left");
+                Assert.Equal(-1, player.TargetLane);
+                // Five coins lie ahead in the left lane.
+                Assert.True(game.RunUntil(() => gameState.RunCoins == 5, 10));
+                PlayUntilTheCrash(game, 1);
+                Assert.False(gameState.IsRunning);
+                var runCoins = gameState.RunCoins;
+                var runScore = gameState.RunScore;
+
+                // Declining the continue: each tap on Close moves its countdown on to the end.
+                for (var i = 0; i < 10 && game.IsShowing<SaveMePopupView>(); i++)
+                {
+                    game.Command("click Close");
+                }
+                Assert.True(game.RunUntil(game.IsShowing<GameOverView>, 10));
+                game.RunUntil(() => false, 3);
+
+                Assert.Equal(runCoins.ToString(), Label("GameOverView/RunCoins"));
+                // The score counts each coin twice the player's rank over.
+                var rank = game.Get<IProgressManager>().CurrentRank;
+                Assert.Equal((runScore + runCoins * rank * 2).ToString(), Label("GameOverView/Score"));
+                Assert.Equal(runCoins, inventory.Coins);
+                game.Command("click Menu");
+                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 10));
+            }
+        }
+
+        [Fact]
+        public void TheTutorialTakesOnlyTheHintedMoveWhileItsHintShows()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootToMainMenu();
+                var gameState = game.Get<IGameState>();
+                var player = Object.FindObjectOfType<PlayerView>();
+                game.Command("click Play");
+                Assert.True(game.RunUntil(() => gameState.IsRunning, 30));
+
+                game.Command("swipe left");
+                Assert.Equal(0, player.TargetLane);
+                Assert.True(game.RunUntil(() => gameState.TutorialSlowdown, 30));
+                game.Command("swipe right");
+                Assert.Equal(0, player.TargetLane);
+                game.Command("swipe left");
+                Assert.Equal(-1, player.TargetLane);
+                Assert.False(gameState.TutorialSlowdown);
+            }
+        }
+
+        [Fact]
+        public void APausedRunStandsStillAndGoesOnAfterTheCountdown()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootToMainMenu();
+                var gameState = game.Get<IGameState>();
+                var player = Object.FindObjectOfType<PlayerView>();
+                game.Command("click Play");
+                Assert.True(game.RunUntil(() => gameState.IsRunning, 30));
+
+                game.Command("click Pause");
+                Assert.True(game.IsShowing<PausePopupView>());
+                var z = player.transform.position.z;
+                game.RunUntil(() => false, 2);
+                Assert.Equal(z, player.transform.position.z);
+
+                game.Command("click Resume");
+                game.RunUntil(() => false, 2.5f);
+                Assert.True(gameState.IsPaused);
+                Assert.True(game.RunUntil(() => !gameState.IsPaused, 1));
+                Assert.True(game.RunUntil(game.IsShowing<HudView>, 1));
+                game.RunUntil(() => false, 0.5f);
+                Assert.True(player.transform.position.z > z);
+            }
+        }
+
+        [Fact]
+        public void AWhistleBuysTheCrashedRunAContinue()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootToMainMenu();
+                var gameState = game.Get<IGameState>();
+                var inventory = game.Get<IInventory>();
+                var player = Object.FindObjectOfType<PlayerView>();
+                inventory.Whistles = 1;
+                game.Command("click Play");
+                PlayUntilTheCrash(game);
+
+                game.RunUntil(() => false, 1);
+                game.Command("click Continue");
+
+                Assert.Equal(0, inventory.Whistles);
+                Assert.True(gameState.IsRunning);
+                Assert.False(game.IsShowing<SaveMePopupView>());
+                var z = player.transform.position.z;
+                game.RunUntil(() => false, 1);
+                Assert.True(player.transform.position.z > z + 1);
+            }
+        }
+    }
+}
