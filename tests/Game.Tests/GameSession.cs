@@ -18,10 +18,14 @@ namespace Game.Tests
         private readonly string _saves = Path.Combine(Path.GetTempPath(), "WELDAZO-tests", Path.GetRandomFileName());
         private readonly Commands _commands = new Commands(TextWriter.Null);
 
-        /// <summary>A fresh engine on this session's saves (PlayerPrefs and the SDK's local data), then the start.</summary>
+        /// <summary>
+        /// A fresh engine on this session's saves (PlayerPrefs and the SDK's local data), the static
+        /// state as a new process finds it, then the start.
+        /// </summary>
         public void Boot()
         {
             Player.Reset();
+            NewProcess.Start();
             Player.PrefsPath = Path.Combine(_saves, "PlayerPrefs.json");
             Player.DataPath = _saves;
             PlayerGame.Boot();

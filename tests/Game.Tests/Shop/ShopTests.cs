@@ -19,11 +19,10 @@ namespace Game.Tests.Shop
     public class ShopTests
     {
         /// <summary>
-        /// The game booted to its main menu, its static state as a new process finds it.
+        /// The game booted to its main menu.
         /// </summary>
         internal static GameSession Boot()
         {
-            NewProcess.Start();
             var game = new GameSession();
             game.BootToMainMenu();
             return game;

@@ -4,7 +4,7 @@ using System.Reflection;
 using ChartboostSDK;
 using WELDAZO.Runner;
 
-namespace Game.Tests.Shop
+namespace Game.Tests
 {
     /// <summary>
     /// Static events (the game's, and the ad stand-ins'), the ads the stand-ins hold and the texts
