@@ -337,8 +337,11 @@ namespace UnityEngine
             Time.Advance();
             Input.Latch();
             RunStarts();
-            CallOnEnabled("FixedUpdate", true);
-            PhysicsWorld.Step();
+            while (Time.FixedStep())
+            {
+                CallOnEnabled("FixedUpdate", true);
+                PhysicsWorld.Step();
+            }
             CallOnEnabled("Update", true);
             Invokes.Run();
             Coroutines.ResumeAfterUpdate();

@@ -1,6 +1,6 @@
 // Part of the Unity engine stand-in: the physics the game rests on, worked on the colliders' world bounds
 // (axis-aligned boxes; enabled colliders on active scene objects):
-//  - trigger messages, once a frame after FixedUpdate as Unity's physics step: OnTriggerEnter/Stay/Exit(Collider)
+//  - trigger messages, after each fixed step's FixedUpdate as Unity's physics step: OnTriggerEnter/Stay/Exit(Collider)
 //    between two overlapping colliders of which one at least is a trigger and one at least moves (has a Rigidbody
 //    or is a CharacterController), sent to each collider's object and to its Rigidbody's object (disabled scripts
 //    too). A collider that is disabled, deactivated or destroyed leaves its contacts without OnTriggerExit, as in Unity;

@@ -95,8 +95,9 @@ namespace UnityEngine.Host
             GUI.Reset();
         }
 
-        // One frame: input latch, pending Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, OnGUI,
-        // end-of-frame coroutines, destroys, then level loads asked for in an earlier frame (OnLevelWasLoaded).
+        // One frame: input latch, pending Start, FixedUpdate and physics once per whole fixed step of scaled time,
+        // Update, Invoke, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, destroys, then level loads asked
+        // for in an earlier frame (OnLevelWasLoaded).
         public static void Step() { Engine.Frame(); }
 
         public static void Step(int frames)

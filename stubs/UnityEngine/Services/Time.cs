@@ -8,6 +8,8 @@ namespace UnityEngine
         // Sums are kept in double so that whole steps add up without drift.
         private static double s_Time;
         private static double s_UnscaledTime;
+        private static double s_FixedTime;
+        private static float s_FrameDeltaTime;
 
         public static float time { get { return (float)s_Time; } }
 
@@ -20,7 +22,7 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
+        public static float fixedTime { get { return (float)s_FixedTime; } }
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
         public static int renderedFrameCount { get { return frameCount; } }
@@ -39,16 +41,27 @@ namespace UnityEngine
             frameCount++;
             unscaledDeltaTime = step;
             s_UnscaledTime += step;
-            deltaTime = step * s_TimeScale;
+            deltaTime = s_FrameDeltaTime = step * s_TimeScale;
             s_Time += (double)step * s_TimeScale;
+        }
+
+        // The frame's next fixed step, while a whole fixedDeltaTime fits in the scaled time passed: fixedTime
+        // advances by it and deltaTime reads it during the step; after the last one deltaTime is the frame's again.
+        internal static bool FixedStep()
+        {
+            deltaTime = s_FrameDeltaTime;
+            if (s_FixedTime + fixedDeltaTime > Exact) return false;
+            s_FixedTime += fixedDeltaTime;
+            deltaTime = fixedDeltaTime;
+            return true;
         }
 
         internal static void LevelLoaded() { s_LevelLoadTime = time; }
 
         internal static void Reset()
         {
-            s_Time = s_UnscaledTime = 0.0;
-            deltaTime = unscaledDeltaTime = 0f;
+            s_Time = s_UnscaledTime = s_FixedTime = 0.0;
+            deltaTime = unscaledDeltaTime = s_FrameDeltaTime = 0f;
             s_LevelLoadTime = 0f;
             frameCount = 0;
             s_TimeScale = 1f;

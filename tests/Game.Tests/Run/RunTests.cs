@@ -105,6 +105,27 @@ namespace Game.Tests.Run
         }
 
         [Fact]
+        public void TheTutorialHoldsThePlayerAtItsHintUntilTheHintedMove()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootToMainMenu();
+                var gameState = game.Get<IGameState>();
+                var player = Object.FindObjectOfType<PlayerView>();
+                game.Command("click Play");
+                Assert.True(game.RunUntil(() => gameState.TutorialSlowdown, 30));
+
+                game.RunUntil(() => false, 1);
+                var z = player.transform.position.z;
+                game.RunUntil(() => false, 2);
+                Assert.Equal(z, player.transform.position.z);
+                game.Command("swipe left");
+                game.RunUntil(() => false, 0.5f);
+                Assert.True(player.transform.position.z > z);
+            }
+        }
+
+        [Fact]
         public void APausedRunStandsStillAndGoesOnAfterTheCountdown()
         {
             using (var game = new GameSession())
