@@ -4,6 +4,8 @@ using UnityEngine;
 using WELDAZO.Runner;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Model.Config;
+using WELDAZO.Runner.Model.Contests;
 using WELDAZO.Runner.Params;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
@@ -109,6 +111,15 @@ namespace Game.Tests.Social
             Assert.Equal(2u + 3u, session.SavedItemCount);
             Assert.Equal(2u + 3u, session.Multiplier);
             Assert.Equal(5u, session.CurrItemCount);
+        }
+
+        [Fact]
+        public void APlayersMedalsShowTheHighestFirstAndUnknownOnesNot()
+        {
+            var medals = new ContestMedalsRegistry();
+            medals.Configure(Game.GameWorld.LoadConfig().GetTable<ContestLeaguesMedalsTable>());
+
+            Assert.Equal(new[] { "medal_premier", "medal_league" }, medals.ConvertToSprites(new[] { "Medal_League", "Medal_Gone", "Medal_Premier" }));
         }
 
         private static BoxCollider PlacedCheckpoint()
