@@ -3,6 +3,9 @@ using RalneVan;
 using UnityEngine;
 using WELDAZO.Runner;
 using WELDAZO.Runner.Controllers;
+using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Model.Config;
+using WELDAZO.Runner.Model.Contests;
 using WELDAZO.Runner.Params;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
@@ -14,7 +17,7 @@ namespace Game.Tests.Social
 {
     /// <summary>
     /// The shipped config runs one weekly contest, WeeklyCup, for players in GB, US and six other
-    /// countries; its run has a first checkpoint after 10 seconds.
+    /// countries; its run has a first checkpoint after 5 seconds, placed as the run starts.
     /// </summary>
     public class ContestTests
     {
@@ -25,6 +28,7 @@ namespace Game.Tests.Social
             using (var game = SocialGame.NewSession())
             {
                 game.BootPastTutorial();
+                game.Get<IInventory>().Whistles += 100;
                 var contest = game.Get<ContestController>();
                 var leaderboard = game.Get<ILeaderboardController>();
                 Assert.True(game.RunUntil(() => contest.ContestReady && leaderboard.ContestScore != null, 30));
@@ -39,8 +43,19 @@ namespace Game.Tests.Social
                 {
                     collisions.Dispatch(new PlayerCollisionParams(ball, PlayerCollisionParams.TriggerType.Pickup, PlayerCollisionParams.PickupType.ContestItem));
                 }
+                // A crash before the checkpoint is continued with whistles, as the save-me popup
+                // offers once its intro is skipped.
                 BoxCollider checkpoint = null;
-                Assert.True(game.RunUntil(() => contest.Session.SavedItemCount > 0 || (checkpoint = PlacedCheckpoint()) != null, 120));
+                for (var i = 0; i < 10 && contest.Session.SavedItemCount == 0 && checkpoint == null; i++)
+                {
+                    Assert.True(game.RunUntil(() => contest.Session.SavedItemCount > 0 || (checkpoint = PlacedCheckpoint()) != null || game.IsShowing<SaveMePopupView>(), 120));
+                    if (checkpoint == null && game.IsShowing<SaveMePopupView>())
+                    {
+                        game.Command("click SaveMePopupView/Close");
+                        game.Command("click SaveMePopupView/Continue");
+                        game.RunUntil(() => game.Get<IGameState>().IsRunning, 10);
+                    }
+                }
                 if (contest.Session.SavedItemCount == 0)
                 {
                     collisions.Dispatch(new PlayerCollisionParams(checkpoint.gameObject, PlayerCollisionParams.TriggerType.Pickup, PlayerCollisionParams.PickupType.ContestCheckPoint));
@@ -96,6 +111,15 @@ namespace Game.Tests.Social
             Assert.Equal(2u + 3u, session.SavedItemCount);
             Assert.Equal(2u + 3u, session.Multiplier);
             Assert.Equal(5u, session.CurrItemCount);
+        }
+
+        [Fact]
+        public void APlayersMedalsShowTheHighestFirstAndUnknownOnesNot()
+        {
+            var medals = new ContestMedalsRegistry();
+            medals.Configure(Game.GameWorld.LoadConfig().GetTable<ContestLeaguesMedalsTable>());
+
+            Assert.Equal(new[] { "medal_premier", "medal_league" }, medals.ConvertToSprites(new[] { "Medal_League", "Medal_Gone", "Medal_Premier" }));
         }
 
         private static BoxCollider PlacedCheckpoint()
