@@ -1,6 +1,8 @@
 using System;
 using UnityEngine;
+using UnityEngine.Host;
 using WELDAZO.Runner.Model;
+using WELDAZO.Runner.UI.NGUI;
 using WELDAZO.Runner.Views;
 using Game.Tests.Social;
 using Commands = UnityPlayer.Commands;
@@ -33,7 +35,12 @@ namespace Game.Tests.Meta
             var state = game.Get<IGameState>();
             game.Click("MainMenuView/Play");
             Check(game.RunUntil(() => state.IsRunning, 20), "the run");
-            game.KeepShieldUp();
+            for (var i = 0; i < 10 && !state.IsShieldActive; i++)
+            {
+                game.KeepShieldUp();
+                game.RunUntil(() => state.IsShieldActive, 0.5f);
+            }
+            Check(state.IsShieldActive, "a shield up");
         }
 
         /// <summary>
@@ -57,22 +64,35 @@ namespace Game.Tests.Meta
         public static bool RunOnUntil(this GameSession game, Func<bool> done, float seconds)
         {
             var state = game.Get<IGameState>();
-            for (var s = 0; s < seconds && state.IsRunning && !done(); s++)
+            for (var s = 0f; s < seconds && state.IsRunning && !done(); s += 0.2f)
             {
                 game.KeepShieldUp();
-                game.RunUntil(done, 1);
+                game.RunUntil(done, 0.2f);
             }
             return done();
         }
 
         /// <summary>
-        /// Waits for the run to end (or for what is asked), then back to the main menu.
+        /// Waits for the run to end, then goes back to the main menu.
         /// </summary>
         public static void EndRun(this GameSession game)
         {
             var state = game.Get<IGameState>();
             Check(game.RunUntil(() => !state.IsRunning, 300), "the end of the run");
-            game.OnMainMenu();
+            // The screens after a run (save me, new record, game over) are left with the back
+            // button; the boxes picked up are opened with a tap.
+            for (var i = 0; i < 20 && !game.RunUntil(() => FocusableUiView.CurrInteractibleView is MainMenuView, 2); i++)
+            {
+                if (game.IsShowing<BagOpeningView>())
+                {
+                    game.Command("click BagOpeningView");
+                    continue;
+                }
+                Player.SetKey(KeyCode.Escape, true);
+                game.Command("wait 0.1");
+                Player.SetKey(KeyCode.Escape, false);
+            }
+            Check(FocusableUiView.CurrInteractibleView is MainMenuView, "the main menu");
         }
 
         /// <summary>

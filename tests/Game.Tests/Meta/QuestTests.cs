@@ -29,9 +29,8 @@ namespace Game.Tests.Meta
                 var jumps = progress.CurrentQuests.Single(q => q.ID == 2);
                 for (var i = 0; i < 30 && state.IsRunning && !jumps.Accomplished; i++)
                 {
-                    game.KeepShieldUp();
                     game.Command("swipe up");
-                    game.Command("wait 0.7");
+                    game.RunOnUntil(() => jumps.Accomplished, 0.7f);
                 }
                 Assert.All(progress.CurrentQuests, q => Assert.True(q.Accomplished));
                 Assert.True(game.RunUntil(() => progress.CurrentRank == 2, 300));
