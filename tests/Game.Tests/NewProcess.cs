@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using ChartboostSDK;
 using WELDAZO.Runner;
@@ -17,12 +18,11 @@ namespace Game.Tests
         public static void Start()
         {
             Localization.localizationHasBeenSet = false;
-            foreach (var type in typeof(RunnerContext).Assembly.GetTypes())
+            foreach (var type in typeof(RunnerContext).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
             {
-                foreach (var e in type.GetEvents(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    var field = type.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static);
-                    if (field != null && typeof(Delegate).IsAssignableFrom(field.FieldType))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral)
                     {
                         field.SetValue(null, null);
                     }

@@ -14,7 +14,7 @@ namespace Game.Tests.Social
         [Fact]
         public void ADeviceThatLostItsSaveRestoresTheCloudCopy()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootToMainMenu();
                 game.Get<IInventory>().Coins += 250;

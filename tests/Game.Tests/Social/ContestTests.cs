@@ -25,7 +25,7 @@ namespace Game.Tests.Social
         public void ARunsContestItemsReachTheCompetitionsLeaderboardAndTheRatingViewShowsThePlayer()
         {
             using (SocialGame.Region("en-GB"))
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootPastTutorial();
                 game.Get<IInventory>().Whistles += 100;
@@ -84,7 +84,7 @@ namespace Game.Tests.Social
         public void ThereIsNoContestWhereTheMachineNamesNoCountry()
         {
             using (SocialGame.Region(""))
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootPastTutorial();
                 game.Command("wait 5");

@@ -16,7 +16,7 @@ namespace Game.Tests.Social
         [Fact]
         public void ALoginFromTheRatingViewLinksTheAccountAndGivesTheFacebookLoginPack()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 try
                 {

@@ -19,7 +19,7 @@ namespace Game.Tests.Social
         [Fact]
         public void AGiftSentToAFriendStartsItsCooldown()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootToMainMenu();
                 game.OnMainMenu();

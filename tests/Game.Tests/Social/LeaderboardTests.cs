@@ -12,7 +12,7 @@ namespace Game.Tests.Social
         [Fact]
         public void ABestScoreReportedComesBackFromTheFriendsLeaderboard()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootToMainMenu();
                 var inventory = game.Get<IInventory>();

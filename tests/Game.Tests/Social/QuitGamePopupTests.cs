@@ -11,7 +11,7 @@ namespace Game.Tests.Social
         [Fact]
         public void TheBackButtonOnTheMainMenuAsksBeforeTheGameQuits()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootToMainMenu();
                 game.OnMainMenu();

@@ -12,7 +12,7 @@ namespace Game.Tests.Social
         [Fact]
         public void TheLanguageSwitchReLocalizesLabelsAndSoundOffIsKept()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootToMainMenu();
                 game.OnMainMenu();

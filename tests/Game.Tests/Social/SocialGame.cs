@@ -19,28 +19,6 @@ namespace Game.Tests.Social
     internal static class SocialGame
     {
         /// <summary>
-        /// A session started as in a new process: the texts are read again from the game's
-        /// Resources (a test before may have had them read from elsewhere), and the game's static
-        /// events hold no handlers of earlier sessions and tests (every StatsSender made, injected
-        /// or not, answers focus changes).
-        /// </summary>
-        public static GameSession NewSession()
-        {
-            Localization.localizationHasBeenSet = false;
-            foreach (var type in typeof(RunnerContext).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
-            {
-                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral)
-                    {
-                        field.SetValue(null, null);
-                    }
-                }
-            }
-            return new GameSession();
-        }
-
-        /// <summary>
         /// The first boot (account made), the tutorial marked done as its end does, and a second
         /// boot to the main menu on the same saves.
         /// </summary>
