@@ -16,7 +16,7 @@ namespace Game.Tests.Meta
         [Fact]
         public void A_quest_done_in_a_run_completes_an_award_whose_reward_is_collected_on_the_awards_screen()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootPastTutorial();
                 game.Get<IInventory>().Shields = 5;

@@ -15,7 +15,7 @@ namespace Game.Tests.Meta
         [Fact]
         public void Letters_picked_up_in_runs_spell_the_day_s_word_and_give_its_reward()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootPastTutorial();
                 game.Get<IInventory>().Shields = 5;

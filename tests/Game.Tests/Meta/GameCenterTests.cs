@@ -16,7 +16,7 @@ namespace Game.Tests.Meta
         [Fact]
         public void Choosing_another_character_in_the_game_center_makes_it_the_selected_one()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootPastTutorial();
                 var inventory = game.Get<IInventory>();

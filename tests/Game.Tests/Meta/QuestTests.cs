@@ -16,7 +16,7 @@ namespace Game.Tests.Meta
         [Fact]
         public void A_run_that_finishes_the_rank_s_quests_moves_up_a_rank_that_pays_on_the_run_s_coins()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootPastTutorial();
                 var progress = game.Get<IProgressManager>();

@@ -14,7 +14,7 @@ namespace Game.Tests.Meta
         [Fact]
         public void The_time_reward_pops_up_once_its_wait_has_run_and_its_claim_gives_it()
         {
-            using (var game = SocialGame.NewSession())
+            using (var game = new GameSession())
             {
                 game.BootPastTutorial();
                 game.OnQuietMainMenu();
