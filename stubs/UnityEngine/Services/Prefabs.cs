@@ -8,9 +8,11 @@
 // hold: Transform localPosition/localEulerAngles/localScale, BoxCollider center/size, Animator
 // runtimeAnimatorController, Behaviour enabled...). Values are JSON read as the member's type (vectors, quaternions
 // and colours may be arrays); a UnityEngine.Object member, or list/array of them, takes strings: "./A/B" is the
-// object at that path in this prefab ("./" its root): the GameObject, or its component of the member's type; any
-// other string is a Resources path. Components are added as by AddComponent; references the description leaves
-// null are then filled as for added components (Core/AutoFill.cs). The prefab stays out of the scene.
+// object at that path in this prefab ("./" its root): the GameObject, or its component of the member's type;
+// "./A/B#Name" is its component of that type name (short or full), e.g. for a member typed MonoBehaviour (an NGUI
+// EventDelegate's target) on an object with several scripts; any other string is a Resources path. Components are
+// added as by AddComponent; references the description leaves null are then filled as for added components
+// (Core/AutoFill.cs). The prefab stays out of the scene.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -97,11 +99,20 @@ namespace UnityEngine
         private static Object Resolve(GameObject root, string assetName, string path, Type type)
         {
             if (!path.StartsWith("./", StringComparison.Ordinal)) return Resources.Load(path, type);
-            string inner = path.Substring(2).Trim('/');
+            int hash = path.IndexOf('#');
+            string component = hash < 0 ? null : path.Substring(hash + 1);
+            string inner = path.Substring(2, (hash < 0 ? path.Length : hash) - 2).Trim('/');
             Transform t = inner.Length == 0 ? root.m_Transform : root.m_Transform.Find(inner);
             if (t == null)
             {
                 Debug.LogError("Resources: in the prefab " + assetName + ", no object at " + path);
+                return null;
+            }
+            if (component != null)
+            {
+                Component named = t.gameObject.GetComponent(component);
+                if (named != null && type.IsInstanceOfType(named)) return named;
+                Debug.LogError("Resources: in the prefab " + assetName + ", no " + type.Name + " named " + component + " at " + path);
                 return null;
             }
             if (typeof(Component).IsAssignableFrom(type)) return t.gameObject.GetComponent(type);

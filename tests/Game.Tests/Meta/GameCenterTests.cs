@@ -25,10 +25,9 @@ namespace Game.Tests.Meta
 
                 game.Click("MainMenuView/Me");
                 game.Click("Tabs/Team");
-                // The card's button calls TeamButtonClick on the card's CharacterData; a prefab
-                // description points a button at an object's first script, here its UIPlayTween.
+                // The cards have no names of their own: his is clicked as the player's click does.
                 var card = SocialGame.Active<CharacterData>().Single(c => c.Character.Name == "Max" && c.GetComponent<UIButton>() != null);
-                card.SendMessage("TeamButtonClick");
+                card.SendMessage("OnClick");
                 Assert.True(game.RunUntil(() => MetaGame.Label("GameCenterView/Panels/Me/Name") == "Max", 5));
                 game.Click("Select/SelectOptions");
 

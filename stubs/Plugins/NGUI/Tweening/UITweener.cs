@@ -49,10 +49,11 @@ public class UITweener : MonoBehaviour
 		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
 		if (!mStarted)
 		{
-			// The first step only starts the clock, so the delay counts from here.
+			// The clock starts with the frame of the first step, whose time counts: a tween played
+			// with no delay moves by that frame's time inside Play (a reversed one at its start
+			// finishes there).
 			mStarted = true;
-			mStartTime = now + delay;
-			delta = 0f;
+			mStartTime = now - delta + delay;
 		}
 		if (now < mStartTime) return;
 		// Only the time since the delay ended counts.
@@ -116,7 +117,7 @@ public class UITweener : MonoBehaviour
 
 	/// <summary>
 	/// Plays on from the current factor in the given direction; a stopped tween starts again
-	/// after its delay (with none, its value is applied at once).
+	/// after its delay (with none, it steps at once by the frame's time).
 	/// </summary>
 	public void Play(bool forward)
 	{
