@@ -80,6 +80,31 @@ namespace Game.Tests.Social
             }
         }
 
+        /// <summary>
+        /// Untouched, the contest's save-me popup plays its intro, then its countdown, which ends
+        /// the run: the first score past the tutorial is a new record, whose tap goes on.
+        /// </summary>
+        [Fact]
+        public void TheContestsSaveMePopupCountsDownAfterItsIntroAndEndsTheRun()
+        {
+            using (SocialGame.Region("en-GB"))
+            using (var game = new GameSession())
+            {
+                game.BootPastTutorial();
+                var contest = game.Get<ContestController>();
+                Assert.True(game.RunUntil(() => contest.ContestReady, 30));
+                game.OnMainMenu();
+                game.Command("click Play");
+                Assert.True(game.RunUntil(game.IsShowing<SaveMePopupView>, 120));
+                Assert.NotNull(UnityPlayer.Commands.Find("SaveMePopupView/EventPanel"));
+
+                Assert.True(game.RunUntil(game.IsShowing<NewRecordView>, 10));
+                Assert.True(game.RunUntil(() => UnityPlayer.Commands.Find("NewRecordView/TapToContinue") != null, 5));
+                game.Command("click NewRecordView/TapToContinue");
+                Assert.True(game.RunUntil(game.IsShowing<GameOverView>, 5));
+            }
+        }
+
         [Fact]
         public void ThereIsNoContestWhereTheMachineNamesNoCountry()
         {
