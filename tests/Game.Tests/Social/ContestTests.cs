@@ -82,7 +82,8 @@ namespace Game.Tests.Social
 
         /// <summary>
         /// Untouched, the contest's save-me popup plays its intro, then its countdown, which ends
-        /// the run: the first score past the tutorial is a new record, whose tap goes on.
+        /// the run: the first score past the tutorial is a new record, whose tap goes on (to a box
+        /// picked up, the league moved up or the game over).
         /// </summary>
         [Fact]
         public void TheContestsSaveMePopupCountsDownAfterItsIntroAndEndsTheRun()
@@ -101,7 +102,7 @@ namespace Game.Tests.Social
                 Assert.True(game.RunUntil(game.IsShowing<NewRecordView>, 10));
                 Assert.True(game.RunUntil(() => UnityPlayer.Commands.Find("NewRecordView/TapToContinue") != null, 5));
                 game.Command("click NewRecordView/TapToContinue");
-                Assert.True(game.RunUntil(game.IsShowing<GameOverView>, 5));
+                Assert.True(game.RunUntil(() => !game.IsShowing<NewRecordView>(), 5));
             }
         }
 

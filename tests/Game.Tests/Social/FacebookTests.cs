@@ -9,7 +9,7 @@ namespace Game.Tests.Social
 {
     /// <summary>
     /// The FacebookLogin shop lot is the pack given for a first Facebook login: the Sam_Facebook
-    /// uniform and 500 coins.
+    /// uniform, 500 coins and 5 whistles.
     /// </summary>
     public class FacebookTests
     {
@@ -24,6 +24,9 @@ namespace Game.Tests.Social
                     game.OnMainMenu();
                     game.Command("click Friends");
                     game.Command("wait 1");
+                    var inventory = game.Get<IInventory>();
+                    var coins = inventory.Coins;
+                    var whistles = inventory.Whistles;
 
                     game.Command("click RatingView/Login");
                     var accounts = game.Get<BratetorAccountController>();
@@ -34,7 +37,9 @@ namespace Game.Tests.Social
                     var link = SdkMain.Accounts.LinkFacebookToAccount(SdkMain.Accounts.MainAccount.Id, Facebook.Unity.AccessToken.CurrentAccessToken.TokenString);
                     Assert.True(game.RunUntil(() => link.Finished, 5));
                     Assert.Null(link.Result.OtherAccount);
-                    Assert.True(game.Get<IInventory>().IsUniformUnlocked("Sam_Facebook"));
+                    Assert.True(inventory.IsUniformUnlocked("Sam_Facebook"));
+                    Assert.Equal(coins + 500, inventory.Coins);
+                    Assert.Equal(whistles + 5, inventory.Whistles);
                 }
                 finally
                 {

@@ -54,12 +54,16 @@ namespace WELDAZO.Runner.UI.NGUI
         /// </summary>
         protected abstract void EnableButtonsActions(bool enable);
 
+        /// <summary>
+        /// The view counts as shown before its showing starts, so a popup that its show opens
+        /// (a poster over the main menu) is shown after it and keeps the focus.
+        /// </summary>
         public override void Show()
         {
-            base.Show();
-
             _shownViews.Remove(this);
             _shownViews.Add(this);
+            base.Show();
+
             UpdateFocus();
         }
 
