@@ -70,9 +70,13 @@ namespace RalneVan.Default.CloudSave
             return File.Exists(CachePath) ? File.OpenRead(CachePath) : null;
         }
 
+        /// <summary>
+        /// The cache stays readable while written: the game posts the upload once it has flushed,
+        /// before it closes the stream.
+        /// </summary>
         public Stream OpenForWrite()
         {
-            return File.Create(CachePath);
+            return new FileStream(CachePath, FileMode.Create, FileAccess.Write, FileShare.Read);
         }
 
         private class DownloadTask : BasicTask<Stream>, IProgressTask<Stream>
