@@ -5,6 +5,7 @@
 // As Unity's serializer leaves them, serialized fields of a [Serializable] plain class are never null: a null one
 // gets a new instance, a null list or array of them an empty one (null items new instances), and so on for their
 // own serialized fields, down to Unity's serialization depth limit; references inside them are left as they are.
+// A null list or array of values (numbers, strings, structs) or of other assets gets an empty one too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,12 +63,13 @@ namespace UnityEngine
                 && SerializedFields.IsSerializableType(t);
         }
 
-        // A value for a null field of plain data: a new instance, or an empty list or array of them; else null.
+        // A value for a null field of plain data: a new instance, or an empty list or array of them or of values or
+        // assets; else null.
         private static object NewData(Type t)
         {
             if (IsData(t)) return SerializedFields.NewInstance(t);
             Type element = SerializedFields.ElementType(t);
-            if (element == null || !IsData(element)) return null;
+            if (element == null || IsReferenceType(element)) return null;
             return t.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(t);
         }
 

@@ -10,8 +10,8 @@ namespace WELDAZO.Runner.UI.NGUI
     /// <summary>
     /// Base of every screen and popup. Show plays the show tweeners and Hide the hide tweeners;
     /// the view is opened (or hidden) when all of them have finished, at once when it has none.
-    /// A hidden view is inactive: it is turned off when created and when its hiding ends, and
-    /// Show turns it on again. A view inside another view is a part of it and stays on.
+    /// A view is on from its creation (the loader makes views early and turns them off itself)
+    /// until its hiding ends, and Show turns it on again.
     /// </summary>
     public abstract class BaseUIView : View
     {
@@ -84,17 +84,6 @@ namespace WELDAZO.Runner.UI.NGUI
             get { return _tweenersOnShow; }
         }
 
-        protected override void Awake()
-        {
-            base.Awake();
-
-            var parent = transform.parent;
-            if (CurrState == State.Hidden && (parent == null || parent.GetComponentInParent<BaseUIView>(true) == null))
-            {
-                gameObject.SetActive(false);
-            }
-        }
-
         protected override void OnDestroy()
         {
             ReleaseAd(this);
@@ -142,11 +131,11 @@ namespace WELDAZO.Runner.UI.NGUI
 
         /// <summary>
         /// The coroutine, when given, runs before the hide tweeners are played. A view that is
-        /// already hidden or hiding is left as it is.
+        /// hiding, or hidden and off, is left as it is; one made and not shown yet is turned off.
         /// </summary>
         public virtual void Hide(IEnumerator hideCoroutine)
         {
-            if (CurrState == State.Hidden || CurrState == State.Hiding)
+            if (CurrState == State.Hidden && !gameObject.activeSelf || CurrState == State.Hiding)
             {
                 return;
             }
