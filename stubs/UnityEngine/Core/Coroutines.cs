@@ -19,26 +19,12 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_IsDone;
 
         public bool isDone { get { return m_IsDone; } }
         public float progress { get { return m_IsDone ? 1f : 0f; } }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -234,13 +220,6 @@ namespace UnityEngine
                     e.Cancelled = true;
                     s_Entries.Remove(e);
                 }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            foreach (Entry e in s_Entries)
-                if (e.Owner == (object)owner && (methodName == null || e.Method == methodName)) return true;
-            return false;
         }
 
         internal static void Run()

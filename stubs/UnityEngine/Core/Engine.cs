@@ -38,8 +38,6 @@ namespace UnityEngine
 
         internal static void RemoveRoot(GameObject go) { s_Roots.Remove(go); }
 
-        internal static int RootIndex(GameObject go) { return s_Roots.IndexOf(go); }
-
         internal static GameObject[] Roots()
         {
             var list = new List<GameObject>();
@@ -94,7 +92,7 @@ namespace UnityEngine
             }
             if (type == typeof(Transform)) return go.m_Transform;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (Type t in new[] { req.m_Type0, req.m_Type1 })
                     if (t != null && go.GetComponent(t) == null && !t.IsAbstract) AddComponent(go, t, fillReferences);
 
             Component c;
@@ -301,7 +299,6 @@ namespace UnityEngine
                 foreach (GameObject root in s_Roots.ToArray())
                     if (!root.m_KeepOnLoad && !root.m_Destroyed) DestroyNow(root);
                 LoadedLevelName = load.Level;
-                Time.LevelLoaded();
                 load.Operation.m_IsDone = true;
                 SendToAll("OnLevelWasLoaded", Array.IndexOf(Host.Player.Levels, load.Level));
             }

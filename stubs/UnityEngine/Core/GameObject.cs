@@ -10,16 +10,6 @@ namespace UnityEngine
         DontRequireReceiver = 1
     }
 
-    public enum PrimitiveType
-    {
-        Sphere = 0,
-        Capsule = 1,
-        Cylinder = 2,
-        Cube = 3,
-        Plane = 4,
-        Quad = 5
-    }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_Components = new List<Component>();
@@ -35,11 +25,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, false) { }
 
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         internal GameObject(string name, bool asset)
         {
             base.SetName(name);
@@ -49,16 +34,6 @@ namespace UnityEngine
             m_Components.Add(m_Transform);
             if (!asset) Engine.AddRoot(this);
         }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            return go;
-        }
-
-        public GameObject gameObject { get { return this; } }
 
         public Transform transform { get { return m_Transform; } }
 
@@ -73,9 +48,6 @@ namespace UnityEngine
                 return p == null || p.m_GameObject.activeInHierarchy;
             }
         }
-
-        [Obsolete("use activeSelf / SetActive")]
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
         // Live in the scene and active: what receives messages and is found by Find.
         internal bool ActiveInScene { get { return !m_IsAsset && activeInHierarchy; } }
@@ -100,8 +72,6 @@ namespace UnityEngine
             get { return m_Layer; }
             set { m_Layer = value; }
         }
-
-        public bool isStatic { get; set; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -140,19 +110,9 @@ namespace UnityEngine
                 if (c.IsAlive && c is T) results.Add((T)(object)c);
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in m_Components)
-                if (c.IsAlive && type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -168,14 +128,6 @@ namespace UnityEngine
             foreach (Component c in ComponentsInChildren(typeof(T), includeInactive)) list.Add((T)(object)c);
             return list.ToArray();
         }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            foreach (Component c in ComponentsInChildren(typeof(T), includeInactive)) results.Add((T)(object)c);
-        }
-
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
@@ -196,21 +148,10 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
 
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
-
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
             foreach (Component c in ComponentsInParent(type, includeInactive)) return c;
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            foreach (Component c in ComponentsInParent(typeof(T), includeInactive)) list.Add((T)(object)c);
-            return list.ToArray();
         }
 
         internal IEnumerable<Component> ComponentsInParent(Type type, bool includeInactive)
@@ -225,7 +166,6 @@ namespace UnityEngine
         }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -233,30 +173,6 @@ namespace UnityEngine
             bool received = Messages.SendToObject(this, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                received |= Messages.SendToObject(t.m_GameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool received = Broadcast(this, methodName, parameter);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 
         private static bool Broadcast(GameObject go, string methodName, object parameter)
@@ -285,23 +201,6 @@ namespace UnityEngine
                 if (t != null && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.ActiveObjects())
-                if (go.CompareTag(tag)) return go;
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject go in Engine.ActiveObjects())
-                if (go.CompareTag(tag)) list.Add(go);
-            return list.ToArray();
         }
     }
 }

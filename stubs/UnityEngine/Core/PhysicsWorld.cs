@@ -8,7 +8,6 @@
 //  - CharacterController.Move: sideways along x then z, stopped at the faces of solid (non-trigger) colliders or
 //    stepping onto an edge no higher than stepOffset, then up or down, stopped on a top (Below: grounded) or
 //    under a bottom. The controller's own hierarchy is not in its way.
-// Layers set apart by Physics.IgnoreLayerCollision (the project's layer collision matrix) neither trigger nor block.
 using System;
 using System.Collections.Generic;
 
@@ -36,22 +35,11 @@ namespace UnityEngine
         }
 
         private static HashSet<Pair> s_Contacts = new HashSet<Pair>();
-        private static readonly int[] s_Ignored = new int[32];
 
         internal static void Reset()
         {
             s_Contacts.Clear();
-            Array.Clear(s_Ignored, 0, s_Ignored.Length);
         }
-
-        internal static void IgnoreLayers(int layer1, int layer2, bool ignore)
-        {
-            if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) return;
-            if (ignore) { s_Ignored[layer1] |= 1 << layer2; s_Ignored[layer2] |= 1 << layer1; }
-            else { s_Ignored[layer1] &= ~(1 << layer2); s_Ignored[layer2] &= ~(1 << layer1); }
-        }
-
-        private static bool Meet(Collider a, Collider b) { return (s_Ignored[a.gameObject.layer & 31] & (1 << b.gameObject.layer)) == 0; }
 
         private static List<Collider> Colliders()
         {
@@ -87,7 +75,7 @@ namespace UnityEngine
                     bool bMoves = bodies[j] != null || b is CharacterController;
                     if (!aMoves && !bMoves) continue;
                     if (bodies[i] != null && ReferenceEquals(bodies[i], bodies[j])) continue;
-                    if (boxes[i].Intersects(boxes[j]) && Meet(a, b)) now.Add(new Pair(a, b));
+                    if (boxes[i].Intersects(boxes[j])) now.Add(new Pair(a, b));
                 }
             HashSet<Pair> before = s_Contacts;
             s_Contacts = now;
@@ -123,7 +111,7 @@ namespace UnityEngine
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 Bounds b = c.bounds;
-                Vector3 lo = b.min, hi = b.max, normal = Vector3.zero;
+                Vector3 lo = b.min, hi = b.max;
                 float near = float.NegativeInfinity, far = float.PositiveInfinity;
                 bool miss = false;
                 for (int k = 0; k < 3 && !miss; k++)
@@ -134,19 +122,14 @@ namespace UnityEngine
                         continue;
                     }
                     float t1 = (lo[k] - origin[k]) / d[k], t2 = (hi[k] - origin[k]) / d[k];
-                    if (Math.Min(t1, t2) > near)
-                    {
-                        near = Math.Min(t1, t2);
-                        normal = Vector3.zero;
-                        normal[k] = d[k] > 0f ? -1f : 1f;
-                    }
+                    near = Math.Max(near, Math.Min(t1, t2));
                     far = Math.Min(far, Math.Max(t1, t2));
                     miss = near > far;
                 }
                 // A ray starting inside the box does not meet it.
                 if (miss || near < -Eps || near > maxDistance) continue;
                 float dist = Math.Max(near, 0f);
-                hits.Add(new RaycastHit { point = origin + d * dist, normal = normal, distance = dist, collider = c });
+                hits.Add(new RaycastHit { point = origin + d * dist, distance = dist, collider = c });
             }
             hits.Sort((x, y) => x.distance.CompareTo(y.distance));
             return hits.ToArray();
@@ -159,7 +142,7 @@ namespace UnityEngine
             Transform t = cc.transform;
             var solids = new List<Bounds>();
             foreach (Collider c in Colliders())
-                if (!c.isTrigger && c != cc && !c.transform.IsChildOf(t) && Meet(cc, c)) solids.Add(c.bounds);
+                if (!c.isTrigger && c != cc && !c.transform.IsChildOf(t)) solids.Add(c.bounds);
             Bounds box = cc.bounds;
             var flags = CollisionFlags.None;
             var off = Vector3.zero;

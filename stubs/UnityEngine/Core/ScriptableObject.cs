@@ -13,16 +13,6 @@ namespace UnityEngine
             return so;
         }
 
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-                foreach (Type t in a.GetTypes())
-                    if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-            return null;
-        }
-
         internal static void SendCreated(ScriptableObject so)
         {
             Messages.Call(so, "Awake", null);

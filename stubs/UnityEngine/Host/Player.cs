@@ -10,7 +10,6 @@ namespace UnityEngine.Host
         private static string s_PrefsPath;
         private static string s_ResourcesPath;
         private static string s_DataPath;
-        private static string s_CachePath;
 
         // Seconds of one frame (unscaled). Time.deltaTime is TimeStep * Time.timeScale.
         public static float TimeStep { get; set; } = 1f / 30f;
@@ -41,28 +40,11 @@ namespace UnityEngine.Host
             set { s_DataPath = value; }
         }
 
-        // Application.temporaryCachePath (created when read). Default: <temp>/WELDAZO/cache.
-        public static string CachePath
-        {
-            get
-            {
-                if (s_CachePath == null) s_CachePath = Path.Combine(Path.GetTempPath(), "WELDAZO", "cache");
-                Directory.CreateDirectory(s_CachePath);
-                return s_CachePath;
-            }
-            set { s_CachePath = value; }
-        }
-
         // Set by Application.Quit() (which also saves PlayerPrefs, as Unity does on exit).
         public static bool QuitRequested { get; set; }
 
         public static int ScreenWidth { get; set; } = 720;
         public static int ScreenHeight { get; set; } = 1280;
-        public static float ScreenDpi { get; set; } = 320f;
-        public static string Version { get; set; } = "1.0";
-        public static string BundleIdentifier { get; set; } = "com.weldazo.runner";
-        public static string ProductName { get; set; } = "WELDAZO";
-        public static string CompanyName { get; set; } = "WELDAZO";
         public static string DeviceId { get; set; } = "linux-player";
         public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
@@ -83,13 +65,12 @@ namespace UnityEngine.Host
             Input.Reset();
             Time.Reset();
             Social.Active = null;
-            s_PrefsPath = s_ResourcesPath = s_DataPath = s_CachePath = null;
+            s_PrefsPath = s_ResourcesPath = s_DataPath = null;
             PlayerPrefs.Reset();
             TimeStep = 1f / 30f;
             QuitRequested = false;
             ScreenWidth = 720;
             ScreenHeight = 1280;
-            ScreenDpi = 320f;
             Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Levels = new string[0];
             GUI.Reset();
@@ -99,11 +80,6 @@ namespace UnityEngine.Host
         // Update, Invoke, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, destroys, then level loads asked
         // for in an earlier frame (OnLevelWasLoaded).
         public static void Step() { Engine.Frame(); }
-
-        public static void Step(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Frame();
-        }
 
         // Runs frames until the given (unscaled) seconds have passed.
         public static void RunFor(float seconds)
@@ -124,33 +100,11 @@ namespace UnityEngine.Host
             }
         }
 
-        // The application goes to the background (true) or comes back (false), as on a phone: OnApplicationFocus(false)
-        // then OnApplicationPause(true); OnApplicationPause(false) then OnApplicationFocus(true).
-        public static void Pause(bool paused)
-        {
-            if (paused) Engine.SendToAll("OnApplicationFocus", false);
-            Engine.SendToAll("OnApplicationPause", paused);
-            if (!paused) Engine.SendToAll("OnApplicationFocus", true);
-        }
-
-        // The program ends (the host calls it once before exiting, also after Application.Quit set QuitRequested):
-        // OnApplicationQuit to every script, PlayerPrefs saved.
-        public static void Quit()
-        {
-            Engine.SendToAll("OnApplicationQuit", null);
-            PlayerPrefs.Save();
-            QuitRequested = true;
-        }
-
         public static void SetMouse(Vector3 position, bool down) { Input.SetMouse(0, position, down); }
 
         public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
 
-        public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
-
-        public static void SetAxis(string axisName, float value) { Input.SetAxis(axisName, value); }
-
-        // The next OnGUI pass presses the IMGUI button (GUI.Button, GUILayout.Button) whose text is this.
+        // The next OnGUI pass presses the IMGUI button (GUI.Button) whose text is this.
         public static void PressGuiButton(string text) { GUI.Press(text); }
 
         // The texts of the IMGUI buttons drawn in the last OnGUI pass, in order (an open dialog's buttons).

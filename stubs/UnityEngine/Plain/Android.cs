@@ -1,27 +1,19 @@
-// Part of the Unity engine stand-in: the Android Java bridge. There is no Java VM here: objects keep their
-// class name, calls do nothing and return neutral values (null, 0, false, default).
+// Part of the Unity engine stand-in: the Android Java bridge. There is no Java VM here: calls do nothing and
+// return neutral values (null, 0, false, default).
 using System;
 
 namespace UnityEngine
 {
-    public delegate void AndroidJavaRunnable();
-
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
-
-        internal string ClassName { get; private set; }
+        public AndroidJavaObject(string className, params object[] args) { }
 
         public void Call(string methodName, params object[] args) { }
         public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
         public void CallStatic(string methodName, params object[] args) { }
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-        public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
-        public void Set<FieldType>(string fieldName, FieldType val) { }
         public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
-        public void SetStatic<FieldType>(string fieldName, FieldType val) { }
         public IntPtr GetRawObject() { return IntPtr.Zero; }
-        public IntPtr GetRawClass() { return IntPtr.Zero; }
         public void Dispose() { }
     }
 
@@ -32,11 +24,9 @@ namespace UnityEngine
 
     public class AndroidJavaProxy
     {
-        public readonly AndroidJavaClass javaInterface;
+        public AndroidJavaProxy(string javaInterface) { }
 
-        public AndroidJavaProxy(string javaInterface) : this(new AndroidJavaClass(javaInterface)) { }
-
-        public AndroidJavaProxy(AndroidJavaClass javaInterface) { this.javaInterface = javaInterface; }
+        public AndroidJavaProxy(AndroidJavaClass javaInterface) { }
 
         public virtual AndroidJavaObject Invoke(string methodName, AndroidJavaObject[] javaArgs) { return null; }
     }
@@ -48,13 +38,10 @@ namespace UnityEngine
         public static IntPtr FindClass(string name) { return IntPtr.Zero; }
         public static IntPtr GetStaticFieldID(IntPtr clazz, string name, string sig) { return IntPtr.Zero; }
         public static int GetStaticIntField(IntPtr clazz, IntPtr fieldID) { return 0; }
-        public static IntPtr ExceptionOccurred() { return IntPtr.Zero; }
-        public static void ExceptionClear() { }
     }
 
     public sealed class AndroidJNIHelper
     {
-        public static bool debug { get; set; }
         public static ArrayType ConvertFromJNIArray<ArrayType>(IntPtr array) { return default(ArrayType); }
     }
 }

@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin). Nothing is drawn and
+// Part of the Unity engine stand-in: immediate-mode GUI (GUI, GUIStyle, GUISkin). Nothing is drawn and
 // styles keep what is set. OnGUI runs once a frame (Core/Engine.cs); in it a window calls its function, and a
 // button returns true when its text is the one the host pressed for this pass (Host.Player.PressGuiButton); the
 // texts of the buttons a pass drew are kept for the host.
@@ -8,23 +8,13 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft = 0,
         UpperCenter = 1,
-        UpperRight = 2,
-        MiddleLeft = 3,
-        MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8
+        MiddleCenter = 4
     }
 
     public enum FontStyle
     {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        BoldAndItalic = 3
+        Bold = 1
     }
 
     public sealed class GUIStyleState
@@ -66,9 +56,6 @@ namespace UnityEngine
         public TextAnchor alignment { get; set; }
         public bool wordWrap { get; set; }
         public Font font { get; set; }
-        public bool richText { get; set; } = true;
-
-        public static GUIStyle none { get { return new GUIStyle(); } }
     }
 
     public sealed class GUISkin : Object
@@ -76,21 +63,6 @@ namespace UnityEngine
         public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
         public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
         public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
-        public GUIStyle window { get; set; } = new GUIStyle { name = "window" };
-        public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
-    }
-
-    public sealed class GUIContent
-    {
-        public GUIContent() { }
-        public GUIContent(string text) { this.text = text; }
-        public string text { get; set; }
-        public Texture image { get; set; }
-        public string tooltip { get; set; }
-    }
-
-    public sealed class GUILayoutOption
-    {
     }
 
     public class GUI
@@ -105,12 +77,7 @@ namespace UnityEngine
             set { s_Skin = value; }
         }
 
-        public static Color color { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
-        public static int depth { get; set; }
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
         private static string s_Requested;
         private static string s_Pressed;
@@ -153,48 +120,12 @@ namespace UnityEngine
 
         public static bool Button(Rect position, string text) { return Pressed(text); }
         public static bool Button(Rect position, string text, GUIStyle style) { return Pressed(text); }
-        public static bool Button(Rect position, Texture image) { return false; }
-        public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void Box(Rect position, string text) { }
-        public static void Box(Rect position, string text, GUIStyle style) { }
-        public static void DrawTexture(Rect position, Texture image) { }
-        public static string TextField(Rect position, string text) { return text; }
-        public static bool Toggle(Rect position, bool value, string text) { return value; }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return DoWindow(id, clientRect, func); }
-        public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text) { return DoWindow(id, clientRect, func); }
-        public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { return DoWindow(id, clientRect, func); }
 
-        private static Rect DoWindow(int id, Rect clientRect, WindowFunction func)
+        public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style)
         {
             if (func != null) func(id);
             return clientRect;
         }
-        public static void DragWindow() { }
-    }
-
-    public sealed class GUILayout
-    {
-        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Pressed(text); }
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Box(string text, params GUILayoutOption[] options) { }
-        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
-        public static void Space(float pixels) { }
-        public static void FlexibleSpace() { }
-        public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void EndHorizontal() { }
-        public static void BeginVertical(params GUILayoutOption[] options) { }
-        public static void EndVertical() { }
-        public static void BeginArea(Rect screenRect) { }
-        public static void EndArea() { }
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
-        public static void EndScrollView() { }
-        public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
-        public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
-        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
-        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
     }
 }

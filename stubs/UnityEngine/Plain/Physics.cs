@@ -14,22 +14,12 @@ namespace UnityEngine
         Below = 4
     }
 
-    public enum ForceMode
-    {
-        Force = 0,
-        Impulse = 1,
-        VelocityChange = 2,
-        Acceleration = 5
-    }
-
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
         public Bounds bounds { get { return WorldBounds(); } }
-        public PhysicMaterial sharedMaterial { get; set; }
-        public PhysicMaterial material { get; set; }
 
         internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
 
@@ -57,10 +47,6 @@ namespace UnityEngine
             var e = new Vector3(Math.Abs(axis.x) + r, Math.Abs(axis.y) + r, Math.Abs(axis.z) + r);
             return new Bounds(t.TransformPoint(center), e * 2f);
         }
-    }
-
-    public sealed class PhysicMaterial : Object
-    {
     }
 
     public sealed class BoxCollider : Collider
@@ -97,7 +83,6 @@ namespace UnityEngine
     public sealed class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
 
         internal override Bounds WorldBounds()
         {
@@ -113,11 +98,7 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public float stepOffset { get; set; } = 0.3f;
-        public float slopeLimit { get; set; } = 45f;
-        public float skinWidth { get; set; } = 0.08f;
-        public bool detectCollisions { get; set; } = true;
         public bool isGrounded { get; private set; }
-        public Vector3 velocity { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
 
         internal override Bounds WorldBounds() { return Capsule(transform, center, radius, height, 1); }
@@ -126,18 +107,9 @@ namespace UnityEngine
         public CollisionFlags Move(Vector3 motion)
         {
             if (!enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
-            Vector3 start = transform.position;
             collisionFlags = PhysicsWorld.Move(this, motion);
             isGrounded = (collisionFlags & CollisionFlags.Below) != 0;
-            float dt = Time.deltaTime;
-            velocity = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
             return collisionFlags;
-        }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(speed * Time.deltaTime);
-            return isGrounded;
         }
     }
 
@@ -145,21 +117,6 @@ namespace UnityEngine
     {
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public bool detectCollisions { get; set; } = true;
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
-        public void AddForce(Vector3 force) { }
-        public void AddForce(Vector3 force, ForceMode mode) { }
-        public void MovePosition(Vector3 position) { transform.position = position; }
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-        public void Sleep() { }
-        public void WakeUp() { }
     }
 
     public class Collider2D : Behaviour
@@ -170,38 +127,19 @@ namespace UnityEngine
     public sealed class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
-        public Vector2 offset { get; set; }
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
-    public struct Ray
-    {
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            this.origin = origin;
-            this.direction = direction.normalized;
-        }
-
-        public Vector3 origin { get; set; }
-        public Vector3 direction { get; set; }
-        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
-    }
-
     public sealed class Physics
     {
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
-        public const int DefaultRaycastLayers = ~(1 << 2);
-
         // Raycasts meet the colliders' world boxes (triggers too, as queriesHitTriggers is on by default); a collider
         // that holds the origin is not hit.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
@@ -211,35 +149,11 @@ namespace UnityEngine
             return hits.Length > 0;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
-        {
-            RaycastHit hit;
-            return Raycast(origin, direction, out hit, maxDistance, DefaultRaycastLayers);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-        }
-
         // Nearest first.
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layermask)
         {
             return PhysicsWorld.Raycast(origin, direction, maxDistance, layermask);
         }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
-        {
-            return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
-        }
-
-        // The layer collision matrix: layers set apart neither trigger nor block each other (Core/PhysicsWorld.cs).
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { PhysicsWorld.IgnoreLayers(layer1, layer2, ignore); }
     }
 
     public struct LayerMask
@@ -258,13 +172,6 @@ namespace UnityEngine
             s_Names[5] = "UI";
         }
 
-        private int m_Mask;
-
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
-
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;
@@ -276,22 +183,6 @@ namespace UnityEngine
                 s_Names[s_NextUser] = layerName;
                 return s_NextUser++;
             }
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 ? s_Names[layer] ?? string.Empty : string.Empty;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int l = NameToLayer(n);
-                if (l >= 0) mask |= 1 << l;
-            }
-            return mask;
         }
     }
 }

@@ -9,9 +9,7 @@ namespace UnityEngine.Rendering
     public enum ShadowCastingMode
     {
         Off = 0,
-        On = 1,
-        TwoSided = 2,
-        ShadowsOnly = 3
+        On = 1
     }
 }
 
@@ -24,12 +22,6 @@ namespace UnityEngine
         Trilinear = 2
     }
 
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1
-    }
-
     public enum TextureFormat
     {
         Alpha8 = 1,
@@ -38,21 +30,14 @@ namespace UnityEngine
         RGBA32 = 4,
         ARGB32 = 5,
         RGB565 = 7,
-        DXT1 = 10,
         DXT5 = 12,
         RGBA4444 = 13,
         BGRA32 = 14,
-        PVRTC_RGB2 = 30,
         PVRTC_RGBA2 = 31,
-        PVRTC_RGB4 = 32,
         PVRTC_RGBA4 = 33,
-        ETC_RGB4 = 34,
-        ATC_RGB4 = 35,
         ATC_RGBA8 = 36,
-        ETC2_RGB = 45,
         ETC2_RGBA1 = 46,
         ETC2_RGBA8 = 47,
-        ASTC_RGB_4x4 = 48,
         ASTC_RGBA_4x4 = 54,
         ASTC_RGBA_5x5 = 55,
         ASTC_RGBA_6x6 = 56,
@@ -63,11 +48,6 @@ namespace UnityEngine
 
     public enum RenderTextureFormat
     {
-        ARGB32 = 0,
-        Depth = 1,
-        ARGBHalf = 2,
-        RGB565 = 4,
-        ARGB4444 = 5,
         Default = 7,
         R8 = 16
     }
@@ -81,8 +61,6 @@ namespace UnityEngine
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public int anisoLevel { get; set; } = 1;
-        public TextureWrapMode wrapMode { get; set; }
-        public float mipMapBias { get; set; }
     }
 
     // Keeps its pixels (no image decoding).
@@ -105,7 +83,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; private set; }
-        public int mipmapCount { get { return 1; } }
 
         public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
 
@@ -136,82 +113,31 @@ namespace UnityEngine
             return m_Pixels[y * m_Width + x];
         }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            m_Pixels[y * m_Width + x] = color;
-        }
-
-        public bool Resize(int width, int height)
-        {
-            m_Width = width;
-            m_Height = height;
-            m_Pixels = new Color32[width * height];
-            return true;
-        }
-
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         // Image data is not decoded here.
         public bool LoadImage(byte[] data) { return false; }
-
-        public byte[] EncodeToPNG() { return new byte[0]; }
     }
 
     public sealed class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             m_Width = width;
             m_Height = height;
-            this.depth = depth;
-            this.format = format;
         }
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-        public static RenderTexture active { get; set; }
-
         public bool Create() { return false; }
-        public bool IsCreated() { return false; }
-        public void Release() { }
         public void DiscardContents() { }
-    }
-
-    public sealed class Sprite : Object
-    {
-        public Texture2D texture { get; internal set; }
-        public Rect rect { get; internal set; }
     }
 
     public sealed class Shader : Object
     {
-        private static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
-
         public static Shader Find(string name) { return new Shader { name = name }; }
 
         public static void EnableKeyword(string keyword) { }
         public static void DisableKeyword(string keyword) { }
         public static void SetGlobalVector(string propertyName, Vector4 vec) { }
-        public static void SetGlobalFloat(string propertyName, float value) { }
-        public static void SetGlobalColor(string propertyName, Color value) { }
-        public static void SetGlobalTexture(string propertyName, Texture tex) { }
-
-        public static int PropertyToID(string name)
-        {
-            lock (s_Ids)
-            {
-                int id;
-                if (!s_Ids.TryGetValue(name, out id)) s_Ids[name] = id = s_Ids.Count + 1;
-                return id;
-            }
-        }
-
-        public bool isSupported { get { return true; } }
     }
 
     // Keeps the textures, colours, floats and vectors set on it.
@@ -232,7 +158,6 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public int renderQueue { get; set; }
 
         private T Get<T>(string name, T fallback)
         {
@@ -242,26 +167,10 @@ namespace UnityEngine
 
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-
-        public bool HasProperty(string propertyName) { return m_Properties.ContainsKey(propertyName); }
         public void SetTexture(string propertyName, Texture texture) { m_Properties[propertyName] = texture; }
         public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_Properties[propertyName + "_ST_Offset"] = offset; }
         public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST_Offset", Vector2.zero); }
-        public void SetTextureScale(string propertyName, Vector2 scale) { m_Properties[propertyName + "_ST_Scale"] = scale; }
-        public Vector2 GetTextureScale(string propertyName) { return Get(propertyName + "_ST_Scale", Vector2.one); }
-        public void SetColor(string propertyName, Color color) { m_Properties[propertyName] = color; }
-        public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
-        public void SetFloat(string propertyName, float value) { m_Properties[propertyName] = value; }
-        public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-        public void SetInt(string propertyName, int value) { m_Properties[propertyName] = (float)value; }
-        public int GetInt(string propertyName) { return (int)Get(propertyName, 0f); }
-        public void SetVector(string propertyName, Vector4 vector) { m_Properties[propertyName] = vector; }
-        public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
-        public void EnableKeyword(string keyword) { }
-        public void DisableKeyword(string keyword) { }
     }
 
     public sealed class Mesh : Object
@@ -269,35 +178,11 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public int[] triangles { get; set; } = new int[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector2[] uv2 { get; set; } = new Vector2[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
-        public Vector4[] tangents { get; set; } = new Vector4[0];
         public Color[] colors { get; set; } = new Color[0];
-        public Color32[] colors32 { get; set; } = new Color32[0];
         public Bounds bounds { get; set; }
-        public int vertexCount { get { return vertices.Length; } }
-        public int subMeshCount { get; set; } = 1;
 
         public void Optimize() { }
-        public void RecalculateNormals() { }
-        public void MarkDynamic() { }
-
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) { bounds = new Bounds(); return; }
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (Vector3 v in vertices) b.Encapsulate(v);
-            bounds = b;
-        }
-
-        public void Clear()
-        {
-            vertices = new Vector3[0];
-            triangles = new int[0];
-            uv = uv2 = new Vector2[0];
-            normals = new Vector3[0];
-            colors = new Color[0];
-        }
     }
 
     public sealed class MeshFilter : Component
@@ -318,20 +203,8 @@ namespace UnityEngine
         private Material[] m_Materials = new Material[0];
 
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return false; } }
         public Bounds bounds { get { return WorldBounds(); } }
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool useLightProbes { get; set; }
-
-        public Material sharedMaterial
-        {
-            get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-            set { m_Materials = value == null ? new Material[0] : new[] { value }; }
-        }
 
         public Material[] sharedMaterials
         {
@@ -346,7 +219,7 @@ namespace UnityEngine
                 if (m_Materials.Length == 0) m_Materials = new[] { new Material { name = name } };
                 return m_Materials[0];
             }
-            set { sharedMaterial = value; }
+            set { m_Materials = value == null ? new Material[0] : new[] { value }; }
         }
 
         public Material[] materials
@@ -373,8 +246,6 @@ namespace UnityEngine
     {
         public Bounds localBounds { get; set; }
         public bool updateWhenOffscreen { get; set; }
-        public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
         public Transform rootBone { get; set; }
 
         internal override Bounds WorldBounds()
@@ -388,33 +259,6 @@ namespace UnityEngine
     public static class StaticBatchingUtility
     {
         public static void Combine(GameObject[] gos, GameObject staticBatchRoot) { }
-    }
-
-    public sealed class ParticleSystemRenderer : Renderer
-    {
-    }
-
-    public sealed class TrailRenderer : Renderer
-    {
-        public float time { get; set; }
-        public float startWidth { get; set; }
-        public float endWidth { get; set; }
-    }
-
-    public sealed class LineRenderer : Renderer
-    {
-        public void SetPosition(int index, Vector3 position) { }
-        public void SetVertexCount(int count) { }
-        public void SetWidth(float start, float end) { }
-        public void SetColors(Color start, Color end) { }
-    }
-
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
     }
 
     public sealed class Camera : Behaviour
@@ -433,8 +277,6 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current { get { return null; } }
-
         public static Camera[] allCameras
         {
             get
@@ -446,97 +288,44 @@ namespace UnityEngine
             }
         }
 
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; }
-        public float depth { get; set; }
-        public float aspect { get; set; } = 0.5625f;
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public Rect pixelRect { get; set; }
-        public float pixelWidth { get { return Screen.width; } }
-        public float pixelHeight { get { return Screen.height; } }
         public RenderTexture targetTexture { get; set; }
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; }
-        public bool useOcclusionCulling { get; set; }
-        public bool hdr { get; set; }
 
         public void SetReplacementShader(Shader shader, string replacementTag) { }
-        public void ResetReplacementShader() { }
-        public void Render() { }
 
         public Vector3 WorldToScreenPoint(Vector3 position) { return Vector3.zero; }
-        public Vector3 WorldToViewportPoint(Vector3 position) { return Vector3.zero; }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return Vector3.zero; }
-        public Vector3 ViewportToWorldPoint(Vector3 position) { return Vector3.zero; }
-        public Vector3 ScreenToViewportPoint(Vector3 position) { return Vector3.zero; }
-        public Vector3 ViewportToScreenPoint(Vector3 position) { return Vector3.zero; }
-    }
-
-    public enum LightType
-    {
-        Spot = 0,
-        Directional = 1,
-        Point = 2
     }
 
     public sealed class Light : Behaviour
     {
-        public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
-        public LightShadows shadows { get; set; }
-    }
-
-    public enum LightShadows
-    {
-        None = 0,
-        Hard = 1,
-        Soft = 2
     }
 
     public sealed class RenderSettings : Object
     {
         public static bool fog { get; set; }
-        public static Color fogColor { get; set; }
-        public static float fogDensity { get; set; }
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; }
-        public static Color ambientLight { get; set; }
     }
 
     public sealed class Gizmos
     {
         public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
     }
 
     public sealed class Font : Object
     {
-        public Material material { get; set; }
-        public bool dynamic { get { return true; } }
-        public int fontSize { get { return 0; } }
-        public string[] fontNames { get; set; } = new string[0];
     }
 
     public sealed class Profiler
     {
         public static bool enabled { get; set; }
         public static void BeginSample(string name) { }
-        public static void BeginSample(string name, Object targetObject) { }
         public static void EndSample() { }
     }
 }

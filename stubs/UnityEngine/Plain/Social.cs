@@ -7,11 +7,7 @@ namespace UnityEngine.SocialPlatforms
 {
     public enum UserState
     {
-        Online = 0,
-        OnlineAndAway = 1,
-        OnlineAndBusy = 2,
-        Offline = 3,
-        Playing = 4
+        Offline = 3
     }
 
     public interface IUserProfile
@@ -90,8 +86,6 @@ namespace UnityEngine.SocialPlatforms.GameCenter
         {
             if (callback != null) callback(false);
         }
-
-        public static void ShowDefaultAchievementCompletionBanner(bool value) { }
     }
 }
 

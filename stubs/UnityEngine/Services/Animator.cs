@@ -3,7 +3,7 @@
 //   {"states": {"<state>": {"length": 1.5, "loop": false, "next": "<state entered when it ends, or null>",
 //                           "events": [{"time": 1.4, "function": "OnParkourFinished"}]}},
 //    "triggers": {"<trigger>": "<state>"}, "default": "<state>"}
-// (times in seconds). Play/CrossFade enter a state at once (CrossFade does not blend); a set trigger that the data maps
+// (times in seconds). Play enters a state at once; a set trigger that the data maps
 // enters its state at the Animator's next update, as a transition would (all mapped triggers then set are used, the
 // first in the file wins). Animators update each frame after Update and coroutines, before LateUpdate (by
 // unscaled time in UnscaledTime mode, times speed), or through Update(dt); the default state is entered first. An
@@ -18,16 +18,7 @@ namespace UnityEngine
 {
     public enum AnimatorUpdateMode
     {
-        Normal = 0,
-        AnimatePhysics = 1,
         UnscaledTime = 2
-    }
-
-    public enum AnimatorCullingMode
-    {
-        AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
-        CullCompletely = 2
     }
 
     public class RuntimeAnimatorController : Object
@@ -40,7 +31,6 @@ namespace UnityEngine
     {
         internal sealed class State
         {
-            public string Name;
             public float Length;
             public bool Loop;
             public int Next;
@@ -59,7 +49,7 @@ namespace UnityEngine
                 JObject json = JObject.Parse(new TextAsset(bytes).text);
                 foreach (JProperty p in ((JObject)json["states"] ?? new JObject()).Properties())
                 {
-                    var state = new State { Name = p.Name, Length = (float?)p.Value["length"] ?? 0f, Loop = (bool?)p.Value["loop"] ?? false };
+                    var state = new State { Length = (float?)p.Value["length"] ?? 0f, Loop = (bool?)p.Value["loop"] ?? false };
                     string next = (string)p.Value["next"];
                     if (!string.IsNullOrEmpty(next)) state.Next = Animator.StringToHash(next);
                     foreach (JToken e in (JArray)p.Value["events"] ?? new JArray())
@@ -84,17 +74,10 @@ namespace UnityEngine
     {
         internal int m_Hash;
         internal float m_NormalizedTime;
-        internal float m_Length;
-        internal bool m_Loop;
 
         public int nameHash { get { return m_Hash; } }
-        public int shortNameHash { get { return m_Hash; } }
-        public int fullPathHash { get { return m_Hash; } }
         public float normalizedTime { get { return m_NormalizedTime; } }
-        public float length { get { return m_Length; } }
-        public bool loop { get { return m_Loop; } }
         public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
-        public bool IsTag(string tag) { return false; }
     }
 
     public sealed class Animator : Behaviour
@@ -110,7 +93,6 @@ namespace UnityEngine
         }
 
         private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
-        private readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
         private readonly Dictionary<int, Playing> m_States = new Dictionary<int, Playing>();
 
         internal Animator() { s_All.Add(this); }
@@ -132,19 +114,12 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public bool isInitialized { get { return runtimeAnimatorController != null; } }
-        public int layerCount { get { return 1; } }
 
         private AnimatorData Data { get { return runtimeAnimatorController != null ? runtimeAnimatorController.m_Data : null; } }
 
         public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
-        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
 
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
@@ -156,10 +131,6 @@ namespace UnityEngine
             }
             Enter(layer < 0 ? 0 : layer, stateNameHash, float.IsInfinity(normalizedTime) ? 0f : normalizedTime);
         }
-
-        public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-        public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
-        public void CrossFade(int stateNameHash, float transitionDuration, int layer) { Play(stateNameHash, layer); }
 
         private void Enter(int layer, int hash, float normalizedTime)
         {
@@ -188,17 +159,8 @@ namespace UnityEngine
             AnimatorData.State state;
             if (p == null || data == null || !data.States.TryGetValue(p.Hash, out state))
                 return new AnimatorStateInfo { m_Hash = p == null ? 0 : p.Hash, m_NormalizedTime = 1f };
-            return new AnimatorStateInfo
-            {
-                m_Hash = p.Hash,
-                m_NormalizedTime = state.Length > 0f ? p.Time / state.Length : 1f,
-                m_Length = state.Length,
-                m_Loop = state.Loop
-            };
+            return new AnimatorStateInfo { m_Hash = p.Hash, m_NormalizedTime = state.Length > 0f ? p.Time / state.Length : 1f };
         }
-
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-        public bool IsInTransition(int layerIndex) { return false; }
 
         // Runs the states by deltaTime (times speed): triggers, events, and the state after a finished one.
         public void Update(float deltaTime)
@@ -266,29 +228,15 @@ namespace UnityEngine
 
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
         public void SetTrigger(int id) { m_Parameters[id] = true; }
-        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
         public void ResetTrigger(int id) { m_Parameters[id] = false; }
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) { m_Parameters[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { return Get<bool>(id); }
         public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
         public void SetInteger(int id, int value) { m_Parameters[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { return Get<int>(id); }
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) { m_Parameters[id] = value; }
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(StringToHash(name), value); }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { return Get<float>(id); }
 
-        public void SetLayerWeight(int layerIndex, float weight) { m_LayerWeights[layerIndex] = weight; }
-        public float GetLayerWeight(int layerIndex)
-        {
-            float w;
-            return m_LayerWeights.TryGetValue(layerIndex, out w) ? w : (layerIndex == 0 ? 1f : 0f);
-        }
-
-        public void Rebind() { }
+        public void SetLayerWeight(int layerIndex, float weight) { }
     }
 }

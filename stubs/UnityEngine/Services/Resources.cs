@@ -79,8 +79,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 
         // Every asset of the type in the folder and its subfolders (each file loaded as what its extension makes it;
@@ -119,8 +117,6 @@ namespace UnityEngine
             op.m_IsDone = true;
             return op;
         }
-
-        public static void UnloadAsset(Object assetToUnload) { }
 
         private static string Extension(string file)
         {

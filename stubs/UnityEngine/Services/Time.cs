@@ -19,21 +19,15 @@ namespace UnityEngine
         public static float unscaledTime { get { return (float)s_UnscaledTime; } }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return (float)s_FixedTime; } }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
-        public static int renderedFrameCount { get { return frameCount; } }
 
         public static float timeScale
         {
             get { return s_TimeScale; }
             set { s_TimeScale = value < 0f ? 0f : value; }
         }
-
-        private static float s_LevelLoadTime;
 
         internal static void Advance()
         {
@@ -45,8 +39,8 @@ namespace UnityEngine
             s_Time += (double)step * s_TimeScale;
         }
 
-        // The frame's next fixed step, while a whole fixedDeltaTime fits in the scaled time passed: fixedTime
-        // advances by it and deltaTime reads it during the step; after the last one deltaTime is the frame's again.
+        // The frame's next fixed step, while a whole fixedDeltaTime fits in the scaled time passed: the fixed
+        // clock advances by it and deltaTime reads it during the step; after the last one deltaTime is the frame's again.
         internal static bool FixedStep()
         {
             deltaTime = s_FrameDeltaTime;
@@ -56,13 +50,10 @@ namespace UnityEngine
             return true;
         }
 
-        internal static void LevelLoaded() { s_LevelLoadTime = time; }
-
         internal static void Reset()
         {
             s_Time = s_UnscaledTime = s_FixedTime = 0.0;
             deltaTime = unscaledDeltaTime = s_FrameDeltaTime = 0f;
-            s_LevelLoadTime = 0f;
             frameCount = 0;
             s_TimeScale = 1f;
         }
