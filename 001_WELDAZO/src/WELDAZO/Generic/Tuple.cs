@@ -12,11 +12,6 @@ namespace WELDAZO
         {
             return new Tuple<T1, T2>(first, second);
         }
-
-        public static Tuple<T1, T2, T3> New<T1, T2, T3>(T1 first, T2 second, T3 third)
-        {
-            return new Tuple<T1, T2, T3>(first, second, third);
-        }
     }
 
     public class Tuple<T1, T2>
