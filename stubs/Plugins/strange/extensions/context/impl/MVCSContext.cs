@@ -9,10 +9,6 @@ namespace strange.extensions.context.impl
 {
     public class MVCSContext : Context
     {
-        public MVCSContext(MonoBehaviour view) : this(view, ContextStartupFlags.AUTOMATIC)
-        {
-        }
-
         public MVCSContext(MonoBehaviour view, ContextStartupFlags flags) : base(view, flags)
         {
         }

@@ -34,11 +34,6 @@ namespace strange.extensions.injector.impl
             return (T)GetInstance(typeof(T), null);
         }
 
-        public T GetInstance<T>(object name)
-        {
-            return (T)GetInstance(typeof(T), name);
-        }
-
         public object GetInstance(Type key)
         {
             return GetInstance(key, null);
