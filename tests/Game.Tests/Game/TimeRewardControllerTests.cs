@@ -11,6 +11,7 @@ using WELDAZO.Runner.Stats;
 using WELDAZO.Runner.Views;
 using Xunit;
 using Assert = Xunit.Assert;
+using Game.Tests.Level;
 using Game.Tests.Sdk;
 
 namespace Game.Tests.Game
@@ -53,18 +54,18 @@ namespace Game.Tests.Game
             _save = new SaveDataSignal();
             _controller = new TimeRewardController
             {
-                AdController = PurchaseThroughIAPControllerTests.Blank<IAdController>.Create(),
+                AdController = Fake<IAdController>.With(),
                 GameState = _gameState,
                 Config = _config,
                 SaveSignal = _save,
                 Inventory = _inventory,
                 GiftGenerator = new GiftGenerator(),
                 BagOpeningController = new BagGiftOpeningController(),
-                UIManager = PurchaseThroughIAPControllerTests.Blank<IRootUIViewManager>.Create(),
+                UIManager = Fake<IRootUIViewManager>.With(),
                 CloudSaveController = saves,
-                Stats = new StatsSender { GameState = _gameState, Inventory = _inventory, ProgressManager = PurchaseThroughIAPControllerTests.Blank<IProgressManager>.Create() },
+                Stats = new StatsSender { GameState = _gameState, Inventory = _inventory, ProgressManager = Fake<IProgressManager>.With() },
                 GameOverSignal = new GameOverSignal(),
-                FriendGifting = PurchaseThroughIAPControllerTests.Blank<IFriendGiftingState>.Create(),
+                FriendGifting = Fake<IFriendGiftingState>.With(),
                 EarnCoins = new EarnCoinsController()
             };
             _gameState.PauseFocusesignal = _appPause;

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using UnityEngine;
 
 namespace Game.Tests.Level
 {
     /// <summary>
     /// A stand-in for a game interface in tests: properties named in the values answer them, every
-    /// other member does nothing and answers the default.
+    /// other member does nothing and answers the default (a view, or any component, asked for is a
+    /// new blank one).
     /// </summary>
     public class Fake<T> : DispatchProxy where T : class
     {
@@ -31,7 +33,12 @@ namespace Game.Tests.Level
             {
                 return value;
             }
-            return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            var type = method.ReturnType;
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                return new GameObject(type.Name).AddComponent(type);
+            }
+            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
         }
     }
 }
