@@ -14,7 +14,8 @@ namespace Game.Tests.Sdk
 {
     /// <summary>
     /// Purchases through SdkMain.IAP on the Default platform: the test-purchase dialog opens, and
-    /// its buttons reach the game's purchase listener.
+    /// its buttons reach the store's listener (Cancel and an unpaid Buy through the game's shop are
+    /// in Shop/ShopTests).
     /// </summary>
     [Collection("Unity player")]
     public class PurchaseTests
@@ -29,7 +30,7 @@ namespace Game.Tests.Sdk
             "401,,Bank1,Currency,Gold,icon,SHOP_COINS_1,DESCR,,Bucks,test.coins1,0.99,1000\n" +
             "201,,Boost2,BoostUsage,4,icon,SHOP_SHIELD,DESCR,,Gold,,300,1\n";
 
-        internal class Listener : IPurchaseListener
+        private class Listener : IPurchaseListener
         {
             public readonly List<string> Calls = new List<string>();
             public IPurchase Purchase;
@@ -44,17 +45,11 @@ namespace Game.Tests.Sdk
         }
 
         /// <summary>
-        /// The store started on the shop table above, with a fresh listener (or the one given).
+        /// The store started on the shop table above, with a fresh listener.
         /// </summary>
-        internal static Listener StartStore()
+        private static Listener StartStore()
         {
             var listener = new Listener();
-            StartStore(listener);
-            return listener;
-        }
-
-        internal static void StartStore(IPurchaseListener listener)
-        {
             SdkHost.StartQueue();
             var resources = Path.Combine(Path.GetTempPath(), "WELDAZO-tests", Path.GetRandomFileName());
             Directory.CreateDirectory(Path.Combine(resources, "Config", "Generated"));
@@ -63,13 +58,14 @@ namespace Game.Tests.Sdk
             var init = SdkMain.IAP.Init("", listener);
             Player.Step();
             Assert.True(init.Success);
+            return listener;
         }
 
         /// <summary>
         /// Presses a button of the open test-purchase dialog: the dialog tells its listener about
         /// its product, as its OnGUI does when the button is clicked.
         /// </summary>
-        internal static void Press(string button)
+        private static void Press(string button)
         {
             var menu = Object.FindObjectOfType<PurchaseMenu>();
             Assert.NotNull(menu);
@@ -97,30 +93,6 @@ namespace Game.Tests.Sdk
             Assert.False(SdkMain.IAP.GetProductById("test.doublecoins").IsConsumable);
             Assert.True(SdkMain.IAP.GetProductById("test.coins1").IsConsumable);
             Assert.Equal(0.99f, SdkMain.IAP.GetProductById("test.coins1").Price);
-        }
-
-        [Fact]
-        public void Cancel_in_the_purchase_dialog_reports_a_cancelled_purchase()
-        {
-            var listener = StartStore();
-
-            SdkMain.IAP.MakePurchase(SdkMain.IAP.GetProductById("test.coins1"));
-            Assert.True(SdkMain.IAP.PurchaseInProgress);
-            Press("Cancel");
-
-            Assert.Equal(new[] { "cancelled test.coins1" }, listener.Calls);
-            Assert.False(SdkMain.IAP.PurchaseInProgress);
-        }
-
-        [Fact]
-        public void Buy_is_unpaid_here_and_reports_a_failed_purchase()
-        {
-            var listener = StartStore();
-
-            SdkMain.IAP.MakePurchase(SdkMain.IAP.GetProductById("test.doublecoins"));
-            Press("Buy");
-
-            Assert.Equal(new[] { "failed test.doublecoins" }, listener.Calls);
         }
 
         [Fact]

@@ -88,6 +88,7 @@ namespace Game.Tests.Shop
                 Assert.Equal(new[] { "failed 401", "cancelled 401" }, results);
                 Assert.Equal(0, inventory.Coins);
                 Assert.False(game.IsShowing<LoadingPopupView>());
+                Assert.False(RalneVan.SdkMain.IAP.PurchaseInProgress);
             }
         }
 
