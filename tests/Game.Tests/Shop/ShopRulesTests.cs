@@ -71,26 +71,6 @@ namespace Game.Tests.Shop
         }
 
         [Fact]
-        public void The_first_video_of_the_day_pays_coins_and_the_next_a_box()
-        {
-            using (var game = Boot())
-            {
-                var inventory = game.Get<IInventory>();
-                OpenShop(game, "EarnItems");
-                Click(game, "Daily/Watch");
-                Assert.True(game.RunUntil(() => inventory.Coins == 100, 10));
-
-                Click(game, "Sponsored/Watch");
-
-                Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 10));
-                var gift = game.Get<IGameState>().BagGifts.Single();
-                Assert.Equal(WELDAZO.Runner.Model.BagGift.BagGiftType.Money, gift.Gift);
-                Assert.InRange((int)gift.Count, 100, 200);
-                Assert.Equal(100, inventory.Coins);
-            }
-        }
-
-        [Fact]
         public void Videos_stop_once_the_view_limit_is_reached()
         {
             using (var game = Boot())

@@ -93,16 +93,22 @@ namespace Game.Tests.Shop
         }
 
         [Fact]
-        public void A_video_watched_from_the_shop_gives_the_daily_coins()
+        public void A_video_watched_from_the_shop_gives_the_daily_coins_and_the_next_a_box()
         {
             using (var game = Boot())
             {
                 var inventory = game.Get<IInventory>();
                 OpenShop(game, "EarnItems");
-
                 Click(game, "Daily/Watch");
-
                 Assert.True(game.RunUntil(() => inventory.Coins == 100, 10));
+
+                Click(game, "Sponsored/Watch");
+
+                Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 10));
+                var gift = game.Get<IGameState>().BagGifts.Single();
+                Assert.Equal(BagGiftType.Money, gift.Gift);
+                Assert.InRange((int)gift.Count, 100, 200);
+                Assert.Equal(100, inventory.Coins);
             }
         }
 
