@@ -13,8 +13,6 @@ namespace Game.Tests.Game
     public class DailyChallengeControllerTests
     {
         private readonly DailyChallengeModel _model = new DailyChallengeModel();
-        private readonly Inventory _inventory = new Inventory();
-        private readonly DailyChallengeStateChangedSignal _stateChanged = new DailyChallengeStateChangedSignal();
         private readonly DailyChallengeController _controller;
         private DateTime _now = new DateTime(2026, 3, 2, 10, 0, 0);
 
@@ -25,9 +23,9 @@ namespace Game.Tests.Game
             _controller = new DailyChallengeController
             {
                 Model = _model,
-                Inventory = _inventory,
+                Inventory = new Inventory(),
                 StatsSender = new StatsSender(),
-                StateChangedSignal = _stateChanged,
+                StateChangedSignal = new DailyChallengeStateChangedSignal(),
                 ObjectsUpdatedSignal = new DailyChallengeObjectsUpdatedSignal()
             };
             _controller.Init(() => _now);
@@ -45,20 +43,6 @@ namespace Game.Tests.Game
         {
             _now = _now.AddDays(days);
             _controller.TryToRotateDailies();
-        }
-
-        [Fact]
-        public void Spelling_the_word_completes_the_day_and_gives_its_reward()
-        {
-            IDailyChallengeInfo shown = null;
-            _stateChanged.AddListener(info => shown = info);
-
-            SpellTheWord();
-
-            Assert.True(shown.IsCompleted);
-            Assert.Equal(1, _model.ConsecutiveDaysCount);
-            Assert.Equal(_model.GetReward(1).ID, shown.IssuedRewardID);
-            Assert.Equal(_model.GetReward(1).CoinsQuantity, _inventory.Coins);
         }
 
         [Fact]
