@@ -68,7 +68,7 @@ namespace UnityEngine
             if (IsData(t)) return SerializedFields.NewInstance(t);
             Type element = SerializedFields.ElementType(t);
             if (element == null || !IsData(element)) return null;
-            return t.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(t);
+            return SerializedFields.NewCollection(t, element, new object[0]);
         }
 
         // The plain data inside a serialized value: null items of a list or array of plain data, and null plain data
@@ -119,15 +119,7 @@ namespace UnityEngine
                         Component comp = prefab == null ? null : prefab.GetComponent(sub);
                         if (comp != null) items.Add(comp);
                     }
-                if (ft.IsArray)
-                {
-                    Array array = Array.CreateInstance(element, items.Count);
-                    for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
-                    return array;
-                }
-                var list = (IList)Activator.CreateInstance(ft);
-                foreach (Object o in items) list.Add(o);
-                return list;
+                return SerializedFields.NewCollection(ft, element, items);
             }
             if (ft == typeof(GameObject)) return NewChild(owner.m_GameObject, f.Name);
             if (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract || ft.ContainsGenericParameters) return null;

@@ -129,20 +129,12 @@ namespace UnityEngine
             Type t = value.GetType();
             if (SerializedFields.IsPlainValue(t)) return value;
             if (depth > MaxDepth) return null;
-            var array = value as Array;
-            if (array != null)
-            {
-                Type et = t.GetElementType();
-                Array copy = Array.CreateInstance(et, array.Length);
-                for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), et, map, depth + 1), i);
-                return copy;
-            }
             Type element = SerializedFields.ElementType(t);
             if (element != null)
             {
-                var list = (IList)Activator.CreateInstance(t);
-                foreach (object item in (IList)value) list.Add(CopyValue(item, element, map, depth + 1));
-                return list;
+                var items = new List<object>();
+                foreach (object item in (IList)value) items.Add(CopyValue(item, element, map, depth + 1));
+                return SerializedFields.NewCollection(t, element, items);
             }
             object inst = SerializedFields.NewInstance(t);
             CopyFields(value, inst, map, depth + 1);

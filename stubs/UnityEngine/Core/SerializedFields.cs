@@ -1,6 +1,7 @@
 // Part of the Unity engine stand-in: which fields Unity serializes (what Instantiate copies, what the
 // reference filler and the ScriptableObject loader fill).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -54,6 +55,20 @@ namespace UnityEngine
             if (t.IsArray) return t.GetArrayRank() == 1 ? t.GetElementType() : null;
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return t.GetGenericArguments()[0];
             return null;
+        }
+
+        // A T[] or List<T> (the type t, of the element type) holding the items in order.
+        internal static object NewCollection(Type t, Type element, IList items)
+        {
+            if (!t.IsArray)
+            {
+                var list = (IList)Activator.CreateInstance(t);
+                foreach (object item in items) list.Add(item);
+                return list;
+            }
+            Array array = Array.CreateInstance(element, items.Count);
+            for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+            return array;
         }
 
         private static bool IsSerializableElement(Type t)

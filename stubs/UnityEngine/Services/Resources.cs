@@ -12,7 +12,6 @@
 //  - a non-empty .controller file is an animator controller's states as JSON (Services/Animator.cs).
 // Loaded assets are kept out of the scene and cached per path.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -269,16 +268,9 @@ namespace UnityEngine
             Type element = SerializedFields.ElementType(t);
             if (element != null)
             {
-                var items = token as JArray ?? new JArray();
-                if (t.IsArray)
-                {
-                    Array array = Array.CreateInstance(element, items.Count);
-                    for (int i = 0; i < items.Count; i++) array.SetValue(Convert(items[i], element, depth + 1, resolve), i);
-                    return array;
-                }
-                var list = (IList)Activator.CreateInstance(t);
-                foreach (JToken item in items) list.Add(Convert(item, element, depth + 1, resolve));
-                return list;
+                var items = new List<object>();
+                foreach (JToken item in token as JArray ?? new JArray()) items.Add(Convert(item, element, depth + 1, resolve));
+                return SerializedFields.NewCollection(t, element, items);
             }
             if (token is JObject && !SerializedFields.IsPlainValue(t) && depth < 8)
             {
