@@ -257,7 +257,7 @@ namespace WELDAZO.Generic.Config
             return _sourceFiles.Any() ? Type + " (" + ReadableName + ")" : Type;
         }
 
-        private string CellMessage(int row, int column, string message)
+        protected string CellMessage(int row, int column, string message)
         {
             return ConfigValidationMessage.Format(this, row, column, message);
         }

@@ -74,7 +74,7 @@ namespace WELDAZO.Runner.Model.Config {
         private DateTime GetDate(int row, int column) {
             var value = GetString(row, column);
             if (!ValidateDate(value)) {
-                throw new ConfigValidationException(WELDAZO.Generic.ConfigValidationMessage.Format(this, row, column, "'" + value + "' is not a date"));
+                throw new ConfigValidationException(CellMessage(row, column, "'" + value + "' is not a date"));
             }
             return DateTime.Parse(value, CultureInfo.InvariantCulture);
         }
