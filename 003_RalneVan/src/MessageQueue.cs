@@ -10,6 +10,7 @@ namespace RalneVan
     /// OnApplicationPause and OnDestroy on the main thread, so queued actions and events all run
     /// there.
     /// </summary>
+    [HideInInspector]
     public class MessageQueue : MonoBehaviour
     {
         private static MessageQueue _instance;
