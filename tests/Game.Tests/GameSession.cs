@@ -20,12 +20,13 @@ namespace Game.Tests
 
         /// <summary>
         /// A fresh engine on this session's saves (PlayerPrefs and the SDK's local data), the static
-        /// state as a new process finds it, then the start.
+        /// state as a new process finds it, the same random draws each time, then the start.
         /// </summary>
         public void Boot()
         {
             Player.Reset();
             NewProcess.Start();
+            UnityEngine.Random.InitState(1);
             Player.PrefsPath = Path.Combine(_saves, "PlayerPrefs.json");
             Player.DataPath = _saves;
             PlayerGame.Boot();
