@@ -5,6 +5,7 @@ using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Signals;
 using UnityEngine;
 using WELDAZO.Runner.Params;
+using WELDAZO.Runner.Stats;
 using WELDAZO.Runner.Views;
 using WELDAZO.Runner.Views.Params;
 
@@ -36,6 +37,7 @@ namespace WELDAZO.Runner.Mediators
         [Inject] public ProgressSignal ProgressSignal { get; set; }
         [Inject] public AppPauseOrFocusChangedSignal AppPauseSignal { get; set; }
         [Inject] public AppQuitSignal AppQuitSignal { get; set; }
+        [Inject] public StatsSender StatsSender { get; set; }
 
         private HudUpdateParams _hudParams;
 
@@ -134,6 +136,8 @@ namespace WELDAZO.Runner.Mediators
 
         private void OnLateUpdate(float deltaTime)
         {
+            // The stats queue sends one step a frame, paused or not.
+            StatsSender.Process();
         }
 
         void OnPause(bool pause)
