@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Game.Tests.Social;
 using UnityEngine.Host;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.BagGift;
@@ -151,6 +152,27 @@ namespace Game.Tests.Shop
                 Assert.Equal(new[] { "DoubleCoins" }, cancelled);
                 Assert.Empty(game.Get<IInventory>().BundlesOwned);
                 Assert.False(game.IsShowing<DoubleCoinBannerView>());
+            }
+        }
+
+        [Fact]
+        public void The_main_menus_interstitial_is_cached_and_shown_when_the_menu_shows_again()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootPastTutorial();
+                var states = new List<TAdState>();
+                game.Get<MainMenuAdStateChanged>().AddListener(states.Add);
+                game.OnMainMenu();
+
+                for (var i = 0; i < 2; i++)
+                {
+                    OpenShop(game);
+                    Click(game, "ShopView/Close");
+                    game.OnMainMenu();
+                }
+
+                Assert.Contains(TAdState.adShowing, states);
             }
         }
 

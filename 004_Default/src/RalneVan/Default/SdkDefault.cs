@@ -161,7 +161,7 @@ namespace RalneVan.Default
 
         public IReachabilityManager GetReachabilityManager()
         {
-            return _reachabilityManager ?? (_reachabilityManager = new ReachabilityManagerDefault(() => _url));
+            return _reachabilityManager ?? (_reachabilityManager = new ReachabilityManagerDefault());
         }
 
         public IVersionInfo GetVersionInfo()
