@@ -173,6 +173,9 @@ namespace Game.Tests.Shop
                 }
 
                 Assert.Contains(TAdState.adShowing, states);
+                // The menu's buttons, locked while the ad shows, answer again once it has closed.
+                Click(game, "MainMenuView/Settings");
+                Assert.True(game.RunUntil(game.IsShowing<SettingsView>, 5));
             }
         }
 

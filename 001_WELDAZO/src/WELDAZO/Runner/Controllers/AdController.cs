@@ -565,7 +565,7 @@ namespace WELDAZO.Runner.Controllers
             if (_isOnPlay)
                 Stats.SendChartboostStats("OnDidCloseInterstitial", new Dictionary<string, string> { { "Location", _chartboostLocation.ToString() }, { "App_ID", _chartboost_AppId } });
             // After the interstitial closes, the next one is cached straight away.
-            MainMenuAdState = TAdState.adNone;
+            MainMenuAdState = TAdState.adClosed;
             CashChartboostAd();
         }
 
