@@ -133,6 +133,36 @@ namespace Game.Tests.Shop
             }
         }
 
+        /// <summary>
+        /// The banner names the four players that shirt collections unlock, with their numbers.
+        /// </summary>
+        [Fact]
+        public void The_mystery_box_banner_opens_from_the_shop_item_and_the_box_screen_and_closes()
+        {
+            using (var game = Boot())
+            {
+                game.Get<IInventory>().Coins = 100;
+                OpenShop(game);
+
+                ShowsThePlayersAndCloses(game, "Boosts/204/ViewPrizes");
+                Click(game, "Boosts/204/BuyButton");
+                Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 5));
+                ShowsThePlayersAndCloses(game, "BagOpeningView/ViewPrizes");
+
+                Assert.True(game.IsShowing<BagOpeningView>());
+            }
+        }
+
+        private static void ShowsThePlayersAndCloses(GameSession game, string prizesButton)
+        {
+            Click(game, prizesButton);
+            Assert.True(game.RunUntil(game.IsShowing<MysteryBoxBannerView>, 5));
+            var labels = Labels(game.Get<IRootUIViewManager>().GetView<MysteryBoxBannerView>());
+            Assert.Subset(new HashSet<string>(labels), new HashSet<string> { "Leo", "7", "Kai", "9", "Tom", "10", "Ben", "11" });
+            Click(game, "MysteryBoxBannerView/Close");
+            Assert.True(game.RunUntil(() => !game.IsShowing<MysteryBoxBannerView>(), 5));
+        }
+
         [Fact]
         public void The_double_coins_banner_sells_the_double_coins_in_the_store_and_closes()
         {
