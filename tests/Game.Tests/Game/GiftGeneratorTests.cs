@@ -4,6 +4,8 @@ using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.BagGift;
 using WELDAZO.Runner.Model.Config;
 using WELDAZO.Runner.Stats;
+using Game.Tests.Level;
+using WELDAZO.Runner;
 using Xunit;
 
 namespace Game.Tests.Game
@@ -37,9 +39,9 @@ namespace Game.Tests.Game
             Random.InitState(7);
         }
 
-        private BagGift[] Open(int bags)
+        private BagGift[] Open(int bags, string bag = Bag)
         {
-            return Enumerable.Range(0, bags).Select(i => _generator.NextGift(Bag)).ToArray();
+            return Enumerable.Range(0, bags).Select(i => _generator.NextGift(bag)).ToArray();
         }
 
         private static float Share(BagGift[] gifts, BagGiftType type)
@@ -69,6 +71,26 @@ namespace Game.Tests.Game
 
             Assert.DoesNotContain(gifts, g => g.Gift == BagGiftType.Collection);
             Assert.InRange(Share(gifts, BagGiftType.Money), 0.70f / 0.95f - 0.04f, 0.70f / 0.95f + 0.04f);
+        }
+
+        /// <summary>
+        /// The jackpot day's rate multiplies what the super box gives (500 to 1000 coins, 3 to 5
+        /// whistles, a shirt); the bronze bag gives as on any day.
+        /// </summary>
+        [Fact]
+        public void On_a_double_jackpot_day_the_super_box_gives_twice_its_amounts()
+        {
+            System.Action stop;
+            var jackpot = new DayEventBonus(DayEventBonusType.DoubleJackpot, 2, 3600, RunnerContext.MonoInstance, out stop);
+            _generator.GameState = Fake<IGameState>.With(("CurrDayEventBonus", jackpot), ("BagGifts", new BagGift[0]));
+
+            var gifts = Open(1000, "B_SuperBox");
+
+            Assert.All(gifts.Where(g => g.Gift == BagGiftType.Money), g => Assert.InRange((int)g.Count, 1000, 2000));
+            Assert.All(gifts.Where(g => g.Gift == BagGiftType.Toot), g => Assert.InRange((int)g.Count, 6, 10));
+            Assert.All(gifts.Where(g => g.Gift == BagGiftType.Collection), g => Assert.Equal(2, (int)g.Count));
+            Assert.Contains(gifts, g => g.Name == "Tshirt11");
+            Assert.All(Open(1000).Where(g => g.Gift == BagGiftType.Money), g => Assert.InRange((int)g.Count, 50, 150));
         }
     }
 }
