@@ -17,22 +17,31 @@ namespace Game.Tests.Shop
     /// </summary>
     public class ShopRulesTests
     {
+        /// <summary>
+        /// One short, the text is the singular one.
+        /// </summary>
         [Fact]
-        public void Short_of_coins_the_coin_offers_tell_what_is_missing_and_nothing_is_spent()
+        public void Short_of_coins_or_whistles_the_offers_tell_how_many_are_missing_and_nothing_is_spent()
         {
             using (var game = Boot())
             {
                 var inventory = game.Get<IInventory>();
                 inventory.Coins = 120;
+                inventory.Whistles = 29;
                 var shields = inventory.Shields;
                 OpenShop(game);
 
                 Click(game, "Boosts/201/BuyButton");
 
                 Assert.True(game.IsShowing<SpecialOffersView>());
-                Assert.Contains("You need more coins", Labels(game.Get<IRootUIViewManager>().GetView<SpecialOffersView>()));
+                Assert.Contains("You need 180 more coins", Labels(game.Get<IRootUIViewManager>().GetView<SpecialOffersView>()));
                 Assert.Equal(120, inventory.Coins);
                 Assert.Equal(shields, inventory.Shields);
+                Click(game, "SpecialOffersView/Close");
+                Assert.True(game.RunUntil(() => !game.IsShowing<SpecialOffersView>(), 5));
+                Click(game, "Boosts/103/BuyButton");
+                Assert.Contains("You need 1 more whistle", Labels(game.Get<IRootUIViewManager>().GetView<SpecialOffersView>()));
+                Assert.Equal(29, inventory.Whistles);
             }
         }
 
