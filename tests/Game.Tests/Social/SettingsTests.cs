@@ -24,15 +24,15 @@ namespace Game.Tests.Social
 
                 game.Command("click SettingsView/Sound");
                 game.Command("click SettingsView/Language");
-                game.Command("click LanguagePopup/Russian");
+                game.Command("click LanguagePopup/Chinese");
 
-                Assert.Equal("Настройки", title.text);
+                Assert.Equal("设置", title.text);
                 Assert.True(game.Get<IRunnerSounds>().SoundMuted);
                 PlayerGame.Quit();
                 game.Boot();
                 Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
                 Assert.True(game.Get<IRunnerSounds>().SoundMuted);
-                Assert.Equal("Russian", Localization.language);
+                Assert.Equal("Chinese", Localization.language);
             }
         }
     }
