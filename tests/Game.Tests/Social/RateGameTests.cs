@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Game.Tests.Meta;
 using WELDAZO.Runner.Views;
 using Xunit;
@@ -27,18 +25,8 @@ namespace Game.Tests.Social
                 Reboot(game);
                 Assert.True(game.RunUntil(game.IsShowing<RateGameView>, 5));
 
-                var console = Console.Out;
-                var output = new StringWriter();
-                Console.SetOut(output);
-                try
-                {
-                    game.Click("RateGameView/Rate");
-                }
-                finally
-                {
-                    Console.SetOut(console);
-                }
-                Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=", output.ToString());
+                var output = SocialGame.Output(() => game.Click("RateGameView/Rate"));
+                Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=", output);
                 Assert.True(game.RunUntil(() => !game.IsShowing<RateGameView>(), 5));
             }
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using WELDAZO.Runner.Sound;
 using WELDAZO.Runner.Views;
@@ -9,15 +10,20 @@ namespace Game.Tests.Social
 {
     public class SettingsTests
     {
+        private static void OpenSettings(GameSession game)
+        {
+            game.BootToMainMenu();
+            game.OnMainMenu();
+            game.Command("click MainMenuView/Settings");
+            Assert.True(game.RunUntil(game.IsShowing<SettingsView>, 5));
+        }
+
         [Fact]
         public void TheLanguageSwitchReLocalizesLabelsAndSoundOffIsKept()
         {
             using (var game = new GameSession())
             {
-                game.BootToMainMenu();
-                game.OnMainMenu();
-                game.Command("click MainMenuView/Settings");
-                Assert.True(game.RunUntil(game.IsShowing<SettingsView>, 5));
+                OpenSettings(game);
                 game.Command("wait 1");
                 var title = UnityPlayer.Commands.Find("SettingsView/Title").GetComponent<UILabel>();
                 Assert.Equal("Settings", title.text);
@@ -33,6 +39,19 @@ namespace Game.Tests.Social
                 Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
                 Assert.True(game.Get<IRunnerSounds>().SoundMuted);
                 Assert.Equal("Chinese", Localization.language);
+            }
+        }
+
+        [Fact]
+        public void TheFacebookGroupButtonOpensTheGamesPage()
+        {
+            using (var game = new GameSession())
+            {
+                OpenSettings(game);
+
+                var output = SocialGame.Output(() => game.Command("click SettingsView/FacebookGroup"));
+
+                Assert.Contains("OpenURL: https://www.facebook.com/weldazo" + Environment.NewLine, output);
             }
         }
     }

@@ -67,6 +67,25 @@ namespace Game.Tests.Social
         }
 
         /// <summary>
+        /// What the game writes to the console (its log, the pages it opens) while the action runs.
+        /// </summary>
+        public static string Output(Action action)
+        {
+            var console = Console.Out;
+            var output = new System.IO.StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        /// <summary>
         /// The regional settings the game runs under (as LANG sets them), for the test's thread.
         /// </summary>
         public static IDisposable Region(string culture)
