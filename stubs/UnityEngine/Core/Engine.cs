@@ -134,10 +134,15 @@ namespace UnityEngine
             return nt;
         }
 
-        // Brings every MonoBehaviour of a hierarchy in line with its activity (Awake, OnEnable, OnDisable).
+        // Brings every MonoBehaviour of a hierarchy in line with its activity (Awake, OnEnable, OnDisable), the
+        // children before their parent: Unity leaves the order between objects open, and the game's views expect
+        // their parts awake when their own Awake registers them (the main menu, made late, sets its earn-coins
+        // side button as it registers).
         internal static void RefreshHierarchy(GameObject go)
         {
             if (!go.IsAlive) return;
+            foreach (Transform child in go.m_Transform.m_Children.ToArray())
+                RefreshHierarchy(child.m_GameObject);
             bool active = go.ActiveInScene;
             foreach (Component c in go.m_Components.ToArray())
             {
@@ -146,8 +151,6 @@ namespace UnityEngine
                 RefreshComponent(mb);
                 if (!active) Coroutines.StopAll(mb);
             }
-            foreach (Transform child in go.m_Transform.m_Children.ToArray())
-                RefreshHierarchy(child.m_GameObject);
         }
 
         internal static void RefreshComponent(Behaviour b)

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
 using UnityEngine.Host;
+using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
@@ -28,8 +31,26 @@ namespace Game.Tests.Social
                 Assert.True(game.RunUntil(game.IsShowing<RestoreView>, 120));
                 Assert.Equal(250, game.Get<IInventory>().Coins);
                 Assert.Equal("250", UnityPlayer.Commands.Find("RestoreView/Container/Coins").GetComponent<UILabel>().text);
-                game.Command("click RestoreView/Ok");
-                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 30));
+                // The main menu is made once Ok is pressed, when the earn-coins video is ready: its
+                // side button takes that state from the menu's mediator as the menu wakes.
+                var earnCoins = game.Get<EarnCoinsController>();
+                Assert.True(game.RunUntil(() => earnCoins.CurrState == EarnCoinsVideoState.Whisles, 30));
+                var exceptions = new List<string>();
+                Application.LogCallback record = (message, stackTrace, type) =>
+                {
+                    if (type == LogType.Exception) exceptions.Add(message);
+                };
+                Application.logMessageReceived += record;
+                try
+                {
+                    game.Command("click RestoreView/Ok");
+                    Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 30));
+                }
+                finally
+                {
+                    Application.logMessageReceived -= record;
+                }
+                Assert.Empty(exceptions);
             }
         }
     }
