@@ -2,6 +2,7 @@ using System.Linq;
 using Game.Tests.Social;
 using UnityEngine;
 using WELDAZO.Runner.Model;
+using WELDAZO.Runner.UI.NGUI;
 using WELDAZO.Runner.Views;
 using Xunit;
 
@@ -38,6 +39,30 @@ namespace Game.Tests.Meta
                 Assert.Equal("Max", MetaGame.Label("NewCharacterView/_characterName"));
                 game.Click("NewCharacterView/Touch");
                 Assert.True(game.RunUntil(() => !game.IsShowing<NewCharacterView>(), 5));
+            }
+        }
+
+        /// <summary>
+        /// Close centres the carousel on the selected character while the screen fades out; the
+        /// screen opened again takes its buttons, and closes from the team tab.
+        /// </summary>
+        [Fact]
+        public void The_game_center_opened_again_takes_its_buttons_and_closes_from_the_team_tab()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootToMainMenu();
+                game.OnMainMenu();
+                game.Click("MainMenuView/Me");
+                game.Click("GameCenterView/Close");
+                Assert.True(game.RunUntil(() => FocusableUiView.CurrInteractibleView is MainMenuView, 5));
+
+                game.Click("MainMenuView/Me");
+                game.Click("Tabs/Team");
+                Assert.NotNull(UnityPlayer.Commands.Find("Panels/Team"));
+                var view = SocialGame.Active<GameCenterView>().Single();
+                game.Click("GameCenterView/Close");
+                Assert.True(game.RunUntil(() => view.CurrState == BaseUIView.State.Hidden, 5));
             }
         }
     }
