@@ -67,6 +67,17 @@ namespace UnityPlayer
                 case "tap":
                     Swipe(Vector2.zero);
                     return true;
+                case "key":
+                    KeyCode key;
+                    if (!Enum.TryParse(arg, true, out key) || !Enum.IsDefined(typeof(KeyCode), key))
+                    {
+                        return Error("key takes a key's KeyCode name: " + string.Join(", ", Enum.GetNames(typeof(KeyCode))));
+                    }
+                    Player.SetKey(key, true);
+                    Game.Step();
+                    Player.SetKey(key, false);
+                    Game.Step();
+                    return true;
                 case "screen":
                     PrintScreen();
                     return true;

@@ -47,11 +47,11 @@ namespace UnityPlayer
         }
 
         /// <summary>
-        /// The end of the program: PlayerPrefs are saved, as Unity saves them on exit.
+        /// The end of the program: every script hears OnApplicationQuit and PlayerPrefs are saved, as in Unity.
         /// </summary>
         public static void Quit()
         {
-            PlayerPrefs.Save();
+            Player.Quit();
         }
 
         private static void LoadAssemblies()

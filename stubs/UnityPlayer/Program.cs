@@ -5,8 +5,9 @@
 //   click <name or path>      NGUI's OnClick sent to the active object ("Button" or "MainMenuView(Clone)/Play"),
 //                             else the IMGUI button with that text pressed (the SDK's test-purchase "Buy")
 //   swipe <left|right|up|down>, tap   a finger (the mouse) on the screen, as the game's input reads it
+//   key <KeyCode>             a key pressed for a frame, then released ("key Escape": the phone's back key)
 //   screen                    prints the active views and their labels' texts, and an IMGUI dialog's buttons
-//   quit                      ends (so does the end of the input)
+//   quit                      ends (so does the end of the input); every script hears OnApplicationQuit
 // Debug.Log is written to standard output by the engine stand-in.
 using System;
 using System.IO;

@@ -100,6 +100,14 @@ namespace UnityEngine.Host
             }
         }
 
+        // The program ends (the host calls it once before exiting, also after Application.Quit): OnApplicationQuit to
+        // every script, then PlayerPrefs saved, as Unity does on exit.
+        public static void Quit()
+        {
+            Engine.SendToAll("OnApplicationQuit", null);
+            PlayerPrefs.Save();
+        }
+
         public static void SetMouse(Vector3 position, bool down) { Input.SetMouse(0, position, down); }
 
         public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }

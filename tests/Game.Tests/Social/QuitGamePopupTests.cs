@@ -1,8 +1,9 @@
-using UnityEngine;
 using UnityEngine.Host;
+using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
 using Xunit;
 using Assert = Xunit.Assert;
+using PlayerGame = UnityPlayer.Game;
 
 namespace Game.Tests.Social
 {
@@ -27,14 +28,18 @@ namespace Game.Tests.Social
                 Assert.True(game.RunUntil(game.IsShowing<QuitGamePopupView>, 5));
                 game.Command("click QuitGamePopupView/Yes");
                 Assert.True(Player.QuitRequested);
+
+                // The player ends: the game hears OnApplicationQuit and runs its quit handling.
+                var quitHeard = false;
+                game.Get<AppQuitSignal>().AddListener(() => quitHeard = true);
+                PlayerGame.Quit();
+                Assert.True(quitHeard);
             }
         }
 
         private static void Back(GameSession game)
         {
-            Player.SetKey(KeyCode.Escape, true);
-            game.Command("wait 0.1");
-            Player.SetKey(KeyCode.Escape, false);
+            game.Command("key Escape");
         }
     }
 }
