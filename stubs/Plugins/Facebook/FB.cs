@@ -1,7 +1,8 @@
 // Stands in for the Facebook SDK for Unity's FB class (with FB.Mobile). No Facebook here: logging in
-// signs in one local test user, whose id is made at the first login and whose token is made at each
-// login; graph calls answer with that user and otherwise an empty list; sharing and app invites report
-// done. Every callback runs on the next frame, as the SDK's answers come later from the native side.
+// signs in one local test user, the same at each login and in each run (its id, name and access token
+// are fixed); graph calls answer with that user and otherwise an empty list; sharing and app invites
+// report done. Every callback runs on the next frame, as the SDK's answers come later from the native
+// side.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,8 +13,9 @@ namespace Facebook.Unity
 {
     public static class FB
     {
+        private const string UserId = "1000000000000001";
         private const string UserName = "Local Test User";
-        private static string _userId;
+        private const string UserToken = "local-test-user-access-token";
 
         public static bool IsInitialized { get; private set; }
 
@@ -36,8 +38,7 @@ namespace Facebook.Unity
             var granted = permissions == null ? new List<string>() : permissions.ToList();
             NextFrame.Run(() =>
             {
-                _userId = _userId ?? Guid.NewGuid().ToString("N");
-                var token = new AccessToken(Guid.NewGuid().ToString("N"), _userId, granted);
+                var token = new AccessToken(UserToken, UserId, granted);
                 AccessToken.CurrentAccessToken = token;
                 Answer(callback, new Dictionary<string, object>
                 {

@@ -1,9 +1,13 @@
+using System.Linq;
 using RalneVan;
+using RalneVan.Default.Server;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Views;
 using Xunit;
 using Assert = Xunit.Assert;
 using FB = Facebook.Unity.FB;
+using PlayerGame = UnityPlayer.Game;
 
 namespace Game.Tests.Social
 {
@@ -47,6 +51,34 @@ namespace Game.Tests.Social
                 }
                 Assert.False(FB.IsLoggedIn);
             }
+        }
+    
+        [Fact]
+        public void LoggingInAgainAfterARestartKeepsOneFacebookLink()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootToMainMenu();
+                LogIn(game);
+                FB.LogOut();
+                PlayerGame.Quit();
+                game.Boot();
+                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
+                LogIn(game);
+                FB.LogOut();
+
+                Assert.Single(AccountsServer.Current.Links.Keys.Where(k => k.StartsWith("facebook:")));
+            }
+        }
+
+        private static void LogIn(GameSession game)
+        {
+            game.OnMainMenu();
+            game.Command("click Friends");
+            game.Command("wait 1");
+            game.Command("click RatingView/Login");
+            Assert.True(game.RunUntil(() => FB.IsLoggedIn, 10));
+            game.Command("wait 1");
         }
     }
 }
