@@ -1,5 +1,6 @@
 using System.Linq;
 using RalneVan;
+using Game.Tests.Meta;
 using RalneVan.Default.Server;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
@@ -13,7 +14,7 @@ namespace Game.Tests.Social
 {
     /// <summary>
     /// The FacebookLogin shop lot is the pack given for a first Facebook login: the Sam_Facebook
-    /// uniform, 500 coins and 5 whistles.
+    /// uniform, 500 coins and 5 whistles. The Facebook stand-in signs in "Local Test User".
     /// </summary>
     public class FacebookTests
     {
@@ -38,6 +39,7 @@ namespace Game.Tests.Social
                     game.Command("wait 1");
 
                     Assert.True(FB.IsLoggedIn);
+                    Assert.Equal("Local Test User", MetaGame.Label("_name_Me_Top"));
                     var link = SdkMain.Accounts.LinkFacebookToAccount(SdkMain.Accounts.MainAccount.Id, Facebook.Unity.AccessToken.CurrentAccessToken.TokenString);
                     Assert.True(game.RunUntil(() => link.Finished, 5));
                     Assert.Null(link.Result.OtherAccount);

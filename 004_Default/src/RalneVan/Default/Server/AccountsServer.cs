@@ -1,9 +1,11 @@
 // Stands in for the maker's account server: the accounts it knows (each with its metadata), the
 // account this device signs in to, and the identities (a Facebook token, a Google Play Games id token)
 // linked to accounts, kept in the file accounts.json beside the other server files. The device's own
-// account is made at the first run and kept across runs.
+// account is made at the first run and kept across runs. The names of the game's Facebook test users
+// (setup.json) stand for what Facebook tells the server of a linked token.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace RalneVan.Default.Server
 {
@@ -21,7 +23,19 @@ namespace RalneVan.Default.Server
             public string SignedInWith;
         }
 
+        /// <summary>
+        /// The game's Facebook test users (the Facebook stand-in signs in one): each one's name by its
+        /// access token.
+        /// </summary>
+        internal class Setup
+        {
+            public Dictionary<string, string> FacebookTestUsers = new Dictionary<string, string>();
+        }
+
         private const string FileName = "accounts";
+        private const string Facebook = "facebook:";
+
+        private static Setup _setup;
 
         private static State _state;
         private static string _folder;
@@ -87,6 +101,18 @@ namespace RalneVan.Default.Server
             MustExist(accountId);
             Current.DeviceAccount = accountId;
             Save();
+        }
+
+        /// <summary>
+        /// The name of the Facebook user whose token is linked to the account, or null.
+        /// </summary>
+        public static string ProfileName(Guid accountId)
+        {
+            _setup = _setup ?? LocalServer.Setup<Setup>();
+            var token = Current.Links.Where(l => l.Value == accountId && l.Key.StartsWith(Facebook))
+                .Select(l => l.Key.Substring(Facebook.Length))
+                .FirstOrDefault(t => _setup.FacebookTestUsers.ContainsKey(t));
+            return token == null ? null : _setup.FacebookTestUsers[token];
         }
 
         public static void SetMetadata(Guid accountId, string metadata)

@@ -6,8 +6,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
-using RalneVan.Impl;
 using RalneVan.Leaderboards;
 
 namespace RalneVan.Default.Server
@@ -71,7 +69,7 @@ namespace RalneVan.Default.Server
                 {
                     _folder = LocalServer.Folder;
                     _state = LocalServer.Load<State>(FileName);
-                    var setup = JsonConvert.DeserializeObject<Setup>(System.Text.Encoding.UTF8.GetString(EmbededResources.LoadResource(typeof(LeaderboardsServer).Assembly, "setup.json")));
+                    var setup = LocalServer.Setup<Setup>();
                     foreach (var board in setup.Leaderboards.Where(b => !_state.Boards.ContainsKey(b.Key)))
                     {
                         _state.Boards[board.Key] = new Board { Scope = board.Value, Total = setup.Totals.Contains(board.Key) };

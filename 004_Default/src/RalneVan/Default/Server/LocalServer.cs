@@ -4,7 +4,9 @@
 // MessageQueue, as the server's answers arrive there on a device.
 using System;
 using System.IO;
+using System.Text;
 using Newtonsoft.Json;
+using RalneVan.Impl;
 using UnityEngine;
 
 namespace RalneVan.Default.Server
@@ -40,6 +42,14 @@ namespace RalneVan.Default.Server
                 Log.E("Can't read server state " + path + ": " + e.Message);
                 return new T();
             }
+        }
+
+        /// <summary>
+        /// What the server runs for the game (setup.json), read into the caller's part of it.
+        /// </summary>
+        public static T Setup<T>()
+        {
+            return JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(EmbededResources.LoadResource(typeof(LocalServer).Assembly, "setup.json")));
         }
 
         public static void Save(string name, object state)

@@ -7,13 +7,14 @@ using UnityEngine;
 namespace RalneVan.Default.Users
 {
     /// <summary>
-    /// A user as the local server knows it: an account, its id as the user id, and the account's
-    /// metadata. The server has no profile name or avatar for it.
+    /// A user as the local server knows it: an account, its id as the user id, the name of the
+    /// Facebook user linked to it as its profile name, and the account's metadata. The server has no
+    /// avatar for it.
     /// </summary>
     internal class User : UserBase, IUser
     {
         public User(Guid accountId)
-            : base(accountId.ToString(), null, DateTime.UtcNow, null, default(DateTime), AccountsServer.Current.Metadata[accountId])
+            : base(accountId.ToString(), AccountsServer.ProfileName(accountId), DateTime.UtcNow, null, default(DateTime), AccountsServer.Current.Metadata[accountId])
         {
         }
 
