@@ -1,4 +1,5 @@
 using WELDAZO.Generic.Extensions;
+using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Config;
 using WELDAZO.Runner.Signals;
@@ -8,8 +9,8 @@ namespace WELDAZO.Runner.Mediators
 {
     /// <summary>
     /// The window that creates the player's account: a name is needed before it can be sent,
-    /// the avatar is picked among the guest avatars, and Facebook may be chosen instead. Sending
-    /// goes to whoever waits on AccountWindowSubmitSignal.
+    /// the avatar is picked among the guest avatars, and Facebook may be chosen instead (once its
+    /// login succeeds). Sending goes to whoever waits on AccountWindowSubmitSignal.
     /// </summary>
     public class AccountMediator : FocusableUiViewMediator<AccountView>
     {
@@ -21,6 +22,9 @@ namespace WELDAZO.Runner.Mediators
 
         [Inject]
         public IRunnerConfig Config { private get; set; }
+
+        [Inject]
+        public FacebookLoginController FacebookLoginController { private get; set; }
 
         private AccountAvatarSelectorView _avatarSelector;
 
@@ -40,6 +44,7 @@ namespace WELDAZO.Runner.Mediators
             View.FacebookButtonPressed -= OnFacebookButtonPressed;
             View.AvatarButtonPressed -= OnAvatarButtonPressed;
             View.Updated -= OnViewUpdated;
+            FacebookLoginController.LoginFinished -= OnFacebookLoginFinished;
         }
 
         protected override void OnViewSubmited()
@@ -52,7 +57,17 @@ namespace WELDAZO.Runner.Mediators
 
         private void OnFacebookButtonPressed()
         {
-            AccountWindowSubmitSignal.Dispatch(new AccountInfo(View.Name, View.Avatar), true);
+            FacebookLoginController.LoginFinished += OnFacebookLoginFinished;
+            FacebookLoginController.TryToLoginFacebook("account");
+        }
+
+        private void OnFacebookLoginFinished(bool success)
+        {
+            FacebookLoginController.LoginFinished -= OnFacebookLoginFinished;
+            if (success)
+            {
+                AccountWindowSubmitSignal.Dispatch(new AccountInfo(View.Name, View.Avatar), true);
+            }
         }
 
         private void OnViewUpdated()
