@@ -79,6 +79,16 @@ namespace RalneVan.Default.Server
         }
 
         /// <summary>
+        /// The account that is the user: a user's id is its account's.
+        /// </summary>
+        public static Guid UserAccount(string uid)
+        {
+            Guid id;
+            if (!Guid.TryParse(uid, out id) || !Exists(id)) { throw new Refusal("User " + uid + " not found"); }
+            return id;
+        }
+
+        /// <summary>
         /// Links the identity to the account and gives null; when another account holds it already,
         /// gives that account, and takes the identity over from it only with relink.
         /// </summary>

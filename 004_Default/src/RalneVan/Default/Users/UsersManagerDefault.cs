@@ -13,12 +13,7 @@ namespace RalneVan.Default.Users
     {
         public ITask<IUser> RequestUser(string uid, Guid? accountId = null)
         {
-            return LocalServer.Answer<IUser>(() =>
-            {
-                Guid id;
-                if (!Guid.TryParse(uid, out id) || !AccountsServer.Exists(id)) { throw new Refusal("User " + uid + " not found"); }
-                return new User(id);
-            });
+            return LocalServer.Answer<IUser>(() => new User(AccountsServer.UserAccount(uid)));
         }
 
         public Texture2D GetUserAvatar(string uid, Texture2D placeholder = null)
