@@ -39,12 +39,13 @@ namespace WELDAZO.Runner.Level
 
         /// <summary>
         /// The settings a run of this difficulty can start in: those with regular segments (no
-        /// transition, no checkpoint).
+        /// transition, no checkpoint), other than a scooter's, whose segments follow a scooter
+        /// pickup.
         /// </summary>
         public IEnumerable<string> FindDifficultySettings(string difficultyName)
         {
             return FindSegmentTemplates(difficultyName)
-                .Where(x => string.IsNullOrEmpty(x.TransitionType) && !x.IsCheckPointSegment)
+                .Where(x => string.IsNullOrEmpty(x.TransitionType) && !x.IsCheckPointSegment && !x.CheckForScooterCapability(true, false))
                 .Select(x => x.SettingName).Distinct();
         }
     }
