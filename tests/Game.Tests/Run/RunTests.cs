@@ -1,3 +1,5 @@
+using Game.Tests.Meta;
+using Game.Tests.Social;
 using UnityEngine;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Views;
@@ -149,6 +151,32 @@ namespace Game.Tests.Run
                 Assert.True(game.RunUntil(game.IsShowing<HudView>, 1));
                 game.RunUntil(() => false, 0.5f);
                 Assert.True(player.transform.position.z > z);
+            }
+        }
+
+        /// <summary>
+        /// Rank 2's multiplier (ProgressPath.Ranks) counts each cell run twice, and the HUD shows
+        /// it.
+        /// </summary>
+        [Fact]
+        public void AtRank2ARunCountsItsPointsTwice()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootPastTutorial();
+                var progress = game.Get<IProgressManager>();
+                foreach (var id in progress.CurrentQuestIds)
+                {
+                    progress.AccomplishQuest(id, true);
+                }
+                Assert.Equal(2, progress.CurrentRank);
+                game.Get<IInventory>().Shields = 5;
+                game.OnQuietMainMenu();
+                var gameState = game.Get<IGameState>();
+                game.StartRun();
+
+                Assert.Equal(2, gameState.ScoreMultiplier);
+                Assert.Equal("2", MetaGame.Label("HudView/_multiplierLabel"));
             }
         }
 
