@@ -1,7 +1,9 @@
 using Game.Tests.Meta;
 using Game.Tests.Social;
+using System.Linq;
 using UnityEngine;
 using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
 using Xunit;
 using Commands = UnityPlayer.Commands;
@@ -81,6 +83,36 @@ namespace Game.Tests.Run
                 Assert.Equal(runCoins, inventory.Coins);
                 game.Command("click Menu");
                 Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 10));
+            }
+        }
+
+        /// <summary>
+        /// Each hinted move made while its hint holds the runner, and then the double tap the last
+        /// hint asks for, clear the tutorial's barriers: it ends with no stumble and no crash.
+        /// </summary>
+        [Fact]
+        public void TheTutorialIsFinishedByEachHintedMoveMadeWhenItsHintShows()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootToMainMenu();
+                var gameState = game.Get<IGameState>();
+                var finished = false;
+                var hits = 0;
+                game.Get<TutorialFinished>().AddListener(done => finished = done);
+                game.Get<PlayerStumbleSignal>().AddListener((type, name) => hits++);
+                game.Get<PlayerCrashSignal>().AddListener(type => hits++);
+                game.Command("click Play");
+
+                foreach (var move in HintedMoves.Concat(new[] { "tap" }))
+                {
+                    Assert.True(game.RunUntil(() => gameState.TutorialSlowdown && Time.timeScale == 0f, 30));
+                    game.Command(move);
+                }
+                game.Command("tap");
+
+                Assert.True(game.RunUntil(() => finished, 30));
+                Assert.Equal(0, hits);
             }
         }
 
