@@ -1,5 +1,9 @@
+using Game.Tests.Meta;
+using Game.Tests.Social;
+using System.Linq;
 using UnityEngine;
 using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
 using Xunit;
 using Commands = UnityPlayer.Commands;
@@ -82,6 +86,36 @@ namespace Game.Tests.Run
             }
         }
 
+        /// <summary>
+        /// Each hinted move made while its hint holds the runner, and then the double tap the last
+        /// hint asks for, clear the tutorial's barriers: it ends with no stumble and no crash.
+        /// </summary>
+        [Fact]
+        public void TheTutorialIsFinishedByEachHintedMoveMadeWhenItsHintShows()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootToMainMenu();
+                var gameState = game.Get<IGameState>();
+                var finished = false;
+                var hits = 0;
+                game.Get<TutorialFinished>().AddListener(done => finished = done);
+                game.Get<PlayerStumbleSignal>().AddListener((type, name) => hits++);
+                game.Get<PlayerCrashSignal>().AddListener(type => hits++);
+                game.Command("click Play");
+
+                foreach (var move in HintedMoves.Concat(new[] { "tap" }))
+                {
+                    Assert.True(game.RunUntil(() => gameState.TutorialSlowdown && Time.timeScale == 0f, 30));
+                    game.Command(move);
+                }
+                game.Command("tap");
+
+                Assert.True(game.RunUntil(() => finished, 30));
+                Assert.Equal(0, hits);
+            }
+        }
+
         [Fact]
         public void TheTutorialTakesOnlyTheHintedMoveWhileItsHintShows()
         {
@@ -149,6 +183,32 @@ namespace Game.Tests.Run
                 Assert.True(game.RunUntil(game.IsShowing<HudView>, 1));
                 game.RunUntil(() => false, 0.5f);
                 Assert.True(player.transform.position.z > z);
+            }
+        }
+
+        /// <summary>
+        /// Rank 2's multiplier (ProgressPath.Ranks) counts each cell run twice, and the HUD shows
+        /// it.
+        /// </summary>
+        [Fact]
+        public void AtRank2ARunCountsItsPointsTwice()
+        {
+            using (var game = new GameSession())
+            {
+                game.BootPastTutorial();
+                var progress = game.Get<IProgressManager>();
+                foreach (var id in progress.CurrentQuestIds)
+                {
+                    progress.AccomplishQuest(id, true);
+                }
+                Assert.Equal(2, progress.CurrentRank);
+                game.Get<IInventory>().Shields = 5;
+                game.OnQuietMainMenu();
+                var gameState = game.Get<IGameState>();
+                game.StartRun();
+
+                Assert.Equal(2, gameState.ScoreMultiplier);
+                Assert.Equal("2", MetaGame.Label("HudView/_multiplierLabel"));
             }
         }
 
