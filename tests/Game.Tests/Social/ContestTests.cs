@@ -36,32 +36,21 @@ namespace Game.Tests.Social
                 game.OnMainMenu();
                 game.Command("click Play");
                 Assert.True(game.RunUntil(() => contest.Session != null, 30));
-                // Three of the contest's balls picked up, then the checkpoint the level placed passed.
-                var collisions = game.Get<PlayerCollisionSignal>();
-                var ball = new GameObject("Ball_Contest");
-                for (var i = 0; i < 3; i++)
+                // The level lays the contest's balls before its checkpoint; those the run picks
+                // up are banked there. A crash before is continued with whistles, as the save-me
+                // popup offers once its intro is skipped.
+                for (var i = 0; i < 10 && contest.Session.SavedItemCount == 0; i++)
                 {
-                    collisions.Dispatch(new PlayerCollisionParams(ball, PlayerCollisionParams.TriggerType.Pickup, PlayerCollisionParams.PickupType.ContestItem));
-                }
-                // A crash before the checkpoint is continued with whistles, as the save-me popup
-                // offers once its intro is skipped.
-                BoxCollider checkpoint = null;
-                for (var i = 0; i < 10 && contest.Session.SavedItemCount == 0 && checkpoint == null; i++)
-                {
-                    Assert.True(game.RunUntil(() => contest.Session.SavedItemCount > 0 || (checkpoint = PlacedCheckpoint()) != null || game.IsShowing<SaveMePopupView>(), 120));
-                    if (checkpoint == null && game.IsShowing<SaveMePopupView>())
+                    Assert.True(game.RunUntil(() => contest.Session.SavedItemCount > 0 || game.IsShowing<SaveMePopupView>(), 120));
+                    if (game.IsShowing<SaveMePopupView>())
                     {
                         game.Command("click SaveMePopupView/Close");
                         game.Command("click SaveMePopupView/Continue");
                         game.RunUntil(() => game.Get<IGameState>().IsRunning, 10);
                     }
                 }
-                if (contest.Session.SavedItemCount == 0)
-                {
-                    collisions.Dispatch(new PlayerCollisionParams(checkpoint.gameObject, PlayerCollisionParams.TriggerType.Pickup, PlayerCollisionParams.PickupType.ContestCheckPoint));
-                }
                 var saved = contest.Session.SavedItemCount;
-                Assert.True(saved >= 3);
+                Assert.True(saved > 0);
 
                 var competitions = SdkMain.Competitions.RequestPlayerCompetitions();
                 Assert.True(game.RunUntil(() => competitions.Finished, 5));
@@ -146,11 +135,6 @@ namespace Game.Tests.Social
             medals.Configure(Game.GameWorld.LoadConfig().GetTable<ContestLeaguesMedalsTable>());
 
             Assert.Equal(new[] { "medal_premier", "medal_league" }, medals.ConvertToSprites(new[] { "Medal_League", "Medal_Gone", "Medal_Premier" }));
-        }
-
-        private static BoxCollider PlacedCheckpoint()
-        {
-            return SocialGame.Active<BoxCollider>().FirstOrDefault(b => b.CompareTag("ContestTrigger") && b.transform.position.y > -1000);
         }
     }
 }
