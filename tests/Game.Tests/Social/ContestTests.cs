@@ -71,11 +71,11 @@ namespace Game.Tests.Social
 
         /// <summary>
         /// Untouched, the contest's save-me popup plays its intro, then its countdown, which ends
-        /// the run: the first score past the tutorial is a new record, whose tap goes on (to a box
-        /// picked up, the league moved up or the game over).
+        /// the run: the first score past the tutorial is a new record, whose tap goes on to the
+        /// league panel, then the game over; the run's coins are kept.
         /// </summary>
         [Fact]
-        public void TheContestsSaveMePopupCountsDownAfterItsIntroAndEndsTheRun()
+        public void TheContestsSaveMePopupCountsDownAndEndsTheRunWhoseLeaguePanelGoesOnToTheGameOver()
         {
             using (SocialGame.Region("en-GB"))
             using (var game = new GameSession())
@@ -84,6 +84,7 @@ namespace Game.Tests.Social
                 var contest = game.Get<ContestController>();
                 Assert.True(game.RunUntil(() => contest.ContestReady, 30));
                 game.OnMainMenu();
+                var before = game.Get<IInventory>().Coins;
                 game.Command("click Play");
                 Assert.True(game.RunUntil(game.IsShowing<SaveMePopupView>, 120));
                 Assert.NotNull(UnityPlayer.Commands.Find("SaveMePopupView/EventPanel"));
@@ -91,7 +92,20 @@ namespace Game.Tests.Social
                 Assert.True(game.RunUntil(game.IsShowing<NewRecordView>, 10));
                 Assert.True(game.RunUntil(() => UnityPlayer.Commands.Find("NewRecordView/TapToContinue") != null, 5));
                 game.Command("click NewRecordView/TapToContinue");
-                Assert.True(game.RunUntil(() => !game.IsShowing<NewRecordView>(), 5));
+
+                // The balls laid before the first checkpoint were banked: the league panel shows
+                // the run's points, and its tap, once they are counted, goes on to the game over.
+                Assert.True(game.RunUntil(game.IsShowing<GameOverLeagueView>, 5));
+                var tap = UnityPlayer.Commands.Find("GameOverLeagueView/TapToContinue").GetComponent<UIButton>();
+                Assert.True(game.RunUntil(() => tap.enabled, 10));
+                game.Command("click GameOverLeagueView/TapToContinue");
+                Assert.True(game.RunUntil(game.IsShowing<GameOverView>, 5));
+                var coins = game.Get<IInventory>().Coins;
+                Assert.True(game.Get<IGameState>().RunCoins > 0 && coins >= before + game.Get<IGameState>().RunCoins);
+                PlayerGame.Quit();
+                game.Boot();
+                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
+                Assert.Equal(coins, game.Get<IInventory>().Coins);
             }
         }
 
