@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using RalneVan;
+using RalneVan.Default.Server;
 using UnityEngine;
 using WELDAZO.Runner;
 using WELDAZO.Runner.Controllers;
@@ -106,6 +108,37 @@ namespace Game.Tests.Social
                 game.Boot();
                 Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
                 Assert.Equal(coins, game.Get<IInventory>().Coins);
+            }
+        }
+
+        /// <summary>
+        /// Last week's period in the saves, and the player first on the server in that week: the
+        /// next boot settles the week and goes on to this week's scores.
+        /// </summary>
+        [Fact]
+        public void AWeekEndedInTheSavesSettlesAtTheNextBoot()
+        {
+            using (SocialGame.Region("en-GB"))
+            using (var game = new GameSession())
+            {
+                game.BootPastTutorial();
+                var contest = game.Get<ContestController>();
+                var leaderboard = game.Get<ILeaderboardController>();
+                Assert.True(game.RunUntil(() => contest.ContestReady && leaderboard.ContestScore != null, 30));
+                var period = leaderboard.Competition.Period;
+                var entry = new LeaderboardsServer.Entry { Account = SdkMain.Accounts.MainAccount.Id, Value = 5, Date = System.DateTime.UtcNow };
+                LeaderboardsServer.Current.Boards["WeeklyCup"].Periods[period - 1] = new List<LeaderboardsServer.Entry> { entry };
+                LocalServer.Save("leaderboards", LeaderboardsServer.Current);
+                contest.CurrentCompetitionPeriod = period - 1;
+                contest.Save();
+
+                PlayerGame.Quit();
+                game.Boot();
+                contest = game.Get<ContestController>();
+                leaderboard = game.Get<ILeaderboardController>();
+                Assert.True(game.RunUntil(() => leaderboard.PlayerContestRates != null, 60));
+                Assert.Equal(period, contest.CurrentCompetitionPeriod);
+                Assert.True(contest.LastPeriodPrizeIsDue && contest.LastPeriodMedalReceived);
             }
         }
 
