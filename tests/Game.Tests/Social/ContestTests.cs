@@ -113,10 +113,11 @@ namespace Game.Tests.Social
 
         /// <summary>
         /// Last week's period in the saves, and the player first on the server in that week: the
-        /// next boot settles the week and goes on to this week's scores.
+        /// next boot settles the week and goes on to this week's scores, and the week's prizes
+        /// are given.
         /// </summary>
         [Fact]
-        public void AWeekEndedInTheSavesSettlesAtTheNextBoot()
+        public void AWeekEndedInTheSavesSettlesAtTheNextBootAndItsPrizeBoxesOpen()
         {
             using (SocialGame.Region("en-GB"))
             using (var game = new GameSession())
@@ -139,6 +140,36 @@ namespace Game.Tests.Social
                 Assert.True(game.RunUntil(() => leaderboard.PlayerContestRates != null, 60));
                 Assert.Equal(period, contest.CurrentCompetitionPeriod);
                 Assert.True(contest.LastPeriodPrizeIsDue && contest.LastPeriodMedalReceived);
+
+                // Claim, in the contest tab, opens the week's prize box; its coins are kept, and
+                // the next boot opens the medal's box.
+                game.OnMainMenu();
+                var coins = game.Get<IInventory>().Coins;
+                game.Command("click Friends");
+                Shop.ShopTests.Click(game, "RatingView/Tabs/Contest");
+                Shop.ShopTests.Click(game, "Claim");
+                Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 10));
+                OpenBoxes(game);
+                coins = game.Get<IInventory>().Coins - coins;
+                Assert.True(coins > 0 && !contest.LastPeriodPrizeIsDue);
+                coins = game.Get<IInventory>().Coins;
+                PlayerGame.Quit();
+                game.Boot();
+                Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 120));
+                OpenBoxes(game);
+                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 10));
+                Assert.Equal(coins, game.Get<IInventory>().Coins);
+            }
+        }
+
+        /// <summary>
+        /// Taps the boxes open and on until the box view has gone.
+        /// </summary>
+        private static void OpenBoxes(GameSession game)
+        {
+            for (var i = 0; i < 10 && !game.RunUntil(() => !game.IsShowing<BagOpeningView>(), 2); i++)
+            {
+                game.Command("click BagOpeningView");
             }
         }
 
