@@ -82,10 +82,7 @@ namespace Game.Tests.Social
             using (SocialGame.Region("en-GB"))
             using (var game = new GameSession())
             {
-                game.BootPastTutorial();
-                var contest = game.Get<ContestController>();
-                Assert.True(game.RunUntil(() => contest.ContestReady, 30));
-                game.OnMainMenu();
+                OnTheMainMenuOnceTheContestIsReady(game);
                 var before = game.Get<IInventory>().Coins;
                 game.Command("click Play");
                 Assert.True(game.RunUntil(game.IsShowing<SaveMePopupView>, 120));
@@ -160,6 +157,40 @@ namespace Game.Tests.Social
                 Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 10));
                 Assert.Equal(coins, game.Get<IInventory>().Coins);
             }
+        }
+
+        /// <summary>
+        /// Rules and prizes, in the contest tab, lists the premier league's prize places and the
+        /// lower leagues; Close closes it.
+        /// </summary>
+        [Fact]
+        public void RulesAndPrizesOpenFromTheContestTab()
+        {
+            using (SocialGame.Region("en-GB"))
+            using (var game = new GameSession())
+            {
+                OnTheMainMenuOnceTheContestIsReady(game);
+                game.Command("click Friends");
+                Shop.ShopTests.Click(game, "RatingView/Tabs/Contest");
+                Shop.ShopTests.Click(game, "RulesAndPrizes");
+
+                Assert.True(game.RunUntil(game.IsShowing<RulesAndPrizesContainerView>, 5));
+                var labels = SocialGame.Active<UILabel>().Select(l => l.text).ToList();
+                Assert.Contains("1-3", labels);
+                Assert.Contains("First league", labels);
+                Shop.ShopTests.Click(game, "RulesAndPrizesContainerView/Rewards/Close");
+                Assert.True(game.RunUntil(() => !game.IsShowing<RulesAndPrizesContainerView>(), 5));
+            }
+        }
+
+        /// <summary>
+        /// A player past the tutorial on the main menu, once the contest is ready.
+        /// </summary>
+        private static void OnTheMainMenuOnceTheContestIsReady(GameSession game)
+        {
+            game.BootPastTutorial();
+            Assert.True(game.RunUntil(() => game.Get<ContestController>().ContestReady, 30));
+            game.OnMainMenu();
         }
 
         /// <summary>
