@@ -2,13 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using RalneVan;
 using RalneVan.Default.Server;
-using UnityEngine;
 using WELDAZO.Runner;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Config;
 using WELDAZO.Runner.Model.Contests;
-using WELDAZO.Runner.Params;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
 using Xunit;
@@ -29,28 +27,13 @@ namespace Game.Tests.Social
             using (SocialGame.Region("en-GB"))
             using (var game = new GameSession())
             {
-                game.BootPastTutorial();
-                game.Get<IInventory>().Whistles += 100;
+                OnTheMainMenuOnceTheContestIsReady(game);
                 var contest = game.Get<ContestController>();
-                var leaderboard = game.Get<ILeaderboardController>();
-                Assert.True(game.RunUntil(() => contest.ContestReady && leaderboard.ContestScore != null, 30));
-
-                game.OnMainMenu();
                 game.Command("click Play");
                 Assert.True(game.RunUntil(() => contest.Session != null, 30));
                 // The level lays the contest's balls before its checkpoint; those the run picks
-                // up are banked there. A crash before is continued with whistles, as the save-me
-                // popup offers once its intro is skipped.
-                for (var i = 0; i < 10 && contest.Session.SavedItemCount == 0; i++)
-                {
-                    Assert.True(game.RunUntil(() => contest.Session.SavedItemCount > 0 || game.IsShowing<SaveMePopupView>(), 120));
-                    if (game.IsShowing<SaveMePopupView>())
-                    {
-                        game.Command("click SaveMePopupView/Close");
-                        game.Command("click SaveMePopupView/Continue");
-                        game.RunUntil(() => game.Get<IGameState>().IsRunning, 10);
-                    }
-                }
+                // up are banked there.
+                PlayUntil(game, () => contest.Session.SavedItemCount > 0);
                 var saved = contest.Session.SavedItemCount;
                 Assert.True(saved > 0);
 
@@ -119,21 +102,14 @@ namespace Game.Tests.Social
             using (SocialGame.Region("en-GB"))
             using (var game = new GameSession())
             {
-                game.BootPastTutorial();
-                var contest = game.Get<ContestController>();
-                var leaderboard = game.Get<ILeaderboardController>();
-                Assert.True(game.RunUntil(() => contest.ContestReady && leaderboard.ContestScore != null, 30));
-                var period = leaderboard.Competition.Period;
-                var entry = new LeaderboardsServer.Entry { Account = SdkMain.Accounts.MainAccount.Id, Value = 5, Date = System.DateTime.UtcNow };
-                LeaderboardsServer.Current.Boards["WeeklyCup"].Periods[period - 1] = new List<LeaderboardsServer.Entry> { entry };
-                LocalServer.Save("leaderboards", LeaderboardsServer.Current);
-                contest.CurrentCompetitionPeriod = period - 1;
-                contest.Save();
+                OnTheMainMenuOnceTheContestIsReady(game);
+                var period = game.Get<ILeaderboardController>().Competition.Period;
+                EndTheWeek(game);
 
                 PlayerGame.Quit();
                 game.Boot();
-                contest = game.Get<ContestController>();
-                leaderboard = game.Get<ILeaderboardController>();
+                var contest = game.Get<ContestController>();
+                var leaderboard = game.Get<ILeaderboardController>();
                 Assert.True(game.RunUntil(() => leaderboard.PlayerContestRates != null, 60));
                 Assert.Equal(period, contest.CurrentCompetitionPeriod);
                 Assert.True(contest.LastPeriodPrizeIsDue && contest.LastPeriodMedalReceived);
@@ -184,13 +160,77 @@ namespace Game.Tests.Social
         }
 
         /// <summary>
-        /// A player past the tutorial on the main menu, once the contest is ready.
+        /// The week ends during a run, as the game finds when it comes back to the front: the
+        /// league change popup shows the league's result, then the new contest, and goes; the
+        /// other messages are let through again.
+        /// </summary>
+        [Fact]
+        public void TheLeagueChangePopupOfAWeekEndedDuringARunGoesOnceItHasShown()
+        {
+            using (SocialGame.Region("en-GB"))
+            using (var game = new GameSession())
+            {
+                OnTheMainMenuOnceTheContestIsReady(game);
+                var held = new List<bool>();
+                game.Get<DisableMessageQueueShowing>().AddListener(held.Add);
+                game.Command("click Play");
+                Assert.True(game.RunUntil(() => game.Get<IGameState>().IsRunning, 30));
+
+                EndTheWeek(game);
+                game.Get<AppPauseOrFocusChangedSignal>().Dispatch(false);
+                // The popup waits for a moment in the run with no other message up.
+                PlayUntil(game, () => held.Contains(true));
+
+                Assert.False(held.Last());
+                Assert.Equal("1", UnityPlayer.Commands.Find("LeaguesChangeView").transform.Find("LeaguePlace/Place").GetComponent<UILabel>().text);
+                Assert.Null(UnityPlayer.Commands.Find("LeaguesChangeView/CurrLeague"));
+            }
+        }
+
+        /// <summary>
+        /// The week's end as the next request finds it: the saved period is last week's, and the
+        /// player's score on the server is in that week.
+        /// </summary>
+        private static void EndTheWeek(GameSession game)
+        {
+            var contest = game.Get<ContestController>();
+            var period = game.Get<ILeaderboardController>().Competition.Period;
+            var entry = new LeaderboardsServer.Entry { Account = SdkMain.Accounts.MainAccount.Id, Value = 5, Date = System.DateTime.UtcNow };
+            LeaderboardsServer.Current.Boards["WeeklyCup"].Periods[period - 1] = new List<LeaderboardsServer.Entry> { entry };
+            LocalServer.Save("leaderboards", LeaderboardsServer.Current);
+            contest.CurrentCompetitionPeriod = period - 1;
+            contest.Save();
+        }
+
+        /// <summary>
+        /// A player past the tutorial on the main menu, once the contest and the player's score
+        /// in it are there.
         /// </summary>
         private static void OnTheMainMenuOnceTheContestIsReady(GameSession game)
         {
             game.BootPastTutorial();
-            Assert.True(game.RunUntil(() => game.Get<ContestController>().ContestReady, 30));
+            Assert.True(game.RunUntil(() => game.Get<ContestController>().ContestReady && game.Get<ILeaderboardController>().ContestScore != null, 30));
             game.OnMainMenu();
+        }
+
+        /// <summary>
+        /// Runs until done, each crash before continued with whistles, as the save-me popup
+        /// offers once its intro is skipped.
+        /// </summary>
+        private static void PlayUntil(GameSession game, System.Func<bool> done)
+        {
+            game.Get<IInventory>().Whistles += 100;
+            for (var i = 0; i < 10 && !done(); i++)
+            {
+                Assert.True(game.RunUntil(() => done() || game.IsShowing<SaveMePopupView>(), 120));
+                if (!done())
+                {
+                    game.Command("click SaveMePopupView/Close");
+                    game.Command("click SaveMePopupView/Continue");
+                    game.RunUntil(() => game.Get<IGameState>().IsRunning, 10);
+                }
+            }
+            Assert.True(done());
         }
 
         /// <summary>
