@@ -1,12 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
 using RalneVan;
-using UnityEngine;
+using RalneVan.Default.Server;
 using WELDAZO.Runner;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Config;
 using WELDAZO.Runner.Model.Contests;
-using WELDAZO.Runner.Params;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
 using Xunit;
@@ -27,41 +27,15 @@ namespace Game.Tests.Social
             using (SocialGame.Region("en-GB"))
             using (var game = new GameSession())
             {
-                game.BootPastTutorial();
-                game.Get<IInventory>().Whistles += 100;
+                OnTheMainMenuOnceTheContestIsReady(game);
                 var contest = game.Get<ContestController>();
-                var leaderboard = game.Get<ILeaderboardController>();
-                Assert.True(game.RunUntil(() => contest.ContestReady && leaderboard.ContestScore != null, 30));
-
-                game.OnMainMenu();
                 game.Command("click Play");
                 Assert.True(game.RunUntil(() => contest.Session != null, 30));
-                // Three of the contest's balls picked up, then the checkpoint the level placed passed.
-                var collisions = game.Get<PlayerCollisionSignal>();
-                var ball = new GameObject("Ball_Contest");
-                for (var i = 0; i < 3; i++)
-                {
-                    collisions.Dispatch(new PlayerCollisionParams(ball, PlayerCollisionParams.TriggerType.Pickup, PlayerCollisionParams.PickupType.ContestItem));
-                }
-                // A crash before the checkpoint is continued with whistles, as the save-me popup
-                // offers once its intro is skipped.
-                BoxCollider checkpoint = null;
-                for (var i = 0; i < 10 && contest.Session.SavedItemCount == 0 && checkpoint == null; i++)
-                {
-                    Assert.True(game.RunUntil(() => contest.Session.SavedItemCount > 0 || (checkpoint = PlacedCheckpoint()) != null || game.IsShowing<SaveMePopupView>(), 120));
-                    if (checkpoint == null && game.IsShowing<SaveMePopupView>())
-                    {
-                        game.Command("click SaveMePopupView/Close");
-                        game.Command("click SaveMePopupView/Continue");
-                        game.RunUntil(() => game.Get<IGameState>().IsRunning, 10);
-                    }
-                }
-                if (contest.Session.SavedItemCount == 0)
-                {
-                    collisions.Dispatch(new PlayerCollisionParams(checkpoint.gameObject, PlayerCollisionParams.TriggerType.Pickup, PlayerCollisionParams.PickupType.ContestCheckPoint));
-                }
+                // The level lays the contest's balls before its checkpoint; those the run picks
+                // up are banked there.
+                PlayUntil(game, () => contest.Session.SavedItemCount > 0);
                 var saved = contest.Session.SavedItemCount;
-                Assert.True(saved >= 3);
+                Assert.True(saved > 0);
 
                 var competitions = SdkMain.Competitions.RequestPlayerCompetitions();
                 Assert.True(game.RunUntil(() => competitions.Finished, 5));
@@ -82,19 +56,17 @@ namespace Game.Tests.Social
 
         /// <summary>
         /// Untouched, the contest's save-me popup plays its intro, then its countdown, which ends
-        /// the run: the first score past the tutorial is a new record, whose tap goes on (to a box
-        /// picked up, the league moved up or the game over).
+        /// the run: the first score past the tutorial is a new record, whose tap goes on to the
+        /// league panel, then the game over; the run's coins are kept.
         /// </summary>
         [Fact]
-        public void TheContestsSaveMePopupCountsDownAfterItsIntroAndEndsTheRun()
+        public void TheContestsSaveMePopupCountsDownAndEndsTheRunWhoseLeaguePanelGoesOnToTheGameOver()
         {
             using (SocialGame.Region("en-GB"))
             using (var game = new GameSession())
             {
-                game.BootPastTutorial();
-                var contest = game.Get<ContestController>();
-                Assert.True(game.RunUntil(() => contest.ContestReady, 30));
-                game.OnMainMenu();
+                OnTheMainMenuOnceTheContestIsReady(game);
+                var before = game.Get<IInventory>().Coins;
                 game.Command("click Play");
                 Assert.True(game.RunUntil(game.IsShowing<SaveMePopupView>, 120));
                 Assert.NotNull(UnityPlayer.Commands.Find("SaveMePopupView/EventPanel"));
@@ -102,7 +74,173 @@ namespace Game.Tests.Social
                 Assert.True(game.RunUntil(game.IsShowing<NewRecordView>, 10));
                 Assert.True(game.RunUntil(() => UnityPlayer.Commands.Find("NewRecordView/TapToContinue") != null, 5));
                 game.Command("click NewRecordView/TapToContinue");
-                Assert.True(game.RunUntil(() => !game.IsShowing<NewRecordView>(), 5));
+
+                // The balls laid before the first checkpoint were banked: the league panel shows
+                // the run's points, and its tap, once they are counted, goes on to the game over.
+                Assert.True(game.RunUntil(game.IsShowing<GameOverLeagueView>, 5));
+                var tap = UnityPlayer.Commands.Find("GameOverLeagueView/TapToContinue").GetComponent<UIButton>();
+                Assert.True(game.RunUntil(() => tap.enabled, 10));
+                game.Command("click GameOverLeagueView/TapToContinue");
+                Assert.True(game.RunUntil(game.IsShowing<GameOverView>, 5));
+                var coins = game.Get<IInventory>().Coins;
+                Assert.True(game.Get<IGameState>().RunCoins > 0 && coins >= before + game.Get<IGameState>().RunCoins);
+                PlayerGame.Quit();
+                game.Boot();
+                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
+                Assert.Equal(coins, game.Get<IInventory>().Coins);
+            }
+        }
+
+        /// <summary>
+        /// Last week's period in the saves, and the player first on the server in that week: the
+        /// next boot settles the week and goes on to this week's scores, and the week's prizes
+        /// are given.
+        /// </summary>
+        [Fact]
+        public void AWeekEndedInTheSavesSettlesAtTheNextBootAndItsPrizeBoxesOpen()
+        {
+            using (SocialGame.Region("en-GB"))
+            using (var game = new GameSession())
+            {
+                OnTheMainMenuOnceTheContestIsReady(game);
+                var period = game.Get<ILeaderboardController>().Competition.Period;
+                EndTheWeek(game);
+
+                PlayerGame.Quit();
+                game.Boot();
+                var contest = game.Get<ContestController>();
+                var leaderboard = game.Get<ILeaderboardController>();
+                Assert.True(game.RunUntil(() => leaderboard.PlayerContestRates != null, 60));
+                Assert.Equal(period, contest.CurrentCompetitionPeriod);
+                Assert.True(contest.LastPeriodPrizeIsDue && contest.LastPeriodMedalReceived);
+
+                // Claim, in the contest tab, opens the week's prize box; its coins are kept, and
+                // the next boot opens the medal's box.
+                game.OnMainMenu();
+                var coins = game.Get<IInventory>().Coins;
+                game.Command("click Friends");
+                Shop.ShopTests.Click(game, "RatingView/Tabs/Contest");
+                Shop.ShopTests.Click(game, "Claim");
+                Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 10));
+                OpenBoxes(game);
+                coins = game.Get<IInventory>().Coins - coins;
+                Assert.True(coins > 0 && !contest.LastPeriodPrizeIsDue);
+                coins = game.Get<IInventory>().Coins;
+                PlayerGame.Quit();
+                game.Boot();
+                Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 120));
+                OpenBoxes(game);
+                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 10));
+                Assert.Equal(coins, game.Get<IInventory>().Coins);
+            }
+        }
+
+        /// <summary>
+        /// Rules and prizes, in the contest tab, lists the premier league's prize places and the
+        /// lower leagues; Close closes it.
+        /// </summary>
+        [Fact]
+        public void RulesAndPrizesOpenFromTheContestTab()
+        {
+            using (SocialGame.Region("en-GB"))
+            using (var game = new GameSession())
+            {
+                OnTheMainMenuOnceTheContestIsReady(game);
+                game.Command("click Friends");
+                Shop.ShopTests.Click(game, "RatingView/Tabs/Contest");
+                Shop.ShopTests.Click(game, "RulesAndPrizes");
+
+                Assert.True(game.RunUntil(game.IsShowing<RulesAndPrizesContainerView>, 5));
+                var labels = SocialGame.Active<UILabel>().Select(l => l.text).ToList();
+                Assert.Contains("1-3", labels);
+                Assert.Contains("First league", labels);
+                Shop.ShopTests.Click(game, "RulesAndPrizesContainerView/Rewards/Close");
+                Assert.True(game.RunUntil(() => !game.IsShowing<RulesAndPrizesContainerView>(), 5));
+            }
+        }
+
+        /// <summary>
+        /// The week ends during a run, as the game finds when it comes back to the front: the
+        /// league change popup shows the league's result, then the new contest, and goes; the
+        /// other messages are let through again.
+        /// </summary>
+        [Fact]
+        public void TheLeagueChangePopupOfAWeekEndedDuringARunGoesOnceItHasShown()
+        {
+            using (SocialGame.Region("en-GB"))
+            using (var game = new GameSession())
+            {
+                OnTheMainMenuOnceTheContestIsReady(game);
+                var held = new List<bool>();
+                game.Get<DisableMessageQueueShowing>().AddListener(held.Add);
+                game.Command("click Play");
+                Assert.True(game.RunUntil(() => game.Get<IGameState>().IsRunning, 30));
+
+                EndTheWeek(game);
+                game.Get<AppPauseOrFocusChangedSignal>().Dispatch(false);
+                // The popup waits for a moment in the run with no other message up.
+                PlayUntil(game, () => held.Contains(true));
+
+                Assert.False(held.Last());
+                Assert.Equal("1", UnityPlayer.Commands.Find("LeaguesChangeView").transform.Find("LeaguePlace/Place").GetComponent<UILabel>().text);
+                Assert.Null(UnityPlayer.Commands.Find("LeaguesChangeView/CurrLeague"));
+            }
+        }
+
+        /// <summary>
+        /// The week's end as the next request finds it: the saved period is last week's, and the
+        /// player's score on the server is in that week.
+        /// </summary>
+        private static void EndTheWeek(GameSession game)
+        {
+            var contest = game.Get<ContestController>();
+            var period = game.Get<ILeaderboardController>().Competition.Period;
+            var entry = new LeaderboardsServer.Entry { Account = SdkMain.Accounts.MainAccount.Id, Value = 5, Date = System.DateTime.UtcNow };
+            LeaderboardsServer.Current.Boards["WeeklyCup"].Periods[period - 1] = new List<LeaderboardsServer.Entry> { entry };
+            LocalServer.Save("leaderboards", LeaderboardsServer.Current);
+            contest.CurrentCompetitionPeriod = period - 1;
+            contest.Save();
+        }
+
+        /// <summary>
+        /// A player past the tutorial on the main menu, once the contest and the player's score
+        /// in it are there.
+        /// </summary>
+        private static void OnTheMainMenuOnceTheContestIsReady(GameSession game)
+        {
+            game.BootPastTutorial();
+            Assert.True(game.RunUntil(() => game.Get<ContestController>().ContestReady && game.Get<ILeaderboardController>().ContestScore != null, 30));
+            game.OnMainMenu();
+        }
+
+        /// <summary>
+        /// Runs until done, each crash before continued with whistles, as the save-me popup
+        /// offers once its intro is skipped.
+        /// </summary>
+        private static void PlayUntil(GameSession game, System.Func<bool> done)
+        {
+            game.Get<IInventory>().Whistles += 100;
+            for (var i = 0; i < 10 && !done(); i++)
+            {
+                Assert.True(game.RunUntil(() => done() || game.IsShowing<SaveMePopupView>(), 120));
+                if (!done())
+                {
+                    game.Command("click SaveMePopupView/Close");
+                    game.Command("click SaveMePopupView/Continue");
+                    game.RunUntil(() => game.Get<IGameState>().IsRunning, 10);
+                }
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>
+        /// Taps the boxes open and on until the box view has gone.
+        /// </summary>
+        private static void OpenBoxes(GameSession game)
+        {
+            for (var i = 0; i < 10 && !game.RunUntil(() => !game.IsShowing<BagOpeningView>(), 2); i++)
+            {
+                game.Command("click BagOpeningView");
             }
         }
 
@@ -146,11 +284,6 @@ namespace Game.Tests.Social
             medals.Configure(Game.GameWorld.LoadConfig().GetTable<ContestLeaguesMedalsTable>());
 
             Assert.Equal(new[] { "medal_premier", "medal_league" }, medals.ConvertToSprites(new[] { "Medal_League", "Medal_Gone", "Medal_Premier" }));
-        }
-
-        private static BoxCollider PlacedCheckpoint()
-        {
-            return SocialGame.Active<BoxCollider>().FirstOrDefault(b => b.CompareTag("ContestTrigger") && b.transform.position.y > -1000);
         }
     }
 }
