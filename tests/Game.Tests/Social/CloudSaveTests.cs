@@ -21,8 +21,10 @@ namespace Game.Tests.Social
             {
                 game.BootToMainMenu();
                 game.Get<IInventory>().Coins += 250;
+                // The save is written on a pool thread, then uploaded; the upload keeps its hash.
+                var uploaded = PlayerPrefs.GetString("J4hlg89g_SHK");
                 game.Get<SaveDataSignal>().Dispatch();
-                game.Command("wait 1");
+                Assert.True(game.RunUntil(() => PlayerPrefs.GetString("J4hlg89g_SHK") != uploaded, 60));
                 PlayerGame.Quit();
                 File.Delete(Player.PrefsPath);
 
