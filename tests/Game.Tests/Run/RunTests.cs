@@ -1,7 +1,7 @@
 using Game.Tests.Meta;
 using Game.Tests.Social;
-using System.Linq;
 using UnityEngine;
+using WELDAZO.Runner.Mediators;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
@@ -17,9 +17,10 @@ namespace Game.Tests.Run
     public class RunTests
     {
         /// <summary>
-        /// The tutorial's moves, in the order its hints ask for them, up to the slide.
+        /// The tutorial's moves, in the order its hints ask for them: the swipes, then the first
+        /// tap of the double tap.
         /// </summary>
-        private static readonly string[] HintedMoves = { "swipe left", "swipe right", "swipe up", "swipe down" };
+        private static readonly string[] HintedMoves = { "swipe left", "swipe right", "swipe up", "swipe down", "tap" };
 
         private static string Label(string path)
         {
@@ -27,24 +28,20 @@ namespace Game.Tests.Run
         }
 
         /// <summary>
-        /// Makes each hinted move from the given one on as soon as its hint shows, until the run
-        /// ends in a crash (the slide comes too early for the barrier it is meant for, if nothing
-        /// stops the run before).
+        /// Makes each hinted move from the given one on as soon as its hint shows, which finishes
+        /// the tutorial, then runs on untouched until the run ends in a crash into the first
+        /// obstacle in its lane past the tutorial (the segments drawn, and so how soon, vary).
         /// </summary>
         private static void PlayUntilTheCrash(GameSession game, int firstMove = 0)
         {
             var gameState = game.Get<IGameState>();
             for (var i = firstMove; i < HintedMoves.Length; i++)
             {
-                var move = HintedMoves[i];
-                game.RunUntil(() => gameState.TutorialSlowdown || game.IsShowing<SaveMePopupView>(), 60);
-                if (game.IsShowing<SaveMePopupView>())
-                {
-                    return;
-                }
-                game.Command(move);
+                Assert.True(game.RunUntil(() => gameState.TutorialSlowdown, 60));
+                game.Command(HintedMoves[i]);
             }
-            Assert.True(game.RunUntil(game.IsShowing<SaveMePopupView>, 60));
+            game.Command("tap");
+            Assert.True(game.RunUntil(game.IsShowing<SaveMePopupView>, 120));
         }
 
         [Fact]
@@ -67,11 +64,21 @@ namespace Game.Tests.Run
                 Assert.False(gameState.IsRunning);
                 var runCoins = gameState.RunCoins;
                 var runScore = gameState.RunScore;
+                // What the run may have won before (a daily challenge's word).
+                var coins = inventory.Coins;
 
                 // Declining the continue: each tap on Close moves its countdown on to the end.
                 for (var i = 0; i < 10 && game.IsShowing<SaveMePopupView>(); i++)
                 {
                     game.Command("click Close");
+                }
+                // The score is a new record once the tutorial's end has shown in the message queue
+                // (when the crash comes late enough); its tap goes on to the game over.
+                Assert.True(game.RunUntil(() => game.IsShowing<NewRecordView>() || game.IsShowing<GameOverView>(), 10));
+                if (game.IsShowing<NewRecordView>())
+                {
+                    Assert.True(game.RunUntil(() => Commands.Find("NewRecordView/TapToContinue") != null, 5));
+                    game.Command("click NewRecordView/TapToContinue");
                 }
                 Assert.True(game.RunUntil(game.IsShowing<GameOverView>, 10));
                 game.RunUntil(() => false, 3);
@@ -80,39 +87,45 @@ namespace Game.Tests.Run
                 // The score counts each coin twice the player's rank over.
                 var rank = game.Get<IProgressManager>().CurrentRank;
                 Assert.Equal((runScore + runCoins * rank * 2).ToString(), Label("GameOverView/Score"));
-                Assert.Equal(runCoins, inventory.Coins);
+                Assert.Equal(coins + runCoins, inventory.Coins);
                 game.Command("click Menu");
                 Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 10));
             }
         }
 
         /// <summary>
-        /// Each hinted move made while its hint holds the runner, and then the double tap the last
-        /// hint asks for, clear the tutorial's barriers: it ends with no stumble and no crash.
+        /// Each hinted move, made on the first frame its hint shows or once the hint has stopped
+        /// the runner, clears the tutorial's barriers: it ends with no stumble and no crash. The
+        /// moves are the actions the game's input gives (a swipe is read over frames, so a
+        /// player's command can't make one on the hint's first frame).
         /// </summary>
         [Fact]
         public void TheTutorialIsFinishedByEachHintedMoveMadeWhenItsHintShows()
         {
-            using (var game = new GameSession())
+            var moves = new[] { PlayerMediator.PlayerAction.StepLeft, PlayerMediator.PlayerAction.StepRight,
+                PlayerMediator.PlayerAction.Jump, PlayerMediator.PlayerAction.Slide, PlayerMediator.PlayerAction.ShieldActivate };
+            foreach (var stopped in new[] { false, true })
             {
-                game.BootToMainMenu();
-                var gameState = game.Get<IGameState>();
-                var finished = false;
-                var hits = 0;
-                game.Get<TutorialFinished>().AddListener(done => finished = done);
-                game.Get<PlayerStumbleSignal>().AddListener((type, name) => hits++);
-                game.Get<PlayerCrashSignal>().AddListener(type => hits++);
-                game.Command("click Play");
-
-                foreach (var move in HintedMoves.Concat(new[] { "tap" }))
+                using (var game = new GameSession())
                 {
-                    Assert.True(game.RunUntil(() => gameState.TutorialSlowdown && Time.timeScale == 0f, 30));
-                    game.Command(move);
-                }
-                game.Command("tap");
+                    game.BootToMainMenu();
+                    var gameState = game.Get<IGameState>();
+                    var finished = false;
+                    var hits = 0;
+                    game.Get<TutorialFinished>().AddListener(done => finished = done);
+                    game.Get<PlayerStumbleSignal>().AddListener((type, name) => hits++);
+                    game.Get<PlayerCrashSignal>().AddListener(type => hits++);
+                    game.Command("click Play");
 
-                Assert.True(game.RunUntil(() => finished, 30));
-                Assert.Equal(0, hits);
+                    foreach (var move in moves)
+                    {
+                        Assert.True(game.RunUntil(() => gameState.TutorialSlowdown && (!stopped || Time.timeScale == 0f), 30));
+                        game.Get<PlayerActionSignal>().Dispatch(move);
+                    }
+
+                    Assert.True(game.RunUntil(() => finished, 30));
+                    Assert.Equal(0, hits);
+                }
             }
         }
 
