@@ -334,6 +334,7 @@ namespace UnityEngine
 
         internal static void Frame()
         {
+            PoolWork.Settle();
             Time.Advance();
             Input.Latch();
             RunStarts();
@@ -364,6 +365,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            PoolWork.Reset();
             foreach (GameObject root in s_Roots.ToArray())
                 if (!root.m_Destroyed) DestroyNow(root);
             s_Roots.Clear();

@@ -57,7 +57,8 @@ namespace UnityEngine.Host
             return string.IsNullOrEmpty(v) ? null : v;
         }
 
-        // Destroys every object, clears caches and input, sets time to zero and host settings back to their defaults.
+        // Waits for the pool work queued from the last player, destroys every object, clears caches and input, sets
+        // time to zero and host settings back to their defaults.
         public static void Reset()
         {
             Engine.Reset();
@@ -76,7 +77,7 @@ namespace UnityEngine.Host
             GUI.Reset();
         }
 
-        // One frame: input latch, pending Start, FixedUpdate and physics once per whole fixed step of scaled time,
+        // One frame: the pool work queued from the main thread run to its end, input latch, pending Start, FixedUpdate and physics once per whole fixed step of scaled time,
         // Update, Invoke, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, destroys, then level loads asked
         // for in an earlier frame (OnLevelWasLoaded).
         public static void Step() { Engine.Frame(); }
