@@ -58,10 +58,11 @@ namespace UnityEngine.Host
         }
 
         // Waits for the pool work queued from the last player, destroys every object, clears caches and input, sets
-        // time to zero and host settings back to their defaults.
+        // time to zero, the random draws to those of seed 1 and host settings back to their defaults.
         public static void Reset()
         {
             Engine.Reset();
+            Random.InitState(1);
             Resources.ClearCache();
             Input.Reset();
             Time.Reset();
