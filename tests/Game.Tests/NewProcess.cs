@@ -2,39 +2,48 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
-using ChartboostSDK;
+using Facebook.Unity;
 using WELDAZO.Runner;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// Static events (the game's, and the ad stand-ins'), the ads the stand-ins hold and the texts
-    /// Localization has read outlive Player.Reset, so an earlier session's controllers and stats
-    /// would still hear, answer and throw on this session's events, and another test's texts would
-    /// show. A booted test starts them afresh, as a new process would.
+    /// Static events (the game's, and the ad stand-ins'), static collections (the ads the stand-ins
+    /// hold, the game screen's button locks, the views' and debug keys' registers...), Facebook's
+    /// initialization and the texts Localization has read outlive Player.Reset, so an earlier
+    /// session's controllers and stats would still hear, answer and throw on this session's events,
+    /// a lock its closed screen left held would still hold this session's buttons, and another
+    /// test's texts would show. A booted test starts them afresh, as a new process would.
     /// </summary>
     internal static class NewProcess
     {
         public static void Start()
         {
             Localization.localizationHasBeenSet = false;
+            typeof(FB).GetProperty("IsInitialized").SetValue(null, false);
             foreach (var type in typeof(RunnerContext).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
             {
                 foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral)
+                    if (field.IsLiteral)
                     {
-                        field.SetValue(null, null);
+                        continue;
                     }
-                }
-            }
-            foreach (var type in new[] { typeof(FuseSDK), typeof(Chartboost) })
-            {
-                foreach (var field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-                {
-                    if (field.GetValue(null) is IEnumerable set && !(set is Delegate))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType))
                     {
-                        set.GetType().GetMethod("Clear").Invoke(set, null);
+                        if (!field.IsInitOnly)
+                        {
+                            field.SetValue(null, null);
+                        }
+                    }
+                    else if (typeof(IEnumerable).IsAssignableFrom(field.FieldType) && !field.FieldType.IsArray && field.FieldType != typeof(string))
+                    {
+                        var set = field.GetValue(null);
+                        var clear = set == null ? null : set.GetType().GetMethod("Clear", Type.EmptyTypes);
+                        if (clear != null)
+                        {
+                            clear.Invoke(set, null);
+                        }
                     }
                 }
             }
