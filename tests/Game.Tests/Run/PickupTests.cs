@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Game.Tests.Meta;
 using Game.Tests.Social;
 using WELDAZO.Runner.Model;
@@ -24,6 +25,11 @@ namespace Game.Tests.Run
                 game.Get<IInventory>().Shields = 50;
                 game.OnQuietMainMenu();
                 var state = game.Get<IGameState>();
+                // The day's event, which the week plan takes from the machine's clock, weighs the
+                // bags drawn at power-up spawns (three times on Saturdays, when this run drew no
+                // shield): the run is played as on a day without one, whatever the day.
+                typeof(GameState).GetMethod("SetNewDayEventBonus", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(state, new object[] { DayEventBonusType.None, 1f, 86400f });
                 var picked = new HashSet<PlayerCollisionParams.PickupType>();
                 var scooterRidesEnded = 0;
                 game.Get<PlayerPickupSignal>().AddListener((type, go) => picked.Add(type));
