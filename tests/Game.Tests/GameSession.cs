@@ -19,6 +19,24 @@ namespace Game.Tests
         private readonly Commands _commands = new Commands(TextWriter.Null);
 
         /// <summary>
+        /// The game reads the machine's clock for its day (the day's event, the daily challenge,
+        /// the daily video) and the contest's week, which the server ends on Monday at 00:00 UTC:
+        /// a session started in the last two minutes of either waits for its end, so that no test
+        /// sees its day or its week change under it.
+        /// </summary>
+        public GameSession()
+        {
+            var utc = DateTime.UtcNow;
+            var weekEnd = utc.Date.AddDays(7 - ((int)utc.DayOfWeek + 6) % 7) - utc;
+            var dayEnd = DateTime.Today.AddDays(1) - DateTime.Now;
+            var end = weekEnd < dayEnd ? weekEnd : dayEnd;
+            if (end < TimeSpan.FromMinutes(2))
+            {
+                System.Threading.Thread.Sleep(end + TimeSpan.FromSeconds(1));
+            }
+        }
+
+        /// <summary>
         /// A fresh engine on this session's saves (PlayerPrefs and the SDK's local data), the static
         /// state as a new process finds it, the same random draws each time, then the start.
         /// </summary>
