@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Host;
@@ -87,6 +88,26 @@ namespace Game.Tests
                 PlayerGame.Step();
             }
             return true;
+        }
+
+        /// <summary>The messages the game logs while the action runs: those of the one type, if given.</summary>
+        public static List<string> Logged(Action action, LogType? only = null)
+        {
+            var logged = new List<string>();
+            Application.LogCallback record = (message, stackTrace, type) =>
+            {
+                if (only == null || type == only) logged.Add(message);
+            };
+            Application.logMessageReceived += record;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+            return logged;
         }
 
         public void Dispose()

@@ -25,10 +25,7 @@ namespace Game.Tests.Run
                 inventory.ScoreBoosts = 1;
                 inventory.Superballs = 1;
                 game.OnQuietMainMenu();
-                var errors = 0;
-                Application.LogCallback count = (message, trace, type) => errors += type == LogType.Exception ? 1 : 0;
-                Application.logMessageReceived += count;
-                try
+                var errors = GameSession.Logged(() =>
                 {
                     game.Click("MainMenuView/Play");
                     MetaGame.Check(game.RunUntil(() => Commands.Find("HeadStarts/Superball") != null, 30), "the head starts");
@@ -42,12 +39,8 @@ namespace Game.Tests.Run
 
                     game.RunUntil(() => false, 15);
                     Assert.True(state.IsRunning);
-                    Assert.Equal(0, errors);
-                }
-                finally
-                {
-                    Application.logMessageReceived -= count;
-                }
+                }, LogType.Exception);
+                Assert.Empty(errors);
             }
         }
     }

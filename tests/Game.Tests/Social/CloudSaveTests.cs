@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Host;
@@ -37,21 +36,11 @@ namespace Game.Tests.Social
                 // side button takes that state from the menu's mediator as the menu wakes.
                 var earnCoins = game.Get<EarnCoinsController>();
                 Assert.True(game.RunUntil(() => earnCoins.CurrState == EarnCoinsVideoState.Whisles, 30));
-                var exceptions = new List<string>();
-                Application.LogCallback record = (message, stackTrace, type) =>
-                {
-                    if (type == LogType.Exception) exceptions.Add(message);
-                };
-                Application.logMessageReceived += record;
-                try
+                var exceptions = GameSession.Logged(() =>
                 {
                     game.Command("click RestoreView/Ok");
                     Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 30));
-                }
-                finally
-                {
-                    Application.logMessageReceived -= record;
-                }
+                }, LogType.Exception);
                 Assert.Empty(exceptions);
             }
         }

@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
 using PlayerGame = UnityPlayer.Game;
-using UnityEngine;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Signals;
 using WELDAZO.Runner.Views;
@@ -48,10 +46,7 @@ namespace Game.Tests.Start
         [Fact]
         public void The_games_events_reach_the_sdk_and_then_localytics_in_the_order_they_were_queued()
         {
-            var logged = new List<string>();
-            Application.LogCallback record = (message, stackTrace, type) => logged.Add(message);
-            Application.logMessageReceived += record;
-            try
+            var logged = GameSession.Logged(() =>
             {
                 using (var game = new GameSession())
                 {
@@ -59,11 +54,7 @@ namespace Game.Tests.Start
                     game.Command("click Shop");
                     game.RunUntil(() => false, 1);
                 }
-            }
-            finally
-            {
-                Application.logMessageReceived -= record;
-            }
+            });
 
             var sent = logged.Where(m => m.Contains("Event: switchUI_to_MainMenu") || m.Contains("event SwitchUIToMainMenu")
                 || m.Contains("Event: button_pressed") || m.Contains("event ButtonPressed")).ToList();
