@@ -2,6 +2,7 @@ using Game.Tests.Meta;
 using Game.Tests.Social;
 using UnityEngine;
 using WELDAZO.Runner.Model;
+using WELDAZO.Runner.Views;
 using Xunit;
 using Commands = UnityPlayer.Commands;
 
@@ -12,7 +13,8 @@ namespace Game.Tests.Run
         /// <summary>
         /// A run started with a medal and a superball offers both on the HUD; each press uses one
         /// and starts its effect, and the superball carries the runner through the obstacles it
-        /// meets (each goes back to the pool whole).
+        /// meets (each goes back to the pool whole) for its duration, after which the run goes on
+        /// to a crash.
         /// </summary>
         [Fact]
         public void A_run_offers_the_held_medal_and_superball_and_each_press_uses_one()
@@ -37,8 +39,9 @@ namespace Game.Tests.Run
                     Assert.Equal(0, inventory.ScoreBoosts);
                     Assert.Equal(0, inventory.Superballs);
 
-                    game.RunUntil(() => false, 15);
+                    Assert.True(game.RunUntil(() => !state.IsSuperballUsing, 15));
                     Assert.True(state.IsRunning);
+                    Assert.True(game.RunUntil(game.IsShowing<SaveMePopupView>, 120));
                 }, LogType.Exception);
                 Assert.Empty(errors);
             }
