@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Config;
@@ -44,6 +45,25 @@ namespace Game.Tests.Meta
             Assert.Equal(DayEventBonusType.DoubleJackpot, At(plan, DayOfWeek.Tuesday, 11));
             Assert.Equal(DayEventBonusType.None, At(plan, DayOfWeek.Tuesday, 13));
             Assert.Equal(DayEventBonusType.None, At(plan, DayOfWeek.Sunday, 5));
+        }
+
+        /// <summary>
+        /// The shipped plan: the entry the controller takes as next (GetNext, which matches type
+        /// and rate), from which it counts the time left, starts the next day, on every day.
+        /// </summary>
+        [Fact]
+        public void In_the_shipped_plan_each_day_s_event_is_followed_by_the_next_day_s()
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, "Resources", "Config", "Generated", "DayEvents.TimeConfig.csv.txt");
+            var table = new RunnerConfig().LoadTable<DayEventConfigTable>(new StreamReader(path));
+            table.Process();
+            var plan = new DayEventWeekPlan(table.Entries);
+
+            foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+            {
+                var bonus = plan[DayEventController.GetWeekTime(day, TimeSpan.FromHours(10))];
+                Assert.Equal(TimeSpan.FromDays(((int)day + 1) % 7), plan.GetNext(bonus).Third);
+            }
         }
     }
 }

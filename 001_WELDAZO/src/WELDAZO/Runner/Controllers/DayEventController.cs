@@ -431,8 +431,8 @@ namespace WELDAZO.Runner.Controllers
             var curr = _plan.First;
             for (; curr.Next != null; curr = curr.Next)
             {
-                // Entries match on type and rate only. When several entries share both, the first
-                // one in the week is the one found.
+                // Entries match on type and rate only, so each entry of the week plan
+                // (DayEvents.TimeConfig) has a type and rate of its own.
                 if (IsStructEquals(curr.Value, from))
                 {
                     return curr.Next.Value;
