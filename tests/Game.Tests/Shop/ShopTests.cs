@@ -66,6 +66,46 @@ namespace Game.Tests.Shop
         }
 
         [Fact]
+        public void A_medal_bought_is_sent_with_the_whistles_held_as_the_toot_count()
+        {
+            using (var game = Boot())
+            {
+                var inventory = game.Get<IInventory>();
+                inventory.Coins = 500;
+                inventory.Whistles = 7;
+                OpenShop(game);
+
+                var logged = GameSession.Logged(() =>
+                {
+                    Click(game, "Boosts/202/BuyButton");
+                    game.RunUntil(() => false, 3);
+                });
+
+                Assert.Equal(1, inventory.ScoreBoosts);
+                Assert.Contains(logged, m => m.StartsWith("[RalneVan] Event: lot_purchased") && m.Contains("\"tootCount\":7,"));
+            }
+        }
+
+        [Fact]
+        public void The_shop_closed_sends_the_return_to_the_main_menu_with_the_shop_as_its_reason()
+        {
+            using (var game = Boot())
+            {
+                OpenShop(game);
+
+                var logged = GameSession.Logged(() =>
+                {
+                    Click(game, "ShopView/Close");
+                    Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 5));
+                    game.RunUntil(() => false, 3);
+                });
+
+                var sent = logged.Last(m => m.StartsWith("[RalneVan] Event: switchUI_to_MainMenu"));
+                Assert.EndsWith("\"reason\":\"Shop\"}", sent);
+            }
+        }
+
+        [Fact]
         public void A_coins_pack_paid_in_the_store_fails_on_Buy_and_is_cancelled_on_Cancel_and_gives_nothing()
         {
             using (var game = Boot())

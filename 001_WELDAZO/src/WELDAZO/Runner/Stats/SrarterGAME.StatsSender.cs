@@ -224,8 +224,8 @@ namespace WELDAZO.Runner.Stats
             if (mainMenu != null)
             {
                 SwitchToMainMenuReason? reason = null;
-                // No previous view means the menu is the first focused view, which is treated as
-                // the application start.
+                // No previous view (none had the focus, or the one that had it is destroyed, as the
+                // first start's account window is) is treated as the application start.
                 if (from == null)
                 {
                     reason = SwitchToMainMenuReason.ApplicationStart;
@@ -937,7 +937,7 @@ public void Init()
             {"gamingAge",_firstRunDate != null ? (int) (DateTime.Now - _firstRunDate.Value).TotalDays : -1},
             {"shieldCount", Inventory.Shields},
             {"coinCount", Inventory.Coins},
-            {"tootCount", Inventory.ScoreBoosts},
+            {"tootCount", Inventory.Whistles},
             {"currentRank", ProgressManager.CurrentRank},
             {"leagueMultiplayer", Inventory.ContestStartMultiplier}
         };

@@ -15,16 +15,24 @@ namespace WELDAZO.Runner.UI.NGUI
     public abstract class FocusableUiView : BaseUIView
     {
         /// <summary>
-        /// Shown focusable views in the order they were shown; the last one is focused.
+        /// Shown focusable views in the order they were shown; the last one is focused. A view
+        /// turned off from outside (the HUD the loader turns off) is dropped at the next update, so
+        /// the focus does not pass to it.
         /// </summary>
         private static readonly List<FocusableUiView> _shownViews = new List<FocusableUiView>();
+
+        /// <summary>
+        /// The view that had the focus last, kept while no view has it.
+        /// </summary>
+        private static FocusableUiView _lastFocusedView;
 
         private bool _isButtonsEnabled = true;
 
         private NativeButtonsManager.IButtonEventsSource _nativeButtons;
 
         /// <summary>
-        /// Handlers get the view that had the focus before; the new one is CurrInteractibleView.
+        /// Handlers get the view that had the focus last (null before any view had it), also when
+        /// the focus passed through no view; the new one is CurrInteractibleView.
         /// </summary>
         public static event Action<FocusableUiView> CurrInteractibleViewChanged;
 
@@ -100,7 +108,7 @@ namespace WELDAZO.Runner.UI.NGUI
 
         private static void UpdateFocus()
         {
-            _shownViews.RemoveAll(view => view == null);
+            _shownViews.RemoveAll(view => view == null || !view.IsShowing);
             var focused = _shownViews.Count > 0 ? _shownViews[_shownViews.Count - 1] : null;
             if (focused == CurrInteractibleView)
             {
@@ -113,6 +121,7 @@ namespace WELDAZO.Runner.UI.NGUI
             if (previous != null)
             {
                 previous.SetFocused(false);
+                _lastFocusedView = previous;
             }
 
             if (focused != null)
@@ -120,7 +129,7 @@ namespace WELDAZO.Runner.UI.NGUI
                 focused.SetFocused(true);
             }
 
-            CurrInteractibleViewChanged.Dispatch(previous);
+            CurrInteractibleViewChanged.Dispatch(_lastFocusedView);
         }
 
         private void SetFocused(bool focused)
