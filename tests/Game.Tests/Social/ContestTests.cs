@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Game.Tests.Meta;
 using RalneVan;
 using RalneVan.Default.Server;
 using WELDAZO.Runner;
@@ -132,6 +133,33 @@ namespace Game.Tests.Social
                 OpenBoxes(game);
                 Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 10));
                 Assert.Equal(coins, game.Get<IInventory>().Coins);
+            }
+        }
+
+        /// <summary>
+        /// The main menu's contest side button opens the contest tab; after a week ended with the
+        /// player placed, it shows the claim face, which gives the week's prize box.
+        /// </summary>
+        [Fact]
+        public void TheContestSideButtonOpensTheContestTabAndItsClaimFaceGivesTheWeeksPrize()
+        {
+            using (SocialGame.Region("en-GB"))
+            using (var game = new GameSession())
+            {
+                OnTheMainMenuOnceTheContestIsReady(game);
+                game.Click("Contest/LeagueSide");
+                Assert.True(game.RunUntil(() => UnityPlayer.Commands.Find("RatingView/Contest") != null, 10));
+
+                EndTheWeek(game);
+                PlayerGame.Quit();
+                game.Boot();
+                Assert.True(game.RunUntil(() => UnityPlayer.Commands.Find("Contest/PrizeSide/ButtonClaim") != null, 120));
+                game.OnMainMenu();
+                var coins = game.Get<IInventory>().Coins;
+                game.Click("Contest/PrizeSide/ButtonClaim");
+                Assert.True(game.RunUntil(game.IsShowing<BagOpeningView>, 10));
+                OpenBoxes(game);
+                Assert.True(game.Get<IInventory>().Coins > coins && !game.Get<ContestController>().LastPeriodPrizeIsDue);
             }
         }
 
