@@ -161,8 +161,8 @@ namespace Game.Tests.Social
 
         /// <summary>
         /// The week ends during a run, as the game finds when it comes back to the front: the
-        /// league change popup shows the league's result, then the new contest, and goes; the
-        /// other messages are let through again.
+        /// league change popup shows the league's result, then the new contest, each for its
+        /// tween's length, and goes; the other messages are let through again.
         /// </summary>
         [Fact]
         public void TheLeagueChangePopupOfAWeekEndedDuringARunGoesOnceItHasShown()
@@ -180,9 +180,15 @@ namespace Game.Tests.Social
                 game.Get<AppPauseOrFocusChangedSignal>().Dispatch(false);
                 // The popup waits for a moment in the run with no other message up.
                 PlayUntil(game, () => held.Contains(true));
+                Assert.Equal("1", UnityPlayer.Commands.Find("LeaguesChangeView/LeaguePlace/Place").GetComponent<UILabel>().text);
+                var result = UnityPlayer.Commands.Find("LeaguesChangeView/LeaguePlace").GetComponent<UITweener>();
+                var shown = UnityEngine.Time.unscaledTime;
 
-                Assert.False(held.Last());
-                Assert.Equal("1", UnityPlayer.Commands.Find("LeaguesChangeView").transform.Find("LeaguePlace/Place").GetComponent<UILabel>().text);
+                // The result stays up for its tween's length, then the new contest in the current league.
+                PlayUntil(game, () => UnityPlayer.Commands.Find("LeaguesChangeView/NewContest") != null);
+                Assert.True(UnityEngine.Time.unscaledTime - shown >= result.delay + result.duration);
+                Assert.NotNull(UnityPlayer.Commands.Find("LeaguesChangeView/CurrLeague"));
+                PlayUntil(game, () => !held.Last());
                 Assert.Null(UnityPlayer.Commands.Find("LeaguesChangeView/CurrLeague"));
             }
         }
