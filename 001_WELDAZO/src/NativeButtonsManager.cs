@@ -44,7 +44,12 @@ internal class NativeButtonsManager
 			if (_coroutineCarrier)
 				_coroutineCarrier.StopCoroutine(Coroutine());
 
+			var wasActive = !ReferenceEquals(_coroutineCarrier, null);
 			_coroutineCarrier = null;
+
+			var handler = Disposed;
+			if (wasActive && handler != null)
+				handler();
 		}
 
 		private IEnumerator Coroutine()
