@@ -75,6 +75,11 @@ namespace RalneVan.Facebook.Impl
                 Log.I( "Facebook login succeeded" );
                 FinishSuccessfully();
             }
+            else
+            {
+                Log.E( "Facebook responce is empty" );
+                Finish( false, "Facebook responce is empty");
+            }
         }
     }
 }
