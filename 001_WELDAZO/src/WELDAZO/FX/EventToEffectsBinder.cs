@@ -161,7 +161,14 @@ namespace WELDAZO.FX
 						{
 							continue;
 						}
-						fxBinder.Instance.Stop();
+						if (fxBinder.StopOnPlay)
+						{
+							fxBinder.Instance.Play();
+						}
+						else
+						{
+							fxBinder.Instance.Stop();
+						}
 					}
 
 					for (int j = 0, jMax = entry.ActivatedObjects.Count; j < jMax; j++)
