@@ -140,12 +140,12 @@ namespace WELDAZO.FX
             var layer = FindCameraRenderLayer();
             for (int i = 0; i < _shadowCasters.Length; i++)
             {
+                if (Layer < 0)
+                {
+                    _shadowCasters[i].Layer = _shadowCasters[i].Object.layer;
+                }
                 if (_shadowCasters[i].Object.layer != layer)
                 {
-                    if (Layer < 0)
-                    {
-                        _shadowCasters[i].Layer = _shadowCasters[i].Object.layer;
-                    }
                     _shadowCasters[i].Object.layer = layer;
 
                 }
@@ -243,13 +243,13 @@ namespace WELDAZO.FX
                 var caster = _shadowCasters[i];
                 // The first active, enabled caster starts the bounds, and later active ones are
                 // merged into it. The break ends the loop after this single pass.
-                if (caster.Object.activeInHierarchy && caster.Renderer.enabled)
+                if (caster.Object.activeInHierarchy && caster.Renderer != null && caster.Renderer.enabled)
                 {
                     var bounds = caster.Renderer.bounds;
                     for (int j = i + 1; j < _shadowCasters.Length; j++)
                     {
                         caster = _shadowCasters[j];
-                        if (caster.Object.activeInHierarchy && caster.Renderer.enabled)
+                        if (caster.Object.activeInHierarchy && caster.Renderer != null && caster.Renderer.enabled)
                         {
                             bounds.Encapsulate(caster.Renderer.bounds);
                         }
