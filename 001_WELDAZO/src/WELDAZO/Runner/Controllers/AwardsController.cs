@@ -363,7 +363,7 @@ namespace WELDAZO.Runner.Controllers
 				}
 				// Consumes one set of the collection items unless this claim is the last level,
 				// which leaves the items in place.
-				if (collect.MaxRewardLevel > progress.UnlockedRewardLevel + 1)
+				if (canGiveReward && collect.MaxRewardLevel > progress.UnlockedRewardLevel + 1)
 				{
 					foreach (Collection.ItemInfo info3 in this.Collections.GetCollection(collect.CollectionId).GetItemsInfo())
 					{
