@@ -158,7 +158,7 @@ namespace WELDAZO.Runner.Controllers
 
     private void OnContestItemEarned()
     {
-      if (_contestRates == null)
+      if (_contestRates == null || _myRank == 0)
         return;
 
       ShowContestScores(ContestController.Session.Multiplier);
