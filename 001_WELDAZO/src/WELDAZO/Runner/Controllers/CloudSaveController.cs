@@ -569,15 +569,16 @@ namespace WELDAZO.Runner.Controllers
             {
                 return;
             }
-            // Items are added to the cloud's comma list only when missing. Contains is a substring
-            // test on the whole string, so an id that appears inside a longer id is treated as
-            // present.
+            // Items are added to the cloud's comma list only when missing. Ids are compared
+            // whole, item by item.
             var splitted = localValue.Split(',').Map(e => e.Trim(' '));
+            var cloudIds = dict[ppKey].Split(',').Select(e => e.Trim(' ')).ToList();
             foreach (var id in splitted)
             {
-                if (!dict[ppKey].Contains(id))
+                if (!cloudIds.Contains(id))
                 {
                     dict[ppKey] += "," + id;
+                    cloudIds.Add(id);
                 }
             }
         }
@@ -642,8 +643,13 @@ namespace WELDAZO.Runner.Controllers
             }
             else
             {
-                // The delete branch does not check resp.Success before reading Result. The reset
-                // flag is cleared whatever the delete call does.
+                // The reset flag is cleared whatever the delete call does. When the list refresh
+                // fails, the flag is kept for the next InitSaves.
+                if (!resp.Success)
+                {
+                    SetInited(false);
+                    return;
+                }
                 var save = resp.Result.FirstOrDefault(s => s.Identifier == SaveId);
                 if (save != null)
                 {
