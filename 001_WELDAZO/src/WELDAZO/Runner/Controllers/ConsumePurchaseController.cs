@@ -175,10 +175,9 @@ namespace WELDAZO.Runner.Controllers
                                 {
                                     this.ViewManager.GoBackOrSwitchTo<ShopView>(true);
                                 }, false);
-                                // Returns immediately. Lots still waiting in the local queue are
-                                // not processed, and the bundle recording and save at the end of
-                                // the method are not reached on this path.
-                                return true;
+                                // Lots still waiting in the local queue are processed next, then
+                                // the bundle is recorded and data saved at the end of the method.
+                                break;
                             }
                         // Contained lots are appended to the queue and handled in later
                         // iterations. A pack inside a pack is expanded the same way. The pack
