@@ -691,7 +691,8 @@ namespace WELDAZO.Runner.Controllers
                 }
             }
 
-            var league = _current_event_leagues[LastPeriodPrizeLeague.LeagueId];
+            ContestLeagueInfo league;
+            _current_event_leagues.TryGetValue(LastPeriodPrizeLeague.LeagueId, out league);
             if (league != null)
             {
                 var statReward = (DateTime.UtcNow - LeaderboardController.CurrentPeriodStartDate).Days;
