@@ -222,8 +222,8 @@ namespace WELDAZO.Runner.Controllers
         void ActivateBonus(DayEventWeekPlan weekPlan, TimeSpan weekTime)
         {
             var bonus = weekPlan[weekTime];
-            var nextBonus = weekPlan.GetNext(bonus);
-            // GetNext never returns null for a built plan, so this exit only guards the call.
+            var nextBonus = weekPlan.SkipWhile(b => !ReferenceEquals(b, bonus)).Skip(1).FirstOrDefault() ?? weekPlan.First();
+            // Never null for a built plan, so this exit only guards the lookup.
             if (nextBonus == null) return;
 
             // The time left runs until the next entry starts. Whole weeks are added when that
