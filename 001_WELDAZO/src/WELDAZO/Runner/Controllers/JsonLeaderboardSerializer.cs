@@ -99,9 +99,20 @@ namespace WELDAZO.Runner.Controllers {
         #region  Implementation
 
         private static void AddValue(StringBuilder sb, string name, string value) {
-            // The value is written without escaping, so a name containing a quote or backslash
-            // produces invalid JSON.
-            sb.Append('"').Append(name).Append('"').Append(':').Append('"').Append(value).Append('"').Append(',');
+            // The value is escaped so that quotes, backslashes and control characters stay valid JSON.
+            sb.Append('"').Append(name).Append('"').Append(':').Append('"');
+            AppendEscaped(sb, value);
+            sb.Append('"').Append(',');
+        }
+
+        private static void AppendEscaped(StringBuilder sb, string value) {
+            if (value == null) return;
+            foreach (var c in value) {
+                if (c == '"') sb.Append("\\\"");
+                else if (c == '\\') sb.Append("\\\\");
+                else if (c < ' ') sb.Append("\\u").Append(((int) c).ToString("x4"));
+                else sb.Append(c);
+            }
         }
 
 
