@@ -609,7 +609,7 @@ namespace WELDAZO.Runner.Controllers
         /// </summary>
         public void SendContestItemsToServer()
         {
-            if (_triedToPostContestScore)
+            if (_triedToPostContestScore || this.Competition == null)
             {
                 return;
             }
@@ -1016,7 +1016,7 @@ namespace WELDAZO.Runner.Controllers
 								}
 
 								ContestLeagueInfo lastLeagueInfo = this.ContestController.LeaguesInfo[lastLeagueId];
-								if (lastLeagueInfo != null)
+								if (lastLeagueInfo != null && ContestScore != null)
 								{
 									StatsSender.SendLeagueEndStat(Competition.Period, DateTime.Now.Hour, _leagueDayStart, 
 										lastLeagueId, lastLeagueInfo.Name, (int)ContestScore.Rank, (int)ContestScore.Value);
@@ -1028,7 +1028,7 @@ namespace WELDAZO.Runner.Controllers
 								_sendLeagueStats = false;
 								int leagueID = Competition.CurrentStage != null ? Competition.CurrentStage.Number : 0;
 								ContestLeagueInfo leagueInfo = this.ContestController.LeaguesInfo[leagueID];
-								if (leagueInfo != null)
+								if (leagueInfo != null && ContestScore != null)
 								{
 									StatsSender.SendLeagueStartStat(Competition.Period, DateTime.Now.Hour, _leagueDayStart, 
 										leagueID, leagueInfo.Name, (int)ContestScore.Rank, 
