@@ -220,7 +220,7 @@ namespace WELDAZO.Runner.Controllers
             // week is 1, the plan lasts 14 days.
             TimeSpan fullPlanDuration = TimeSpan.FromDays(7 * (1 + fullBasePlan
 				.Where(n=>n.week != null)
-				.Select(n=>n.week.Value).Max()));
+				.Select(n=>n.week.Value).DefaultIfEmpty().Max()));
             
             // Plan time is counted from Sunday 00:00 of the week the session started. For example,
             // a session started on Wednesday at 14:30 gives 3 days 14:30.
