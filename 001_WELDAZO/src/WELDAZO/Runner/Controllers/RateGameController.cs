@@ -178,7 +178,9 @@ namespace WELDAZO.Runner.Controllers
             index = FindRowIndex(entry, ConfigShowRateName);
             _showRate = entry.GetFloat(index, 1);
 
-			_rateUrl = string.Format(Localization.Get(RateUrlAndroudLocalizationKey),
+			_rateUrl = string.Format(Localization.Get(Application.platform == RuntimePlatform.IPhonePlayer
+			                             ? RateUrlIos7NewLocalizationKey
+			                             : RateUrlAndroudLocalizationKey),
 			                         BuildInfo.BundleIdentifier);
 
             RateGameSignal.AddListener(OnShowRateGameRequired);
