@@ -91,6 +91,8 @@ namespace WELDAZO.Runner.Controllers
 
 		private bool _isInited;
 
+		private bool _giftHandlersAdded;
+
 	    /// <summary>
 	    /// Both values persist in PlayerPrefs across sessions and are also exported through GetSave
 	    /// for cloud saves.
@@ -292,15 +294,20 @@ namespace WELDAZO.Runner.Controllers
 
 			// Gift and link rewards are granted through the same path as timed rewards, with their
 			// own finish action.
-			FriendGifting.GiftClaimed +=  (source, gift, boxOpenFinishAction) =>
+			if (!_giftHandlersAdded)
 			{
-				CalculateReward(gift.type, gift.amount, boxOpenFinishAction);
-			};
+				_giftHandlersAdded = true;
 
-			EarnCoins.LinkJumped += (source, amount, boxOpenFinishAction) =>
-			{
-				CalculateReward(TimeRewardType.Coin, amount, boxOpenFinishAction);
-			};
+				FriendGifting.GiftClaimed +=  (source, gift, boxOpenFinishAction) =>
+				{
+					CalculateReward(gift.type, gift.amount, boxOpenFinishAction);
+				};
+
+				EarnCoins.LinkJumped += (source, amount, boxOpenFinishAction) =>
+				{
+					CalculateReward(TimeRewardType.Coin, amount, boxOpenFinishAction);
+				};
+			}
 
 			while (!CloudSaveController.Initialized)
 			{
