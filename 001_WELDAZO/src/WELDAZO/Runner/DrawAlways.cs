@@ -12,13 +12,17 @@ namespace WELDAZO.Runner
 	{
 		private Bounds bounds;
 		[SerializeField]
-		private Color color = new Color(UnityEngine.Random.Range(0f,1f), UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f), 1f);
+		private Color color;
 
 		protected MeshFilter MeshFilter { get; private set; }
 
 		void Awake()
 		{
 			MeshFilter = gameObject.GetComponent<MeshFilter>();
+			if (color.a == 0f)
+			{
+				color = new Color(UnityEngine.Random.Range(0f,1f), UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f), 1f);
+			}
 			if (MeshFilter == null)
 			{
 			}
@@ -32,13 +36,13 @@ namespace WELDAZO.Runner
 			var halfPos = cameraTm.position + cameraTm.forward * halfDistance;
 			var size = 500;
 
-			var center = halfPos - transform.position;
+			var center = transform.InverseTransformPoint(halfPos);
 
 			// The bounds are centered halfway along the view and 500 units on each side; the
 			// center is in the mesh's local space, relative to this transform, so the mesh is
 			// never culled.
 			bounds = new Bounds(center, Vector3.one * (size));
-			Debug.DrawRay(MeshFilter.transform.position + bounds.center, Vector3.up, color);
+			Debug.DrawRay(MeshFilter.transform.TransformPoint(bounds.center), Vector3.up, color);
 
 			ApplyBoundsToMesh(bounds);
 		}
