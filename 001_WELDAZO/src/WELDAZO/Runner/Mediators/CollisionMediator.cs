@@ -576,6 +576,8 @@ namespace WELDAZO.Runner.Mediators
                 colliderGo.CompareTag("EventTrigger") ||
                 colliderGo.CompareTag("StatsTrigger") || 
                 colliderGo.CompareTag("ScooterTrigger") ||
+                colliderGo.CompareTag("ContestTrigger") ||
+                colliderGo.CompareTag("Ceiling") ||
                 colliderGo.CompareTag("CanSkipOver"))
             {
                 return;
