@@ -116,6 +116,7 @@ namespace WELDAZO.Runner.Mediators
 			base.OnRemove();
 			
 			EarnCoins.IsUserNotifiedChanged -= OnEarnCoinsUserNotifiedChanged;
+			AdController.EarnCoinsStateChanged -= OnAdControllerEarnCoisStateChanged;
 			AwardDoubleCoinsSignal.RemoveListener(OnAwardDoubleCoins);
 			View.UIShown -= OnViewShown;			
 			View.GameOverButtonClicked -= OnGameOverButtonClicked;
