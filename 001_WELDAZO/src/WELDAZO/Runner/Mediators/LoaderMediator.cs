@@ -203,7 +203,7 @@ namespace WELDAZO.Runner.Mediators
 
             while (!state.isDone)
             {
-                _progress += progressPoint * state.progress;
+                _progress = Mathf.Max(_progress, progressPoint * state.progress);
                 yield return null;
             }
 
