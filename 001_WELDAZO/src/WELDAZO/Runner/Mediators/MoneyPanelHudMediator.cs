@@ -30,8 +30,13 @@ namespace WELDAZO.Runner.Mediators
 
         public override void OnRegister()
         {
-            // This listener is never removed, because there is no OnRemove override.
+            // This listener is removed in OnRemove.
             HudChangeSignal.AddListener(OnHudChanged);
+        }
+
+        public override void OnRemove()
+        {
+            HudChangeSignal.RemoveListener(OnHudChanged);
         }
         #endregion
 
