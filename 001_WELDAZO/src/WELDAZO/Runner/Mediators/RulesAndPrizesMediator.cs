@@ -35,7 +35,8 @@ namespace WELDAZO.Runner.Mediators {
 				return;
 			}
 
-            GameObject posterGo = Instantiate(Resources.Load(ContestController.NearestContest.RewardsPrefab)) as GameObject;
+            Object rewardsPrefab = Resources.Load(ContestController.NearestContest.RewardsPrefab);
+            GameObject posterGo = rewardsPrefab != null ? Instantiate(rewardsPrefab) as GameObject : null;
 
             if(posterGo) {
                 _poster = posterGo.GetComponent<RulesAndPrizesView>();
