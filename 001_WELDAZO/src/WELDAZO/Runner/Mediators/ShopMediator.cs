@@ -216,15 +216,15 @@ namespace WELDAZO.Runner.Mediators
                 StatsSender.PurchaseStartedFrom = PurchaseScreen.ShopBoosts;
 
                 // Once.Action wraps a handler that runs for one login result and then detaches
-                // itself. Buttons are enabled again whether login succeeds or fails. There is no
-                // return after the login call, so execution falls through to the currency switch
-                // for this lot too.
+                // itself. Buttons are enabled again whether login succeeds or fails. The method
+                // returns after the login call, so this lot never reaches the currency switch.
                 LoginController.LoginFinished += Once.Action<bool>(self =>
                 {
                     LoginController.LoginFinished -= self;
                 }, fir => View.IsButtonsEnabled = true);
                 
                 LoginController.TryToLoginFacebook("shop");
+                return;
             }
             if (lot.ObjId == "RestorePurchases")
             {
@@ -243,9 +243,10 @@ namespace WELDAZO.Runner.Mediators
                     if (Inventory.Coins < lot.Price)
                     {
                         var need = ((int) lot.Price) - Inventory.Coins;
-                        var bankLot = Shop.GetLots(LotType.Currency, Currency.Gold.ToString()).Find(x => x.Amount >= need);
-                        // Find returns null when no pack covers the gap. BuyCurrency reads
-                        // bankLot.ObjId, so it relies on some pack always being large enough.
+                        var bankLots = Shop.GetLots(LotType.Currency, Currency.Gold.ToString());
+                        var bankLot = bankLots.Find(x => x.Amount >= need) ?? bankLots.OrderByDescending(x => x.Amount).FirstOrDefault();
+                        // When no pack covers the gap, the largest pack is used instead, since
+                        // BuyCurrency reads bankLot.ObjId.
                         BuyCurrency(bankLot, need);
                         return;
                     }
@@ -267,7 +268,8 @@ namespace WELDAZO.Runner.Mediators
                     if (Inventory.Whistles < lot.Price)
                     {
                         var need = ((int) lot.Price) - Inventory.Whistles;
-                        var bankLot = Shop.GetLots(LotType.Currency, Currency.Toot.ToString()).Find(x => x.Amount >= need);
+                        var bankLots = Shop.GetLots(LotType.Currency, Currency.Toot.ToString());
+                        var bankLot = bankLots.Find(x => x.Amount >= need) ?? bankLots.OrderByDescending(x => x.Amount).FirstOrDefault();
                         BuyCurrency(bankLot, need);
                         return;
                     }
