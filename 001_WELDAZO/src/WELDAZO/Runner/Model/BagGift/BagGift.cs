@@ -154,7 +154,7 @@ namespace WELDAZO.Runner.Model.BagGift
                     string countColorStr = showParams.GetString(i, 1);
                     string nameColorStr = showParams.GetString(i, 2);
 
-                    _showParamsTable.Add(name, new KeyValuePair<Color, Color>(GetColorFromString(countColorStr), GetColorFromString(nameColorStr)));
+                    _showParamsTable.Add(name, new KeyValuePair<Color, Color>(GetColorFromString(nameColorStr), GetColorFromString(countColorStr)));
                 }
             }
 
