@@ -167,7 +167,7 @@ namespace WELDAZO.Runner.Model
             // first saved value and unpausing restores it.
             set
             {
-                if (value)
+                if (value && !_isPaused)
                     _prevTimeScale = Time.timeScale;
                 Time.timeScale = value ? 0 : _prevTimeScale;
                 _isPaused = value;
@@ -256,8 +256,8 @@ namespace WELDAZO.Runner.Model
         }
 
         /// <summary>
-        /// An empty or unparsable stored value yields DateTime.MinValue. Values are written with
-        /// the invariant culture but parsed with the current culture.
+        /// An empty or unparsable stored value yields DateTime.MinValue. Values are written and
+        /// parsed with the invariant culture.
         /// </summary>
         public DateTime LimitedRewardViewDeadline
         {
@@ -265,7 +265,7 @@ namespace WELDAZO.Runner.Model
             {
                 var dateStr = PlayerPrefs.GetString(RewardAdViewDate, null);
                 DateTime date;
-                DateTime.TryParse(dateStr, out date);
+                DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
 
                 return date;
             }
