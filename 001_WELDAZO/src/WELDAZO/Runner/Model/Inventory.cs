@@ -953,7 +953,7 @@ namespace WELDAZO.Runner.Model
             }
 
             Uniform uniform = Characters.FindUniformByUnlockCollectionId(collection.Id);
-            uniformId = uniform.Id;
+            uniformId = uniform != null ? uniform.Id : null;
 
             var result = TryToUnlockUniform(uniform, out characterName);
 
