@@ -49,13 +49,8 @@ namespace WELDAZO.Runner.Model.Level
 
 		public void RemoveSegment(Level.Segment segment)
 		{
-			// Link is a struct, so these assignments change only the lambda's copy; the stored
-			// links stay as they were.
-			_links.ForEach((x) =>
-			{
-				if (x.FromSegment == segment) x.FromSegment = null;
-				else if (x.ToSegment == segment) x.ToSegment = null;
-			});
+			// Links to or from the removed segment are dropped from the stored list.
+			_links.RemoveAll(x => x.FromSegment == segment || x.ToSegment == segment);
 			
 			_segments.Remove(segment);
 			UpdateNonConnectedSegments();
