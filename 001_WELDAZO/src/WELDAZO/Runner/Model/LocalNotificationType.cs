@@ -6,9 +6,9 @@ namespace WELDAZO.Runner.Model
 	public enum LocalNotificationType : byte
 	{
 		None = 0,
-		Common = 0,
-		Contest = 0,
-		DayEvent = 0
+		Common = 1,
+		Contest = 2,
+		DayEvent = 4
 	}
 
 }
