@@ -638,10 +638,10 @@ namespace WELDAZO.Runner.Model
 			if (--GameState.AllowedCrashes <= 0)
 			{
 				CrashShieldSignal.Dispatch();
-			}
 
-			// Effects are not switched off here, so the shield visual is left to the crash signal.
-			DeactivatePowerup(PowerupType.Shield, true, false);
+				// Effects are not switched off here, so the shield visual is left to the crash signal.
+				DeactivatePowerup(PowerupType.Shield, true, false);
+			}
 		}
 
 		private void OnStartRun()
@@ -719,7 +719,10 @@ namespace WELDAZO.Runner.Model
 
 		private void ScoreAdd(bool enable, float param)
 		{
-			GameState.RunScore += (int)param;
+			if (enable)
+			{
+				GameState.RunScore += (int)param;
+			}
 		}
 
 		private void ToggleBoots(bool enable, float param)
