@@ -131,8 +131,11 @@ namespace WELDAZO.Runner.Models.DailyChallenge
             DailyProgress = PlayerPrefs.GetInt(DailyProgressKey, 0);
             ConsecutiveDaysCount = PlayerPrefs.GetInt(ConsecutiveDaysCountKey, 0);
             // Both the parse and the format use the current culture, so a change of device culture
-            // can break this parse.
-            LastCheckTime = DateTime.Parse(PlayerPrefs.GetString(LastDailyCheckTimeKey, DateTime.MinValue.ToString()));
+            // can make the stored value unreadable; it then falls back to DateTime.MinValue.
+            DateTime lastCheckTime;
+            LastCheckTime = DateTime.TryParse(PlayerPrefs.GetString(LastDailyCheckTimeKey, DateTime.MinValue.ToString()), out lastCheckTime)
+                ? lastCheckTime
+                : DateTime.MinValue;
         }
 
         public void SaveData()
