@@ -39,7 +39,9 @@ namespace WELDAZO.Runner.Sound
 
         private readonly List<AudioSource> _cachedSources = new List<AudioSource>();
         private readonly RoutinesSet _routines = new RoutinesSet();
+        private readonly RoutinesSet _ambientRoutines = new RoutinesSet();
         private static readonly List<Action> _toCall = new List<Action>(32);
+        private static readonly List<string> _emptyTags = new List<string>(32);
 
         private AudioSource AmbientAudioSource
         {
@@ -181,8 +183,8 @@ namespace WELDAZO.Runner.Sound
 
         public bool IsSoundPlaying(string sourceTag)
         {
-            // True while the tag has an entry. The entry stays until StopSoundByTag removes it,
-            // even after its sources finish.
+            // True while the tag has an entry. The entry is removed by StopSoundByTag, or by
+            // culling once all its sources finish.
             var sources = _audioSources.ContainsKey(sourceTag);
             return sources;
         }
@@ -216,6 +218,10 @@ namespace WELDAZO.Runner.Sound
                                                                                         FadeToRoutine(source, volume)));
                                                                             }
                                                                         }
+                                                                        else
+                                                                        {
+                                                                            source.volume = volume;
+                                                                        }
 
                                                                         source.Play();
                                                                     });
@@ -230,6 +236,10 @@ namespace WELDAZO.Runner.Sound
                 {
                     _routines.Add(Routine.Run(StopAudioSource(source, fadeOut)));
                 }
+                else
+                {
+                    Destroy(source);
+                }
 
                 _loopedSources.Remove(sourceName);
             }
@@ -239,7 +249,12 @@ namespace WELDAZO.Runner.Sound
         {
             _audioSources.ForEach(kvp => kvp.Value.ForEach(s => Destroy(s)));
             _loopedSources.ForEach(kvp => Destroy(kvp.Value));
+            var callbacks = _callbacks.Values.ToList();
+            _audioSources.Clear();
+            _loopedSources.Clear();
+            _callbacks.Clear();
             AmbientAudioSource.Stop();
+            callbacks.ForEach(c => c());
         }
 
         public void StartBackground(RunnerSoundID soundID)
@@ -257,7 +272,7 @@ namespace WELDAZO.Runner.Sound
                                                                                 {
                                                                                     AmbientAudioSource.Play();
                                                                                 }
-                                                                                _routines.Clear();
+                                                                                _ambientRoutines.Clear();
                                                                                 FadeAmbient(true);
                                                                                 return;
                                                                             }
@@ -268,7 +283,7 @@ namespace WELDAZO.Runner.Sound
                                                                             // background volume.
                                                                             AmbientAudioSource.volume = 0;
                                                                             AmbientAudioSource.Play();
-                                                                            _routines.Clear();
+                                                                            _ambientRoutines.Clear();
                                                                             FadeAmbient(true);
                                                                         }
                                                                     });
@@ -276,7 +291,7 @@ namespace WELDAZO.Runner.Sound
 
         public void StopBackground()
         {
-            _routines.Clear();
+            _ambientRoutines.Clear();
             FadeAmbient(false);
         }
 
@@ -298,6 +313,7 @@ namespace WELDAZO.Runner.Sound
         private void Update()
         {
             _routines.MoveNext();
+            _ambientRoutines.MoveNext();
             CleanupCachedSources();
             CullStoppedAudioSources();
         }
@@ -341,6 +357,21 @@ namespace WELDAZO.Runner.Sound
                 }
             }
 
+            foreach (var kvp in _audioSources)
+            {
+                if (kvp.Value.Count == 0)
+                {
+                    _emptyTags.Add(kvp.Key);
+                }
+            }
+
+            foreach (var t in _emptyTags)
+            {
+                _audioSources.Remove(t);
+            }
+
+            _emptyTags.Clear();
+
             foreach (var a in _toCall)
             {
                 a();
@@ -370,9 +401,9 @@ namespace WELDAZO.Runner.Sound
 
         private void FadeAmbient(bool fadeIn)
         {
-            // This drops every pending routine in the set, not only an earlier ambient fade, so
-            // two fades never fight over the ambient volume.
-            _routines.Clear();
+            // This drops an earlier ambient fade, so two fades never fight over the ambient
+            // volume.
+            _ambientRoutines.Clear();
             // Fade-in targets the background volume; the ambient volume setting is not used here.
             var targetVol = fadeIn ? _backgroundVolume : 0;
 
@@ -380,7 +411,7 @@ namespace WELDAZO.Runner.Sound
             {
                 // Reads the field rather than the property, so no source is created here. With no
                 // source yet, the routine ends at its first check.
-                _routines.Add(Routine.Run(FadeToRoutine(_ambientAudioSource, targetVol)));
+                _ambientRoutines.Add(Routine.Run(FadeToRoutine(_ambientAudioSource, targetVol)));
             }
         }
 
@@ -411,9 +442,9 @@ namespace WELDAZO.Runner.Sound
             float startTime = Time.realtimeSinceStartup;
             if (!audioSource) {yield break;}
 
-            // The loop exits only after crossing the target, so the last step can overshoot it by
-            // one frame's change.
-            while (fadeIn ? audioSource.volume <= vol : audioSource.volume >= vol)
+            // A fade-in exits only after crossing the target, a fade-out (the volume stops at
+            // zero) once it reaches it; the last step can overshoot by one frame's change.
+            while (fadeIn ? audioSource.volume <= vol : audioSource.volume > vol)
             {
                 audioSource.volume += volumeStep * (Time.realtimeSinceStartup - startTime);
                 startTime = Time.realtimeSinceStartup;
