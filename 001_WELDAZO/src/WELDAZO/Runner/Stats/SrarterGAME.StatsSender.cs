@@ -765,7 +765,7 @@ public void Init()
         props.Add("distance", _playerPos.Distance);
 
         props.Add("active_contest", ContestController.ContestReady);
-        if (ContestController.ContestReady && LeaderboardController.Competition != null)
+        if (ContestController.ContestReady && LeaderboardController.Competition != null && ContestController.Session != null)
         {
             props.Add("contest_number", LeaderboardController.Competition.Period.ToString());
             props.Add("checkpoint_number", ContestController.Session.Multiplier - ContestController.ContestStartMultiplier);
