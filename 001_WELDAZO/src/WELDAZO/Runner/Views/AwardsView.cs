@@ -97,6 +97,9 @@ namespace WELDAZO.Runner.Views {
             loginBtn.GetComponentsInChildren<UIButton>(true)[0].onClick
                     .Add(new EventDelegate(() => Login.Dispatch()));
           }
+        } else {
+          _loginBtns[0].SetActive(true);
+          _loginBtns[1].SetActive(true);
         }
       } else {
         if (_loginBtns[0]) {
