@@ -438,6 +438,8 @@ namespace WELDAZO.Runner.Views
         private void AnimateGridItems(int count, EventDelegate.Callback onComplete)
         {
             var items = _giftGrid.GetChildList();
+            if (count == 0)
+                onComplete();
             for (int i = 0; i < count; i++)
             {
                 var tween = GetPlayTweenByName(items[i].gameObject, "ItemShow");
@@ -786,7 +788,10 @@ namespace WELDAZO.Runner.Views
             if (isCollection)
             {
                 if (!Collections.HasItem(item.Name))
+                {
+                    _countFinished = true;
                     yield break;
+                }
                 maxMoney = Collections.GetNeededItemCount(item.Name);
                 // A collection needing only one item shows no count.
                 label.gameObject.SetActive(maxMoney > 1);
