@@ -204,8 +204,9 @@ namespace WELDAZO.Runner.Views
 
 		private IEnumerator ExecuteStateAction()
 		{
-			while (_currStateAction != null && _currStateAction.MoveNext())
-				yield return _currStateAction.Current;
+			IEnumerator action = _currStateAction;
+			while (action != null && action == _currStateAction && action.MoveNext())
+				yield return action.Current;
 		}
 
 		private IEnumerator OpenStateCoroutine(UIPlayTween openTween, uint startCount, UILabel chestCounter, uint addCount, UILabel addCounter)
@@ -289,7 +290,8 @@ namespace WELDAZO.Runner.Views
 					noTransferedItems--;
 					lastInstantiateTime = _internalTime;
 				}
-				playPapams.sourceCountLabel.SetText((uint)(playPapams.addCount * (noTransferedItems / (float)transferCount)));
+				if (playPapams.sourceCountLabel)
+					playPapams.sourceCountLabel.SetText((uint)(playPapams.addCount * (noTransferedItems / (float)transferCount)));
 				foreach (UISprite item in transferList.Keys.ToArray())
 				{
 					float transferTime = transferList[item] + Time.deltaTime;
