@@ -33,6 +33,7 @@ namespace WELDAZO.Runner.Views
         /// </summary>
         private readonly List<Tuple<uint, uint>> _toPlay = new List<Tuple<uint, uint>>();
         private IChestFlowFX _cloverChestFx;
+        private Coroutine _chestFlowRoutine;
         private IContestSession _session;
         private ILevelController _levelController;
         internal IContestSession Session
@@ -123,10 +124,12 @@ namespace WELDAZO.Runner.Views
 
         private void OnEnable()
         {
-            // StopCoroutine on a new enumerator instance does not stop a running one; a running
-            // loop keeps going alongside the new one.
-            StopCoroutine(CheckForPlayChestFlow(_cloverChestFx));
-            StartCoroutine(CheckForPlayChestFlow(_cloverChestFx));
+            // Stop the running loop by its handle so only one loop works on the queue.
+            if (_chestFlowRoutine != null)
+            {
+                StopCoroutine(_chestFlowRoutine);
+            }
+            _chestFlowRoutine = StartCoroutine(CheckForPlayChestFlow(_cloverChestFx));
         }
 
         /// <summary>
@@ -172,7 +175,7 @@ namespace WELDAZO.Runner.Views
 
             _toPlay.RemoveAt(0);
             fx.Enabled = false;
-            StartCoroutine(CheckForPlayChestFlow(fx));
+            _chestFlowRoutine = StartCoroutine(CheckForPlayChestFlow(fx));
         }
 
         private void SetCount()
