@@ -88,6 +88,12 @@ namespace WELDAZO.Runner.Views
 			_unclaimed = !claimed;
 			_claimButton.SetActive(!claimed);
 			_claimedLabel.SetActive(claimed);
+			if (!claimed)
+			{
+				UIButton button = _claimButton.GetComponent<UIButton>();
+				button.enabled = true;
+				button.SetState(UIButtonColor.State.Normal, true);
+			}
 		}
 
 		private void Update()
@@ -121,8 +127,8 @@ namespace WELDAZO.Runner.Views
 					return;
 				}
 
-				// Deadline passed: the button is disabled for good and _unclaimed is cleared, so
-				// this branch runs once.
+				// Deadline passed: the button is disabled until an unclaimed reward is set again and
+				// _unclaimed is cleared, so this branch runs once.
 				_claimButton.GetComponent<UIButton>().enabled = false;
 				_claimTimer.SetText("00:00:00");
 				_claimButton.GetComponent<UIButton>().SetState(UIButtonColor.State.Disabled, true);
