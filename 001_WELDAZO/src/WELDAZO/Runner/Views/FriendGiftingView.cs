@@ -137,9 +137,19 @@ namespace WELDAZO.Runner.Views
 
 		private void OnEnable()
 		{
-			// Resubscribes and redraws on enable; passing null as the old state skips
-			// unsubscribing.
-			UpdateState(null, _state);
+			// Resubscribes and redraws on enable; passing the current state as the old state
+			// removes any earlier subscription first.
+			UpdateState(_state, _state);
+		}
+
+		private void OnDisable()
+		{
+			if (_state != null)
+			{
+				_state.CanMassSendGiftsChanged -= OnCanMassSendGiftsChanged;
+				_state.FriendListChanged -= OnFriendListChanged;
+				_state.StateChanged -= OnStateChanged;
+			}
 		}
 	}
 }
