@@ -227,7 +227,7 @@ namespace WELDAZO.Runner.Views
 
         public void SetUpdateModeStart()
         {
-            StartCoroutine(FindStartSegmentCoroutine());
+            StartCoroutine("FindStartSegmentCoroutine");
         }
 
         
