@@ -224,6 +224,14 @@ namespace WELDAZO.Runner.Views
             _isHiding = true;
             _isShowing = false;
 
+            if (_animatingFlags.Count > 0)
+            {
+                foreach (var flag in _animatingFlags)
+                    flag.Dispose();
+                _animatingFlags.Clear();
+                _moneyPanel.SetTouchable(true);
+            }
+
             base.OnDisable();
         }
 
@@ -664,14 +672,19 @@ namespace WELDAZO.Runner.Views
             }
         }
 
+        private readonly List<ButtonsEnableBoolFlag> _animatingFlags = new List<ButtonsEnableBoolFlag>();
+
         private IEnumerator DisableButtonsWhileAnimating()
         {
-            using (new ButtonsEnableBoolFlag(x => IsButtonsEnabled = x))
+            var flag = new ButtonsEnableBoolFlag(x => IsButtonsEnabled = x);
+            _animatingFlags.Add(flag);
+            using (flag)
             {
                 _moneyPanel.SetTouchable(false);
                 yield return new WaitForSeconds(0.5f);
                 _moneyPanel.SetTouchable(true);
             }
+            _animatingFlags.Remove(flag);
         }
 
         private void FillTeam()
