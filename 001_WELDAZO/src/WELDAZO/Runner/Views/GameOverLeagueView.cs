@@ -451,7 +451,7 @@ namespace WELDAZO.Runner.Views
 				freeViews(_topRecords);
 				freeViews(_overtakenRecords);
 				freeViews(_bottomRecords);
-				if (_ourRecord)
+				if (_ourRecord && _deltaPosition != 0)
 				{
 					_ourRecord.gameObject.Push(true);
 				}
@@ -508,20 +508,20 @@ namespace WELDAZO.Runner.Views
 				bottom = allData.Where(r => r.Rank > _finalRank).ToList();
 			}
 			// While the overtaking plays, the rows must show the ranks from before the run: the
-			// player goes back to its slot and the window is renumbered 1..N. FinishTranslate
+			// player goes back to its slot and the window is renumbered from its first rank. FinishTranslate
 			// later restores the real ranks from _finalRanks.
 			if (_deltaPosition != 0)
 			{
+				long firstRank = allData[0].Rank;
 				allData.Remove(ourInfo);
 				allData.Insert(currentOur, ourInfo);
 				ourInfo.Rank = _startRank;
 				// Перенумеруем
 				for (int i = 0; i < allData.Count;)
 				{
-					// The renumbering starts at 1 for the first row of the window, not at the
-					// row's real rank, so the ranks shown before the overtaking are relative to
-					// the trimmed window.
-					allData[i].Rank = ++i;
+					// The renumbering starts at the rank of the first row of the window, so the
+					// ranks shown before the overtaking match the real places.
+					allData[i].Rank = firstRank + i++;
 				}
 			}
 			// The row is built with the starting score; the final rank and score are written back
@@ -907,9 +907,10 @@ namespace WELDAZO.Runner.Views
 			if (_scrollView != null && _scrollView.panel != null)
 			{
 				var corners = _scrollView.panel.worldCorners;
-				// The corner sum is scaled by the rate, not halved, so the rate picks a point
-				// along the panel diagonal rather than a ratio of its height.
-				Vector3 panelCenter = (corners[2] + corners[0]) * centerVerticalRate;
+				// The point is centred horizontally, and the rate picks its height between the
+				// bottom and top edges of the panel.
+				Vector3 panelCenter = (corners[2] + corners[0]) * 0.5f;
+				panelCenter.y = Mathf.Lerp(corners[0].y, corners[2].y, centerVerticalRate);
 				Vector2 clipSize = _scrollView.panel.GetViewSize();
 				// This offset aligns rows to the clip edge. E.g. a clip of 420 with 84-pixel rows
 				// gives (210 - 42) % 84 = 0.
