@@ -947,8 +947,8 @@ namespace WELDAZO.Runner.Views {
 
         public float ClearObstacles(float tillPoint)
         {
-            // The obstacles are copied into a new list first. ClearLevel then removes from that
-            // copy, not from _obstacles, and returns each matched object to the pool.
+            // The obstacles behind tillPoint are copied into a new list first. ClearLevel then
+            // removes them from _obstacles and returns each matched object to the pool.
             var obstaclesToClear = _obstacles.Where(o => o.transform.position.z < tillPoint).ToList();
             
             var movedTillPoint = tillPoint;
@@ -967,7 +967,7 @@ namespace WELDAZO.Runner.Views {
 		            movedTillPoint = impassableObstaclesTillPoint;
             }
                 
-            ClearLevel(obstaclesToClear, tillPoint);
+            ClearLevel(_obstacles, tillPoint);
             
             return movedTillPoint;
         }
