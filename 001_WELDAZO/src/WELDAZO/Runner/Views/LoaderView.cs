@@ -119,7 +119,7 @@ namespace WELDAZO.Runner.Views
 				if (_progressBar.fillAmount < _targetMilestone)
 				{
 					// At 0.05 per second the bar would take 20 seconds to fill completely.
-					_progressBar.fillAmount += Time.deltaTime * _progressIterationTime;
+					_progressBar.fillAmount += Time.unscaledDeltaTime * _progressIterationTime;
 				}
 				yield return null;
 			}
