@@ -228,6 +228,7 @@ namespace WELDAZO.Runner.Views
                     _panelState = EPanelState.stSwitchToContest;
                 }
                 SetContestData(param);
+                _lastContestParam = param;
             }
             else
             {
