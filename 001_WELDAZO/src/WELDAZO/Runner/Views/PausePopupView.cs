@@ -94,6 +94,8 @@ namespace WELDAZO.Runner.Views
 
         private bool _cancelCountdown;
 
+        private Coroutine _countdownCoroutine;
+
         #region Overrides of BaseUIView
 
         public override bool IsFullScreen
@@ -196,9 +198,12 @@ namespace WELDAZO.Runner.Views
             IsButtonsEnabled = false;
             _mainTweener.Play(false);
             _countDownTweener.Play(true);
-            // Each call starts another countdown coroutine. A repeated cancel would run two at
-            // once.
-            StartCoroutine(DoCountdown());
+            // Each call stops any running countdown coroutine before starting a new one.
+            if (_countdownCoroutine != null)
+            {
+                StopCoroutine(_countdownCoroutine);
+            }
+            _countdownCoroutine = StartCoroutine(DoCountdown());
         }
         #endregion
 
