@@ -290,11 +290,11 @@ namespace WELDAZO.Runner.Views
         public bool InDoubleJump { get; private set; }
 
         /// <summary>
-        /// Any lane velocity above 0.001 counts as still switching.
+        /// Any lane velocity above 0.001 in magnitude counts as still switching.
         /// </summary>
         public bool IsInSwipe
         {
-            get { return _laneSwitchVelocity > 0.001f; }
+            get { return Mathf.Abs(_laneSwitchVelocity) > 0.001f; }
         }
 
         public Transform HeadTransform { get; private set; }
