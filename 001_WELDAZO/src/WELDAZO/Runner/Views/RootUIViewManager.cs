@@ -165,9 +165,9 @@ namespace WELDAZO.Runner.Views
                 return null;
             }
 
-            // Reuse is decided by name: an instance whose name contains the prefab name counts as
-            // that prefab, so each prefab gets at most one live instance.
-            var view = _instantiatedViews.FirstOrDefault(i => i.name.Contains(prefab.name));
+            // Reuse is decided by name and type: an instance of the prefab's type whose name
+            // contains the prefab name counts as that prefab, so each prefab gets at most one live instance.
+            var view = _instantiatedViews.FirstOrDefault(i => i.GetType() == prefab.GetType() && i.name.Contains(prefab.name));
 
             if (view != null)
             {
