@@ -37,7 +37,7 @@ namespace WELDAZO.Runner.Views
 
                 iTween.DrawLine(
                     nodes
-                        .Select(item => (Vector3) (toWorldMatrix*item.Position))
+                        .Select(item => toWorldMatrix.MultiplyPoint3x4(item.Position))
                         .ToArray(),
                     Color.cyan);
             }
