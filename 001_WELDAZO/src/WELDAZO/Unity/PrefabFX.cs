@@ -176,8 +176,8 @@ namespace WELDAZO.Unity
         }
 
         /// <summary>
-        /// Particles advance by time from their current state because restart is false. Animation
-        /// states are set to the absolute time.
+        /// Particles are restarted and run to the time, as animation states are set to the
+        /// absolute time. Children are in the cached list, so each system simulates alone.
         /// </summary>
         public void Simulate(float time)
         {
@@ -374,9 +374,9 @@ namespace WELDAZO.Unity
                 if (unscaledTime)
                 {
                     // In unscaled mode a system counts as playing while it loops after starting,
-                    // while SimulatedTime is within its duration, or while particles are still
-                    // alive.
-                    return (this.ParticleSystem.loop && this.SimulatedTime > 0) || (this.DelayedOnStart && this.SimulatedTime < this.StartDelay) || (this.ParticleSystem.duration >= this.SimulatedTime) || (this.ParticleSystem.IsAlive(false));
+                    // while it waits out its start delay, while SimulatedTime is within its
+                    // duration, or while particles are still alive.
+                    return (this.ParticleSystem.loop && this.SimulatedTime > 0) || (!this.DelayedOnStart && this.SimulatedTime < this.StartDelay) || (this.ParticleSystem.duration >= this.SimulatedTime) || (this.ParticleSystem.IsAlive(false));
                 }
 
                 return this.ParticleSystem.isPlaying;
