@@ -98,9 +98,10 @@ namespace RalneVan.Android.CloudSave
 
         public void OnCloudSaveListRefreshed(IEnumerable<CloudSaveAndroid> saves)
         {
-            // Replaces the list wholesale, so wrappers missing from the refreshed result are
-            // forgotten.
-            _cloudSaves = saves as List<CloudSaveAndroid> ?? saves.ToList();
+            // The refreshed wrappers replace those with the same Uid; wrappers of other accounts
+            // are kept.
+            var refreshed = saves.ToList();
+            _cloudSaves = _cloudSaves.Where(x => refreshed.All(s => s.Uid != x.Uid)).Concat(refreshed).ToList();
         }
 
         /// <summary>
