@@ -28,7 +28,7 @@ namespace RalneVan.Android
 			}
 			else
 			{
-				_tracker.Call("sessionStart", props);
+				_tracker.Call("sessionStart", props.ToString());
 			}
 		}
 
