@@ -93,7 +93,7 @@ namespace RalneVan.Android.Leaderboards
 
 			// A zero raw handle means the Java call returned null. The wrapper is disposed instead
 			// of being wrapped.
-			if (proxy.GetRawObject().ToInt32() == 0)
+			if (proxy.GetRawObject() == IntPtr.Zero)
 			{
 				proxy.Dispose();
 				
