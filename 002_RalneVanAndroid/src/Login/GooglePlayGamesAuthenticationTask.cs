@@ -72,8 +72,8 @@ namespace RalneVan.Android.Login
 
     private void AccessTokenReceived(string token)
     {
-      // An empty or null token finishes the whole task as failed without unsubscribing, so a retry
-      // adds the handler again.
+      // An empty or null token finishes the whole task as failed and unsubscribes both handlers, so
+      // a retry subscribes them afresh.
       if (!string.IsNullOrEmpty(token))
       {
         Log.V("Access Token received");
@@ -83,7 +83,11 @@ namespace RalneVan.Android.Login
         StartAuthentication();
       }
       else
+      {
+        _accessTokenProvider.DataReceived -= AccessTokenReceived;
+        _idTokenProvider.DataReceived -= IdTokenReceived;
         Finish(false, "Can't get Access Token");
+      }
     }
 
     private void IdTokenReceived(string token)
@@ -97,7 +101,11 @@ namespace RalneVan.Android.Login
         StartAuthentication();
       }
       else
+      {
+        _accessTokenProvider.DataReceived -= AccessTokenReceived;
+        _idTokenProvider.DataReceived -= IdTokenReceived;
         Finish(false, "Can't get Id Token");
+      }
     }
 
     /// <summary>
