@@ -14,6 +14,7 @@ namespace RalneVan
 
 		private Action<ITask> _eventFinished;
 		private bool _eventFinishedFired;
+		private bool _retryStopped;
 
 		private int _retryCount;
 		private float _delay;
@@ -30,9 +31,9 @@ namespace RalneVan
 
 		public bool Finished
 		{
-			// With Infinity (-1) the count never reaches 0, so a task that keeps failing never
-			// reports Finished.
-			get { return _task.Success || _retryCount == 0; }
+			// True once the inner task succeeds or retrying stops; with Infinity (-1) a task that
+			// keeps failing never reports Finished.
+			get { return _task.Success || _retryStopped; }
 		}
 
 		public bool Success
@@ -85,6 +86,7 @@ namespace RalneVan
 				return;
 			}
 
+			_retryStopped = true;
 			FireEventFinished();
 		}
 
@@ -108,6 +110,7 @@ namespace RalneVan
 
 		private Action<ITask<T>> _eventFinishedT;
 		private bool _eventFinishedFired;
+		private bool _retryStopped;
 
 		private int _retryCount;
 		private float _delay;
@@ -124,7 +127,7 @@ namespace RalneVan
 
 		public bool Finished
 		{
-			get { return _task.Success || _retryCount == 0; }
+			get { return _task.Success || _retryStopped; }
 		}
 
 		public bool Success
@@ -188,6 +191,7 @@ namespace RalneVan
 
 			// Unlike the non-generic class, completion is posted to MessageQueue and does not fire
 			// inline, so callbacks run later.
+			_retryStopped = true;
 			MessageQueue.Instance.PostAction(FireEventFinished);
 		}
 
