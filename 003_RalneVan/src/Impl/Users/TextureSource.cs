@@ -129,6 +129,9 @@ namespace RalneVan.Impl.Users {
       TextureHolder holder = textureHolder as TextureHolder;
       Assert.Is(null != holder);
       Assert.Is(holder.Source == this, "holder.Source="+holder.Source);
+      if (_taskProxy != null) {
+        holder.RestoreTexture();
+      }
       _holders = _holders.Where(x => x != holder)
                          .ToArray();
       holder.Source = null;
