@@ -1,4 +1,5 @@
 using System.Linq;
+using WELDAZO.Runner;
 using WELDAZO.Runner.Controllers;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Views;
@@ -28,6 +29,33 @@ namespace Game.Tests.Social
                 Assert.True(game.RunUntil(() => inventory.Score == 1234, 10));
                 Assert.True(game.RunUntil(() => SocialGame.Active<RatingPlaceView>()
                     .Any(row => row.GetComponentsInChildren<UILabel>().Any(l => l.text == "1 234") && row.GetComponentsInChildren<UILabel>().Any(l => l.text == "Player")), 10));
+            }
+        }
+
+        [Fact]
+        public void AFriendsBoardKeptWithAQuotedNameIsReadBackAfterARestart()
+        {
+            using (var game = new GameSession())
+            {
+                game.Boot();
+                Assert.True(game.RunUntil(game.IsShowing<AccountView>, 120));
+                UnityPlayer.Commands.Find("AccountView").GetComponent<AccountView>().Name = "Jo \"Ace\"";
+                game.Command("click Create");
+                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 30));
+                game.Get<IInventory>().Score = 1234;
+                game.Get<ILeaderboardController>().SendScoreToServer();
+                game.Command("wait 1");
+                game.Get<ILeaderboardController>().RefreshFriendsRates();
+                Assert.True(game.RunUntil(() => game.Get<ILeaderboardController>().FriendsRates.Any(), 10));
+                UnityPlayer.Game.Quit();
+
+                var exceptions = GameSession.Logged(() =>
+                {
+                    game.Boot();
+                    Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
+                }, UnityEngine.LogType.Exception);
+                Assert.Empty(exceptions);
+                Assert.Equal("Jo \"Ace\"", game.Get<ILeaderboardController>().FriendsRates.Single().Player.GetName(true));
             }
         }
     }
