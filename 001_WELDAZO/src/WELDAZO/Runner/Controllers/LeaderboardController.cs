@@ -1015,7 +1015,8 @@ namespace WELDAZO.Runner.Controllers
 									lastLeagueId = this.ContestController.LeaguesInfo.Keys.Max();
 								}
 
-								ContestLeagueInfo lastLeagueInfo = this.ContestController.LeaguesInfo[lastLeagueId];
+								ContestLeagueInfo lastLeagueInfo;
+								this.ContestController.LeaguesInfo.TryGetValue(lastLeagueId, out lastLeagueInfo);
 								if (lastLeagueInfo != null && ContestScore != null)
 								{
 									StatsSender.SendLeagueEndStat(Competition.Period, DateTime.Now.Hour, _leagueDayStart, 
@@ -1027,7 +1028,8 @@ namespace WELDAZO.Runner.Controllers
 							{
 								_sendLeagueStats = false;
 								int leagueID = Competition.CurrentStage != null ? Competition.CurrentStage.Number : 0;
-								ContestLeagueInfo leagueInfo = this.ContestController.LeaguesInfo[leagueID];
+								ContestLeagueInfo leagueInfo;
+								this.ContestController.LeaguesInfo.TryGetValue(leagueID, out leagueInfo);
 								if (leagueInfo != null && ContestScore != null)
 								{
 									StatsSender.SendLeagueStartStat(Competition.Period, DateTime.Now.Hour, _leagueDayStart, 
