@@ -597,7 +597,8 @@ public void Init()
             // With no current stage, league 0 is used for the lookup.
             int _leaguNumber = LeaderboardController.Competition.CurrentStage == null ? 0 : LeaderboardController.Competition.CurrentStage.Number;
 
-            ContestLeagueInfo league = ContestController.LeaguesInfo[_leaguNumber];
+            ContestLeagueInfo league;
+            ContestController.LeaguesInfo.TryGetValue(_leaguNumber, out league);
             string _leagueName = league == null ? string.Empty : league.Name;
 
             props.Add("league_ID", _leaguNumber.ToString());
