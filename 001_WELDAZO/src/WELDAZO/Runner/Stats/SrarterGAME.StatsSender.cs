@@ -774,7 +774,8 @@ public void Init()
             props.Add("time_to_checkpoint", LevelController.GetLeftSecondsToNextCheckpoint());
             props.Add("saved_points", ContestController.Session.SavedItemCount);
             props.Add("unsaved_points", ContestController.Session.CurrItemCount);
-            props.Add("league_point", (uint)LeaderboardController.ContestScore.Value);
+            if (LeaderboardController.ContestScore != null)
+                props.Add("league_point", (uint)LeaderboardController.ContestScore.Value);
             props.Add("team_multiplicator", ContestController.ContestStartMultiplier);
         }
 
