@@ -95,7 +95,8 @@ namespace WELDAZO.Runner.Mediators
                         var competitionInfo = task.Result;
                         // If the prefab is missing or has no ContestLoginView, _poster stays null
                         // and the view hides.
-                        var poster = Instantiate(Resources.Load(contestInfo.PosterPrefab)) as GameObject;
+                        var posterPrefab = Resources.Load(contestInfo.PosterPrefab);
+                        var poster = posterPrefab != null ? Instantiate(posterPrefab) as GameObject : null;
                         if (poster)
                         {
                             _poster = poster.GetComponent<ContestLoginView>();
