@@ -279,7 +279,7 @@ namespace WELDAZO.Runner.Model
             {
                 var dateStr = PlayerPrefs.GetString(ContestAnnounceShowDay, null);
                 DateTime date;
-                DateTime.TryParse(dateStr, out date);
+                DateTime.TryParse(dateStr, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
 
                 // Only the date part matters, because the poster is tracked once per day.
                 return date.Date;
