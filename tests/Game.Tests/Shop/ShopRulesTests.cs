@@ -100,6 +100,31 @@ namespace Game.Tests.Shop
             }
         }
 
+        /// <summary>
+        /// The deadline is saved in the invariant culture and must read back under any region.
+        /// </summary>
+        [Fact]
+        public void Under_british_regional_settings_videos_stay_stopped_once_the_view_limit_is_reached()
+        {
+            using (Social.SocialGame.Region("en-GB"))
+            using (var game = Boot())
+            {
+                var ad = game.Get<IAdController>();
+                var limit = game.Get<WELDAZO.Runner.Model.Config.IRunnerConfig>().AdTable.ViewLimit;
+
+                for (var i = 0; i < limit; i++)
+                {
+                    Assert.True(game.RunUntil(() => ad.GetEarnCoinsAdState() == TAdState.adReadyToShow, 10));
+                    ad.StartShowingEarnCoinsAd();
+                    Assert.True(game.RunUntil(() => ad.GetEarnCoinsAdState() != TAdState.adShowing, 10));
+                }
+                game.RunUntil(() => false, 15);
+
+                Assert.Equal(TAdState.adDisabled, ad.GetEarnCoinsAdState());
+                Assert.Equal(limit, game.Get<IGameState>().RewardAdTimesWatched);
+            }
+        }
+
         [Fact]
         public void Coins_bought_from_the_offers_in_a_paid_store_are_given_and_the_offers_close()
         {
