@@ -136,8 +136,11 @@ namespace WELDAZO.Runner.Model.DailyChallenge
             DailyProgress = PlayerPrefs.GetInt(DailyProgressKey, 0);
             SetConsecutiveDaysCount(PlayerPrefs.GetInt(ConsecutiveDaysCountKey, 0));
             // Date is written and parsed with the current culture, so a culture change between
-            // save and load can make Parse throw.
-            LastCheckTime = DateTime.Parse(PlayerPrefs.GetString(LastDailyCheckTimeKey, DateTime.MinValue.ToString()));
+            // save and load can make it unreadable; it then falls back to DateTime.MinValue.
+            DateTime lastCheckTime;
+            LastCheckTime = DateTime.TryParse(PlayerPrefs.GetString(LastDailyCheckTimeKey, DateTime.MinValue.ToString()), out lastCheckTime)
+                ? lastCheckTime
+                : DateTime.MinValue;
         }
 
         public void SaveData()
