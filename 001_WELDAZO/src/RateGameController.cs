@@ -183,9 +183,11 @@ public class RateGameController : IConfigurable
         rowIndex = FindRowIndex(variablesTable, ConfigShowRateName);
         _showRate = variablesTable.GetFloat(rowIndex);
 
-        // The Android localization key is the one used on every platform; its text is a format
-        // string that takes the bundle identifier as {0}.
-        _rateUrl = string.Format(Localization.Get(RateUrlAndroudLocalizationKey), BuildInfo.BundleIdentifier);
+        // The Android text is a format string that takes the bundle identifier as {0}.
+        _rateUrl = string.Format(Localization.Get(UnityEngine.Application.platform == UnityEngine.RuntimePlatform.IPhonePlayer
+                                     ? RateUrlIos7NewLocalizationKey
+                                     : RateUrlAndroudLocalizationKey),
+                                 BuildInfo.BundleIdentifier);
 
         RateGameSignal.AddListener(OnShowRateGameRequired);
     }
