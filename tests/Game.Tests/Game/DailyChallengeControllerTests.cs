@@ -1,4 +1,5 @@
 using System;
+using Game.Tests.Social;
 using WELDAZO.Runner.Controllers.DailyChallenge;
 using WELDAZO.Runner.Model;
 using WELDAZO.Runner.Model.Config;
@@ -72,6 +73,22 @@ namespace Game.Tests.Game
 
             Assert.Equal(0, _model.ConsecutiveDaysCount);
             Assert.Equal(0, _controller.GetDailyChallengeInfo().Progress);
+        }
+
+        [Fact]
+        public void A_day_saved_under_one_region_is_read_under_another()
+        {
+            using (SocialGame.Region("en-US"))
+            {
+                NextDays(23);
+            }
+            var word = _model.CurrentWordID;
+            using (SocialGame.Region("en-GB"))
+            {
+                _model.LoadData();
+            }
+
+            Assert.Equal(word, _model.CurrentWordID);
         }
     }
 }
