@@ -693,9 +693,9 @@ namespace WELDAZO.Runner.Views
                 return false;
             }
 
-            // Same name-based lookup as GetView, but it never creates an instance. Unlisted or
+            // Same lookup as GetView, but it never creates an instance. Unlisted or
             // never-created views count as not showing.
-            var view = _instantiatedViews.FirstOrDefault(i => i.name.Contains(viewPrefab.name));
+            var view = _instantiatedViews.FirstOrDefault(i => i.GetType() == viewPrefab.GetType() && i.name.Contains(viewPrefab.name));
 
             if (view == null)
             {
