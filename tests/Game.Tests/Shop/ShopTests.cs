@@ -194,6 +194,20 @@ namespace Game.Tests.Shop
             }
         }
 
+        [Fact]
+        public void The_mystery_box_banner_opens_after_the_mini_boxs_banner_was_shown()
+        {
+            using (var game = Boot())
+            {
+                game.Get<IRootUIViewManager>().ShowModal<MiniMysteryBoxBannerView>();
+                Click(game, "MiniMysteryBoxBannerView/Close");
+                Assert.True(game.RunUntil(() => !game.IsShowing<MiniMysteryBoxBannerView>(), 5));
+                OpenShop(game);
+
+                ShowsThePlayersAndCloses(game, "Boosts/204/ViewPrizes");
+            }
+        }
+
         private static void ShowsThePlayersAndCloses(GameSession game, string prizesButton)
         {
             Click(game, prizesButton);
