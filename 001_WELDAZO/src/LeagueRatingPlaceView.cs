@@ -205,8 +205,8 @@ public class LeagueRatingPlaceView : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays toward the target state and stops at once at its end, so it sets the state without
-    /// animating.
+    /// Plays away from the target state and resets at once to that play's beginning, which is the
+    /// target state, so it sets the state without animating.
     /// </summary>
     private void SetFadeStartState(bool outOfAlpha)
     {
