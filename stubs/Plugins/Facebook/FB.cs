@@ -1,6 +1,6 @@
 // Stands in for the Facebook SDK for Unity's FB class (with FB.Mobile). No Facebook here: logging in
 // signs in one local test user, the same at each login and in each run (its id, name and access token
-// are fixed; the maker's server stand-in knows its name by its token: 004_Default Server/setup.json);
+// are fixed; the maker's server stand-in knows its name by its token: RalneVan.Default Server/setup.json);
 // graph calls answer with that user and otherwise an empty list; sharing and app invites report done.
 // Every callback runs on the next frame, as the SDK's answers come later from the native side.
 using System;

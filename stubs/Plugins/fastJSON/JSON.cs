@@ -1,4 +1,4 @@
-// Stands in for fastJSON's JSON class (the in-tree 001_WELDAZO/src/fastJSON files are parts of the same
+// Stands in for fastJSON's JSON class (the in-tree WELDAZO/src/fastJSON files are parts of the same
 // library): ToJSON, ToObject<T> and Parse, with the work handed to Newtonsoft.Json. Parse gives what
 // fastJSON gives: Dictionary<string, object> for objects, List<object> for arrays, and string, long,
 // double, bool or null for values (strings that look like dates stay strings).
