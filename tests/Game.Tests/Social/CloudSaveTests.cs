@@ -20,6 +20,9 @@ namespace Game.Tests.Social
             {
                 game.BootToMainMenu();
                 game.Get<IInventory>().Coins += 250;
+                var contest = game.Get<ContestController>();
+                contest.AddLeaguePrizeToReceived(2, 7);
+                contest.LastPeriodMedalReceived = true;
                 // The save is written on a pool thread, then uploaded; the upload keeps its hash.
                 var uploaded = PlayerPrefs.GetString("J4hlg89g_SHK");
                 game.Get<SaveDataSignal>().Dispatch();
@@ -42,6 +45,13 @@ namespace Game.Tests.Social
                     Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 30));
                 }, LogType.Exception);
                 Assert.Empty(exceptions);
+
+                // The contest's prizes and medal taken from the cloud copy are kept at the next start.
+                PlayerGame.Quit();
+                game.Boot();
+                Assert.True(game.RunUntil(game.IsShowing<MainMenuView>, 120));
+                contest = game.Get<ContestController>();
+                Assert.True(contest.IsLeaguePrizesReceived(2, 7) && contest.LastPeriodMedalReceived);
             }
         }
     }

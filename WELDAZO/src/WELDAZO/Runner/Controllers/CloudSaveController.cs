@@ -73,6 +73,7 @@ namespace WELDAZO.Runner.Controllers
             /// its prize.
             /// </summary>
             public bool LastWeekPrizeReceived = true;
+            public bool LastPeriodMedalReceived;
 
             public int LastPeriodPrizeRank;
             public int LastPeriodPrizeLeagueId;

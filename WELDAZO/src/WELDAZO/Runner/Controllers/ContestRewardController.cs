@@ -219,13 +219,9 @@ namespace WELDAZO.Runner.Controllers
             // ways.
             _lastPeriodPrizeIsDue = !save.LastWeekPrizeReceived;
 
+            _lastPeriodMedalReceived = save.LastPeriodMedalReceived;
+
             _newMedals = save.NewMedals.ToList();
-            // A save taken over from the cloud is written locally right away, before the prize
-            // list is taken from it.
-            if (transferFromSave)
-            {                
-                SaveContestPrizes();
-            }
 
             _receivedPrizesLeagueId = save.ReceivedPrizesLeagueId;
             // Entries below 10 carry no period; they are moved into the loaded current period, so
@@ -236,6 +232,12 @@ namespace WELDAZO.Runner.Controllers
                 {
                     _receivedPrizesLeagueId[i] = _currentCompetitionPeriod * 10 + _receivedPrizesLeagueId[i];
                 }
+            }
+            // A save taken over from the cloud is written locally right away, once everything,
+            // the prize list too, is taken from it.
+            if (transferFromSave)
+            {                
+                SaveContestPrizes();
             }
             return true;
         }
@@ -262,6 +264,7 @@ namespace WELDAZO.Runner.Controllers
 
             save.CurrentCompetitionPeriod = _currentCompetitionPeriod;
             save.LastWeekPrizeReceived = !_lastPeriodPrizeIsDue;
+            save.LastPeriodMedalReceived = _lastPeriodMedalReceived;
 
             save.NewMedals = _newMedals.ToList();
 
