@@ -13,17 +13,18 @@ namespace WELDAZO {
 		}
 
 		public void SetAsRendererBounds() {
-			// A default Bounds is a zero-size box at the world origin, so encapsulating into it
-			// always keeps the origin inside the result.
-			var bounds = new Bounds();
-
 			var renderers = gameObject.GetComponentsInChildren<Renderer>();
+
+			// Starts from the first renderer's box, so the world origin is not taken in; with no
+			// renderers the box is empty at the object's position.
+			var bounds = renderers.Length > 0 ? renderers[0].bounds : new Bounds(transform.position, Vector3.zero);
 
 			foreach (var renderer in renderers) {
 				bounds.Encapsulate(renderer.bounds);
 			}
 
-			Center = bounds.center;
+			// Center is kept relative to the object's position, as the gizmo and the collider read it.
+			Center = bounds.center - transform.position;
 			Extents = bounds.extents;
 		}
 
