@@ -189,7 +189,7 @@ namespace WELDAZO.Runner.Model
 				                		CustomAnimators = new Dictionary<string, string>
 				                		                  	{
 				                		                  		{"Shop", charactersTable.GetString(i, 4) + "_Shop_AC"},
-				                		                  		{"Scooter", charactersTable.GetString(i, 4) + "_Shop_AC"}
+				                		                  		{"Scooter", charactersTable.GetString(i, 4) + "_Scooter_AC"}
 				                		                  	},
 				                		Avatar = charactersTable.GetString(i, 6),
 				                		Uniforms = new StringID[]
