@@ -443,11 +443,16 @@ namespace WELDAZO.Runner.Model
                 return;
             }
 
+            // The first attempt starts the one dispatcher loop; retries leave it running.
+            if (_initTask == null)
+            {
+                RunnerContext.MonoInstance.StartCoroutine(DispatchWaitingActions());
+            }
+
             // The task is stored before the polling coroutine starts, because that loop exits as
             // soon as _initTask is null.
             _initTask = new InitTask().Start();
 
-            RunnerContext.MonoInstance.StartCoroutine(DispatchWaitingActions());
             RunnerContext.MonoInstance.StartCoroutine(FaceBookInitCoroutine());
         }
 

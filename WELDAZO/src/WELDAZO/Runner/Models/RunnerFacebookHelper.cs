@@ -201,11 +201,11 @@ namespace WELDAZO.Runner.Models
 		{
             if (IsInited) { return; }
             
+            // The first attempt starts the one dispatcher loop; retries leave it running.
+            if (_initTask == null) { RunnerContext.MonoInstance.StartCoroutine(DispatchWaitingActions()); }
+
             //Try to init
             _initTask = Facebook.Init(_fbAppId);
-            // Each retry starts a further dispatcher coroutine, so after several failed inits more
-            // than one drains the same queue.
-            RunnerContext.MonoInstance.StartCoroutine(DispatchWaitingActions());
             RunnerContext.MonoInstance.StartCoroutine(FaceBookInitCoroutine());
 		}
 
